@@ -1,0 +1,55 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+[Serializable]
+public class GlitchRandomStartAndColor : MonoBehaviour
+{
+	private tk2dAnimatedSprite spriteAnim;
+	private int clipName;
+
+	public GlitchRandomStartAndColor()
+	{
+	}
+
+	public virtual void Awake()
+	{
+		// Assumes a tk2dAnimatedSprite on the same object; without one the cast gives null and the
+		// clip lookup throws.
+		spriteAnim = (tk2dAnimatedSprite)(object)GetComponent(typeof(tk2dAnimatedSprite));
+		clipName = spriteAnim.GetClipIdByName("Glitch");
+		// Picks one of four right-angle z rotations at random, keeping the current x and y Euler
+		// angles.
+		object[] angles = new object[] { 0f, 90f, 180f, 270f };
+		int num = UnityEngine.Random.Range(0, angles.Length);
+		object val = angles[num];
+		Quaternion rotation = transform.rotation;
+		Vector3 eulerAngles = rotation.eulerAngles;
+		eulerAngles.z = Boo.Lang.Runtime.RuntimeServices.UnboxSingle(val);
+		Vector3 vector = eulerAngles;
+		rotation.eulerAngles = vector;
+		Quaternion quaternion = rotation;
+		transform.rotation = quaternion;
+	}
+	
+	public virtual IEnumerator ChangeColor()
+	{
+		bool flag = true;
+		while (true)
+		{
+			// flag is never changed, so this stops the animation on every tick while the renderer
+			// is disabled.
+			if (flag != renderer.enabled)
+			{
+				spriteAnim.Stop();
+			}
+			// Re-checks at a random interval of 0.1 to 0.5 seconds, so the loop never ends.
+			yield return new WaitForSeconds(UnityEngine.Random.Range(0.1f, 0.5f));
+		}
+	}
+
+	public virtual IEnumerator Main()
+	{
+		yield return StartCoroutine_Auto(ChangeColor());
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Stored by position, so add new types at the end.
+/// </summary>
+[System.Serializable]
+public enum laserType {
+	Static,
+	Moving,
+	Rotating
+};
