@@ -47,7 +47,7 @@ public class CinematicPlayer : MonoBehaviour
 		if (!cinematicData)
 		{
 			Debug.Log("There is no cinematic with this name... Destroy Cinematic!");
-			UserInterfaceManager.UIroot.SendMessage("Intro");
+			UserInterfaceManager.UIroot.SendMessage("LevelIntro");
 			Destroy(gameObject);
 			yield break;
 		}

@@ -33,10 +33,10 @@ public class InGameMenuButtons : MonoBehaviour
 			}
 
 			if (restartButton) 	
-				UserInterfaceManager.UIroot.SendMessage("FadeToBlackAndRestart");
+				UserInterfaceManager.UIroot.SendMessage("FadeAndRestart");
 
 			if (quitButton) 	
-				UserInterfaceManager.UIroot.SendMessage("FadeToBlackAndQuit");
+				UserInterfaceManager.UIroot.SendMessage("FadeAndQuit");
 			
 			if (cancelButton) 	
 				UserInterfaceManager.UIroot.SendMessage("HidePauseMenu");

@@ -23,6 +23,16 @@ public class UpdateLabelTypewriter : MonoBehaviour
 		}
 	}
 
+	public void Update()
+	{
+		// Types the next character of mText each 1 / charsPerSecond.
+		if (mText != null && mOffset < mText.Length && Time.time > mNextChar)
+		{
+			mLabel.text = mText.Substring(0, ++mOffset);
+			mNextChar = Time.time + 1f / charsPerSecond;
+		}
+	}
+
 	/// <summary>
 	/// Resets the offset and timer so the new message starts from its first character.
 	/// </summary>

@@ -39,6 +39,7 @@ public class UserInterfaceManager : MonoBehaviour
 	UIPanel panelDead;
 	UIPanel panelPause;
 	UIPanel panelHud;
+	UIPanel panelOutro;
 	
 	// STORE LABELS
 	UILabel hudAreaLabel;
@@ -70,12 +71,14 @@ public class UserInterfaceManager : MonoBehaviour
 		panelHud = transform.Find("Panel-HUD").GetComponent(typeof(UIPanel)) as UIPanel;
 		panelPause = transform.Find("Panel-Pause").GetComponent(typeof(UIPanel)) as UIPanel;
 		panelDead = transform.Find("Panel-Dead").GetComponent(typeof(UIPanel)) as UIPanel;
+		panelOutro = transform.Find("Panel-Outro").GetComponent(typeof(UIPanel)) as UIPanel;
 		
 		// INIT HUD PANELS
 		panelBG.alpha = 1;
 		panelHud.alpha = 1;
 		panelPause.alpha = 0;
 		panelDead.alpha = 0;
+		panelOutro.alpha = 0;
 		
 		// STORE HUD LOADING SPRITE
 		hudLoadingSprite = (panelHud.transform.Find("Bottom/Loading") as Transform).GetComponent(typeof(UISprite)) as UISprite;
@@ -678,6 +681,45 @@ public class UserInterfaceManager : MonoBehaviour
 		
 		// CLEANUP
 		Destroy(this.gameObject);
+	}
+	
+	//-------------------------------------------------
+
+	public virtual IEnumerator FadeToBlackAndShowOutro ()
+	{
+		// LOCK INPUTS
+		LockUI();
+		
+		// FREEZE GAME
+		isFrozen = true;
+		lockControls = true;
+		
+		// FADE TO BLACK
+		yield return StartCoroutine(FadeToBlack(0.25f));
+		
+		// SHOW OUTRO
+		panelOutro.alpha = 1;
+		
+		// UNLOCK INPUTS
+		StartCoroutine(UnlockUI());
+		ShowMouse();
+	}
+	
+	//-------------------------------------------------
+
+	public virtual IEnumerator HideOutroAnd (string choice)
+	{
+		// HIDE OUTRO
+		panelOutro.alpha = 0;
+		
+		if(choice == "Restart") yield return StartCoroutine(FadeAndRestart());
+		else if(choice == "Quit") yield return StartCoroutine(FadeAndQuit());
+		else
+		{
+			// LOAD NEXT LEVEL
+			LockUI();
+			Application.LoadLevel(Application.loadedLevel + 1);
+		}
 	}
 	
 	//-------------------------------------------------

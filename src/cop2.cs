@@ -507,7 +507,7 @@ public void Awake (){
 							Vector3 kickstart = thisTransform.position - thisTransform.right*0.4f-thisTransform.up*0.2f;
 							if (Physics.Raycast(kickstart,thisTransform.right,out hitKick,1.1f,viewMasks.value)){
 								if (hitKick.collider.tag == "playerTarget"){
-									hitKick.collider.transform.parent.gameObject.SendMessage("Die",new Vector3 (thisTransform.right.x,0,0));
+									hitKick.collider.transform.parent.gameObject.SendMessage("FallDie",new Vector3 (thisTransform.right.x,0,0));
 								}
 							}
 							hasShot = true;

@@ -204,7 +204,7 @@ public class droneLaser : MonoBehaviour
 					// Kills the player only once over this laser's lifetime, because stopTesting
 					// is never cleared.
 					if ( !stopTesting && hit.collider.tag == "playerTarget"  && !levelManager.glitchMode) {
-						hit.collider.transform.parent.SendMessage("LaserDie", thisTransform.up);
+						hit.collider.transform.parent.SendMessage("FireDie", thisTransform.up);
 						
 						stopTesting = true; // NOT NICE
 					}

@@ -77,9 +77,9 @@ public class laser : MonoBehaviour
 			localBlPos.y = tmpY;
 			laserBlast.localPosition = localBlPos;
 			
-			// Only the first player hit sends LaserDie; after that, hits stop being tested.
+			// Only the first player hit sends FireDie; after that, hits stop being tested.
 			if ( !stopTesting && hit.collider.tag == "playerTarget" && !levelManager.glitchMode) {
-				hit.collider.transform.parent.SendMessage("LaserDie", thisTransform.up);
+				hit.collider.transform.parent.SendMessage("FireDie", thisTransform.up);
 				
 				stopTesting = true; // NOT NICE
 			}

@@ -5,7 +5,7 @@ using System.ComponentModel;
 [Serializable]
 public class launchLevel : MonoBehaviour
 {
-	private AsyncOperation async;
+	private UnityEngine.AsyncOperation async;
 
 	public void OnClick()
 	{

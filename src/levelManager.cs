@@ -157,6 +157,10 @@ public class levelManager : MonoBehaviour
 		UILocalize districtLabel = (UILocalize)UItoLocalize
 			.transform.Find("Panel-HUD/Center/DistrictLabel")
 			.gameObject.GetComponent(typeof(UILocalize));
+		BipperMessage = (UILocalize)UItoLocalize
+			.transform.Find("Panel-HUD/Bottom/Bipper")
+			.gameObject.GetComponent(typeof(UILocalize));
+		BipperUpdate = (UpdateLabelTypewriter)BipperMessage.gameObject.GetComponent(typeof(UpdateLabelTypewriter));
 		areaLabel.key = areaName;
 		districtLabel.key = districtName;
 		yield return null;

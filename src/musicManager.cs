@@ -32,7 +32,7 @@ public class musicManager : MonoBehaviour
     {
         // Expects at least three AudioSources on this object, in the order they were added: index
         // 0 normal, 1 glitch, 2 ambient.
-        audios = (AudioSource[])new Array(gameObject.GetComponents(typeof(AudioSource))).ToBuiltin(typeof(AudioSource));
+        audios = (AudioSource[])new UnityScript.Lang.Array(gameObject.GetComponents(typeof(AudioSource))).ToBuiltin(typeof(AudioSource));
         musicNormal = audios[0];
         musicGlitch = audios[1];
         musicAmbient = audios[2];

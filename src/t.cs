@@ -19,6 +19,12 @@ public class t : MonoBehaviour
 	
 	public virtual void Start()
 	{
+		mainLightF = transform.Find("mainLightF").GetComponent(typeof(tk2dSprite)) as tk2dSprite;
+		mainLightB = transform.Find("mainLightB").GetComponent(typeof(tk2dSprite)) as tk2dSprite;
+		distortF = transform.Find("distortF").GetComponent(typeof(MeshFilter)) as MeshFilter;
+		distortB = transform.Find("distortB").GetComponent(typeof(MeshFilter)) as MeshFilter;
+		material = distortF.renderer.material;
+		startColors = distortF.mesh.colors;
 	}
 
     public virtual void Update()
