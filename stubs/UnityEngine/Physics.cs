@@ -109,6 +109,7 @@ namespace UnityEngine
                 Vector3 n = Vector3.zero; n[axis] = -Mathf.Sign(d[axis]);
                 hit = new RaycastHit { point = origin + d * near - n * radius, normal = n, distance = near, collider = c };
             }
+            if (hit.collider == null) hit = new RaycastHit();
             return hit.collider != null;
         }
 
@@ -117,9 +118,10 @@ namespace UnityEngine
             return Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>().Where(c => c.enabled && !c.destroyed).ToList();
         }
 
+        // Boxes that only touch (to a small tolerance) do not overlap.
         static bool Overlap(Bounds a, Bounds b)
         {
-            for (int i = 0; i < 3; i++) if (a.min[i] >= b.max[i] || a.max[i] <= b.min[i]) return false;
+            for (int i = 0; i < 3; i++) if (a.min[i] >= b.max[i] - 1e-4f || a.max[i] <= b.min[i] + 1e-4f) return false;
             return true;
         }
 
@@ -163,8 +165,10 @@ namespace UnityEngine
 
         static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
 
+#pragma warning disable CA2255
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register() { Engine.physicsStep += Step; }
+#pragma warning restore CA2255
 
         // One physics step: rigidbodies move, then trigger messages go to each side of each trigger pair.
         public static void Step()
