@@ -97,7 +97,7 @@ public class Localization : MonoBehaviour
 
 	void OnDestroy() { if (mInst == this) mInst = null; }
 
-	// Loads the language asset of that name ("key = value" lines) and relocalizes every UILocalize; an unknown name changes nothing.
+	// Loads the language asset of that name ("key = value" lines) and relocalizes the UILocalize of active objects; an unknown name changes nothing.
 	public string currentLanguage
 	{
 		get { return mLanguage; }
@@ -113,8 +113,7 @@ public class Localization : MonoBehaviour
 				if (i > 0) mDictionary[line.Substring(0, i).Trim()] = line.Substring(i + 1).Trim().Replace("\\n", "\n");
 			}
 			mLanguage = value;
-			UILocalize.all.RemoveAll(l => l == null);
-			foreach (UILocalize l in UILocalize.all.ToArray()) l.OnLocalize(this);
+			foreach (UILocalize l in FindObjectsOfType(typeof(UILocalize))) l.OnLocalize(this);
 		}
 	}
 
@@ -128,11 +127,9 @@ public class Localization : MonoBehaviour
 // Puts the current language's text for key (or, with no key, for the label's own text) into its UILabel.
 public class UILocalize : MonoBehaviour
 {
-	internal static readonly List<UILocalize> all = new List<UILocalize>();
 	public string key;
 	bool mStarted;
 
-	void Awake() { all.Add(this); }
 	void OnEnable() { if (mStarted) Localize(); }
 	void Start() { mStarted = true; Localize(); }
 	internal void OnLocalize(Localization loc) { Localize(); }

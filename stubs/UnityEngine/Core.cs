@@ -13,7 +13,7 @@ namespace UnityEngine
 
     public class Object
     {
-        internal bool destroyed;
+        internal bool destroyed, asset;
         string objectName = "";
         public virtual string name { get { return objectName; } set { objectName = value; } }
         public HideFlags hideFlags;
@@ -46,7 +46,7 @@ namespace UnityEngine
         {
             return Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).Where(c => type.IsInstanceOfType(c)).ToArray();
         }
-        internal virtual Object CloneAsset() { var o = (Object)MemberwiseClone(); o.name = name + "(Clone)"; return o; }
+        internal virtual Object CloneAsset() { var o = (Object)MemberwiseClone(); o.name = name + "(Clone)"; o.asset = false; return o; }
     }
 
     public class GameObject : Object

@@ -12,7 +12,7 @@ namespace UnityEngine
         public Material material
         {
             get { if (own == null || own != sharedMaterial) { own = sharedMaterial == null ? new Material((Shader)null) : new Material(sharedMaterial); sharedMaterial = own; } return own; }
-            set { sharedMaterial = own = value; }
+            set { sharedMaterial = value; own = value != null && value.asset ? null : value; }
         }
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
     }
@@ -21,11 +21,11 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        [System.NonSerialized] Mesh own;
+        // A loaded mesh asset is copied on first use, so that editing it leaves the asset as it is.
         public Mesh mesh
         {
-            get { if (own == null || own != sharedMesh) own = sharedMesh = sharedMesh == null ? new Mesh() : (Mesh)sharedMesh.CloneAsset(); return own; }
-            set { sharedMesh = own = value; }
+            get { if (sharedMesh == null || sharedMesh.asset) sharedMesh = sharedMesh == null ? new Mesh() : (Mesh)sharedMesh.CloneAsset(); return sharedMesh; }
+            set { sharedMesh = value; }
         }
     }
 

@@ -33,7 +33,7 @@ namespace UnityEngine
                 string file = Path.Combine(root, path + ext);
                 if (!File.Exists(file)) continue;
                 Object o;
-                if (!cache.TryGetValue(file, out o)) cache[file] = o = Read(file, ext);
+                if (!cache.TryGetValue(file, out o)) { cache[file] = o = Read(file, ext); if (o != null) o.asset = true; }
                 if (o is GameObject && type != null && type.IsSubclassOf(typeof(Component))) o = ((GameObject)o).GetComponent(type);
                 if (o != null && (type == null || type.IsInstanceOfType(o))) return o;
             }
