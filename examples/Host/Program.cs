@@ -5,11 +5,12 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 static class Program
 {
-    const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+    const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
     static void Main(string[] args)
     {
@@ -28,7 +29,7 @@ static class Program
         {
             if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) continue;
             if (Console.IsInputRedirected) Console.WriteLine("> " + line.Trim());
-            Run(() => Command(line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), line));
+            Run(() => Command(Regex.Matches(line, "\"[^\"]*\"|\\S+").Select(m => m.Value.Trim('"')).ToArray()));
         }
         if (!Engine.quit) Application.Quit();
         Console.WriteLine("[frame " + Time.frameCount + "] quit");
@@ -40,7 +41,7 @@ static class Program
         catch (Exception e) { Console.WriteLine("[frame " + Time.frameCount + "] Exception: " + (e is TargetInvocationException ? e.InnerException : e)); }
     }
 
-    static void Command(string[] w, string line)
+    static void Command(string[] w)
     {
         GameObject go = null;
         if (w.Length > 1 && new[] { "click", "touch", "send", "get", "set", "gizmos" }.Contains(w[0]))
@@ -75,7 +76,7 @@ static class Program
                 break;
             case "send":
                 if (w.Length < 4) { go.SendMessage(w[2]); break; }
-                string text = Rest(line, 3);
+                string text = string.Join(" ", w.Skip(3));
                 int i; float f;
                 go.SendMessage(w[2], int.TryParse(text, out i) ? i : float.TryParse(text, out f) ? f : (object)text);
                 break;
@@ -84,7 +85,7 @@ static class Program
                 else Console.WriteLine(w[2] + " = " + Show(Access(Target(go, w[2]), w[2].Split('.'), 1, null)));
                 break;
             case "set":
-                Console.WriteLine(w[2] + " = " + Show(Access(Target(go, w[2]), w[2].Split('.'), 1, Rest(line, 3))));
+                Console.WriteLine(w[2] + " = " + Show(Access(Target(go, w[2]), w[2].Split('.'), 1, string.Join(" ", w.Skip(3)))));
                 break;
             case "gizmos":
                 Gizmos.drawn.Clear();
@@ -107,20 +108,15 @@ static class Program
         }
     }
 
-    static string Rest(string line, int words)
-    {
-        string s = line.Trim();
-        for (int k = 0; k < words; k++) s = s.Substring(s.IndexOf(' ')).TrimStart();
-        return s;
-    }
-
     static System.Collections.Generic.IEnumerable<Type> Bases(Type t) { for (t = t.BaseType; t != null; t = t.BaseType) yield return t; }
 
     static object Target(GameObject go, string spec)
     {
         string type = spec.Split('.')[0];
         if (type == "GameObject") return go;
-        var c = go.GetComponent(Engine.FindType(type) ?? typeof(void));
+        var t = Engine.FindType(type);
+        if (t != null && !typeof(Component).IsAssignableFrom(t)) return t;
+        var c = go.GetComponent(t ?? typeof(void));
         if (c == null) throw new ArgumentException("no component " + type + " on " + go.name);
         return c;
     }
@@ -128,9 +124,11 @@ static class Program
     // Reads (value null) or sets member path[i..] of target; a struct on the way is written back.
     static object Access(object target, string[] path, int i, string value)
     {
-        MemberInfo mi = Bases(target.GetType()).Prepend(target.GetType())
+        Type type = target as Type ?? target.GetType();
+        if (target is Type) target = null;
+        MemberInfo mi = Bases(type).Prepend(type)
             .Select(t => (MemberInfo)t.GetField(path[i], All | BindingFlags.DeclaredOnly) ?? t.GetProperty(path[i], All | BindingFlags.DeclaredOnly)).FirstOrDefault(x => x != null);
-        if (mi == null) throw new ArgumentException("no member " + path[i] + " on " + target.GetType().Name);
+        if (mi == null) throw new ArgumentException("no member " + path[i] + " on " + type.Name);
         var fi = mi as FieldInfo; var pi = mi as PropertyInfo;
         object cur = fi != null ? fi.GetValue(target) : pi.GetValue(target);
         if (value == null && i == path.Length - 1) return cur;
