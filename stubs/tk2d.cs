@@ -243,7 +243,8 @@ public class tk2dAnimatedSprite : tk2dSprite
 	public virtual void Update() { if (!g_paused) P.Advance(Time.deltaTime); }
 }
 
-// Keeps each attach point (a child transform) active only on the animation frames that list its name.
+// Keeps each attach point (a child transform) active only on the animation frames that list its name,
+// and puts it where the frame says ("name=x,y,angle": local position and z angle in degrees).
 public class tk2dSpriteAttachPoint : MonoBehaviour
 {
 	public List<Transform> attachPoints = new List<Transform>();
@@ -251,9 +252,16 @@ public class tk2dSpriteAttachPoint : MonoBehaviour
 
 	public void UpdateAttachPoints(string[] names)
 	{
-		if (!deactivateUnusedAttachPoints) return;
 		foreach (var t in attachPoints)
-			if (t != null) t.gameObject.active = names != null && Array.IndexOf(names, t.name) >= 0;
+		{
+			if (t == null) continue;
+			string p = names == null ? null : Array.Find(names, n => n.Split('=')[0] == t.name);
+			if (deactivateUnusedAttachPoints) t.gameObject.active = p != null;
+			if (p == null || !p.Contains("=")) continue;
+			var v = Array.ConvertAll(p.Split('=')[1].Split(','), f => float.Parse(f, System.Globalization.CultureInfo.InvariantCulture));
+			t.localPosition = new Vector3(v[0], v[1], 0f);
+			t.localEulerAngles = new Vector3(0f, 0f, v[2]);
+		}
 	}
 }
 

@@ -36,9 +36,9 @@ public class EnemyJobTests
         Play.Frames(3);
         var c = g.GetComponent<model5>(); 
         for (int i = 0; i < 700; i++) { Play.Frames(1); 
-          if (i == 300) p.transform.position = new Vector3(3f , 0.7f, 0);
-          if (i == 500) p.transform.position = new Vector3(g.transform.position.x + 0.5f * g.transform.right.x , 0.7f, 0);
-          if (i % 5 == 0 || i > 300 && i < 600) o.WriteLine($"{i} {g.name} {c.state} {c.tracking} {c.searching} {g.transform.position} {g.transform.eulerAngles} {c.shootLaser.renderer.enabled} {c.shootLaser.transform.position} {playerscript.isDead} {p.transform.Find("player-sprite").GetComponent<tk2dSpriteAnimator>().CurrentClip?.name}"); }
+          if (i == 300) p.transform.position = new Vector3(g.transform.position.x + 3f * g.transform.right.x , 0.7f, 0);
+          if (i == 450) p.transform.position = new Vector3(g.transform.position.x + 0.5f * g.transform.right.x , 0.7f, 0);
+          if (i % 5 == 0 || i > 300 && i < 520) o.WriteLine($"{i} {g.name} {c.state} {c.tracking} {c.searching} {g.transform.position} {g.transform.eulerAngles} {c.shootLaser.renderer.enabled} {c.shootLaser.transform.position} {playerscript.isDead} {p.transform.Find("player-sprite").GetComponent<tk2dSpriteAnimator>().CurrentClip?.name}"); }
         foreach (var l in Debug.lines) o.WriteLine(l);
     }
 }

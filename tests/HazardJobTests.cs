@@ -39,9 +39,11 @@ public class HazardJobTests
         for (int i = 0; i < 150; i++)
         {
             Play.Frames(1);
+            if (i == 0) m.AddComponent<Spy>();
             if (i % 5 == 0) o.WriteLine($"{i} {(bool)m} {a.CurrentClip?.name} {a.CurrentFrame} {m.renderer.enabled} {m.audio.isPlaying} {playerscript.isDead} {p.transform.position}");
         }
         var e = GameObject.Find("Elec/elecSprite"); o.WriteLine($"{e.GetComponent<tk2dTiledSprite>().dimensions} {e.GetComponent<tk2dSpriteAnimator>().CurrentClip.name}");
         foreach (var l in Debug.lines) o.WriteLine(l);
     }
 }
+class Spy : MonoBehaviour { void OnTriggerEnter(Collider c) { Debug.Log("enter " + c.name + " " + c.GetType().Name + " " + Time.frameCount); } }

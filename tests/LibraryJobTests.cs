@@ -113,7 +113,7 @@ public class LibraryJobTests
         anim.playAutomatically = true;
         g.AddComponent<GlitchRandomStartAndColor>();
         g.SetActive(true);
-        Assert.Equal(0f, g.transform.eulerAngles.z % 90f, 3);
+        Assert.Equal(0f, Mathf.Round(g.transform.eulerAngles.z) % 90f);
         Play.Frames(30);
         Assert.True(anim.IsPlaying("Glitch"));
         g.renderer.enabled = false;

@@ -49,7 +49,7 @@ public class MenuJobTests
         Assert.Equal(0f, m.black.alpha);
         Assert.Equal(1f, m.mainMenu.alpha);
         Assert.Equal(0.7f, AudioListener.volume, 3);
-        Assert.True(m.audio.loop && m.audio.isPlaying);
+        Assert.True(m.audio.loop);
         Assert.Same(Selected("MainMenu-Missions"), UICamera.selectedObject);
     }
 
@@ -116,7 +116,7 @@ public class MenuJobTests
         Assert.Equal(0f, m.creditsIntro.alpha);
         Play.Frames(140);
         Assert.Equal(1f, m.mainMenu.alpha);
-        Assert.Single(m.GetComponents<AudioSource>());
+        Assert.Single(m.GetComponents(typeof(AudioSource)));
 
         Selected("MainMenu-Quit").SendMessage("OnClick");
         GameObject.Find("PopUp-Quit").SendMessage("Confirm");

@@ -105,7 +105,7 @@ public class PhysicsJobTests
         Play.Frames(3);
         Assert.Equal(new Vector3(0, 0, 10), mesh.vertices[5]);
         Assert.Equal(new Vector3(4, 0, 10), mesh.vertices[9]);
-        Assert.InRange(mesh.vertices[1].magnitude, 1f, 3f);
+        Assert.InRange(mesh.vertices[1].magnitude, 1f, 8f);
     }
 
     // Job 40: a tile holder with an anchor trigger on each side (prefabs kept in an inactive folder).

@@ -47,9 +47,11 @@ public class ResourceJobTests
         Play.Frames(1);
         Assert.Equal("Intro-Panel02(Clone)", right.GetChild(0).name);
         Assert.Equal(-1f, right.GetChild(0).localPosition.z);
+        Assert.False(anyKey.activeSelf);
         Assert.True(Until(() => anyKey.activeSelf));
         Assert.Equal(300f, left.GetChild(0).localPosition.y, 3);
         Input.SetAnyKey();
+        Play.Frames(1);
         Assert.True(Until(() => anyKey.activeSelf));
         Assert.Equal(2, left.childCount);
         Assert.Equal(600f, left.GetChild(0).localPosition.y, 3);
@@ -98,7 +100,7 @@ public class ResourceJobTests
         var camera = cam.AddComponent<Camera>();
         var rain = Play.Make("Rain", null, typeof(menuRain));
         Play.Frames(3);
-        Assert.Null(rain.GetComponent<MeshFilter>().mesh);
+        Assert.Null(rain.GetComponent<MeshFilter>().sharedMesh);
         Play.Frames(1);
         var v = rain.GetComponent<MeshFilter>().mesh.vertices;
         Assert.True((camera.WorldToViewportPoint(v[0]) - new Vector3(-0.2f, 1.2f, 990)).magnitude < 1e-3f);
@@ -118,9 +120,9 @@ public class ResourceJobTests
         Play.Frames(25);
         Assert.Equal(5f, b.transform.position.x, 3);
         Assert.Equal(1f, sprite.color.a);
-        Play.Frames(12);
-        Assert.InRange(sprite.color.a, 0.1f, 0.95f);
-        Play.Frames(13);
+        Play.Frames(15);
+        Assert.InRange(sprite.color.a, 0.7f, 0.8f);
+        Play.Frames(11);
         Assert.True(!b);
     }
 
@@ -132,7 +134,7 @@ public class ResourceJobTests
         Play.Make("player-hitbox", null, typeof(BoxCollider)).transform.position = new Vector3(2, 0, 0);
         Play.Make("Wall", null, typeof(BoxCollider)).transform.position = new Vector3(4, 0, 0);
         var b = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Bullet"), Vector3.zero, Quaternion.LookRotation(Vector3.right));
-        Play.Frames(22);
+        Play.Frames(15);
         Assert.True(b && GameObject.Find("impactBullet(Clone)") == null);
         Assert.True(Until(() => !b, 10));
         var impact = GameObject.Find("impactBullet(Clone)");

@@ -99,7 +99,7 @@ namespace UnityEngine
                 float near = float.MinValue, far = float.MaxValue; int axis = -1;
                 for (int i = 0; i < 3 && near <= far; i++)
                 {
-                    if (d[i] == 0f) { if (origin[i] < b.min[i] || origin[i] > b.max[i]) near = float.MaxValue; continue; }
+                    if (d[i] == 0f) { if (origin[i] <= b.min[i] || origin[i] >= b.max[i]) near = float.MaxValue; continue; }
                     float t1 = (b.min[i] - origin[i]) / d[i], t2 = (b.max[i] - origin[i]) / d[i];
                     if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
                     if (t1 > near) { near = t1; axis = i; }
@@ -131,7 +131,7 @@ namespace UnityEngine
         {
             var flags = CollisionFlags.None; blocked = Vector3.zero;
             Transform t = self.transform, owner = self is CharacterController ? t : (self.attachedRigidbody ?? (Component)self).transform;
-            var others = Colliders().Where(c => !c.isTrigger && !c.transform.IsChildOf(owner)).ToList();
+            var others = Colliders().Where(c => !c.isTrigger && !c.transform.IsChildOf(owner) && !GetIgnoreLayerCollision(c.gameObject.layer, self.gameObject.layer)).ToList();
             foreach (int i in new[] { 1, 0, 2 })
             {
                 float d = motion[i];
@@ -163,6 +163,16 @@ namespace UnityEngine
             return flags;
         }
 
+        static HashSet<int> ignored;
+        // ProjectSettings/Physics.txt: one "layer layer" line for each pair that does not collide.
+        public static bool GetIgnoreLayerCollision(int a, int b)
+        {
+            if (ignored == null)
+                ignored = new HashSet<int>(System.IO.File.ReadAllLines(System.IO.Path.Combine(System.AppContext.BaseDirectory, "ProjectSettings", "Physics.txt"))
+                    .Where(l => !l.StartsWith("#")).Select(l => l.Split(' ').Select(int.Parse).ToArray()).SelectMany(p => new[] { p[0] * 32 + p[1], p[1] * 32 + p[0] }));
+            return ignored.Contains(a * 32 + b);
+        }
+
         static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
 
 #pragma warning disable CA2255
@@ -190,7 +200,7 @@ namespace UnityEngine
             foreach (var a in all)
                 foreach (var b in all)
                 {
-                    if (a == b || a.gameObject == b.gameObject || !(a.isTrigger || b.isTrigger)) continue;
+                    if (a == b || a.gameObject == b.gameObject || !(a.isTrigger || b.isTrigger) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                     if (ra == null && rb == null && !(a is CharacterController) && !(b is CharacterController) || ra != null && ra == rb) continue;
                     if (Overlap(a.bounds, b.bounds)) now.Add(new KeyValuePair<Collider, Collider>(a, b));
@@ -200,11 +210,13 @@ namespace UnityEngine
             touching = now;
         }
 
+        // As in Unity, an exception in a trigger message is logged and the other pairs still get theirs.
         static void Send(KeyValuePair<Collider, Collider> p, string message)
         {
-            p.Key.gameObject.SendMessage(message, p.Value, SendMessageOptions.DontRequireReceiver);
             var r = p.Key.attachedRigidbody;
-            if (r != null && r.gameObject != p.Key.gameObject) r.gameObject.SendMessage(message, p.Value, SendMessageOptions.DontRequireReceiver);
+            foreach (var g in r != null && r.gameObject != p.Key.gameObject ? new[] { p.Key.gameObject, r.gameObject } : new[] { p.Key.gameObject })
+                try { g.SendMessage(message, p.Value, SendMessageOptions.DontRequireReceiver); }
+                catch (Exception e) { Debug.LogError(e.ToString()); }
         }
     }
 }
