@@ -28,21 +28,20 @@ public class HazardJobTests
     [Fact]
     public void Scratch()
     {
-        var lm = Level("<GameObject name='Mine' tag='MineSpawn' position='0,0.1,0'><mineSpawn/></GameObject>"
-          + "<GameObject name='Elec' tag='electricZone' position='-6,0.05,0'><tk2dSprite scale='3,1,1'/><BoxCollider size='3,0.1,2'/></GameObject>");
-        var p = Player(-4);
-        lm.StartCoroutine(lm.FindAndCreateMines());
+        var lm = Level("<GameObject name='Elec' tag='electricZone' position='-6,0.05,0'><tk2dSprite scale='3,1,1'/><BoxCollider size='3,0.1,2'/></GameObject>"
+          + "<GameObject name='Drone' position='-2,4,0'><drone1 viewMasks='SolidStaticEnv,playerHitBox' minimumOffset='0,2,0'/></GameObject>"
+          + "<GameObject name='Wall' layer='SolidStaticEnv' position='3,2,0'><BoxCollider size='0.2,6,2'/></GameObject>");
+        var p = Player(-6, 1.5f);
+        var q = Player(5, 0.7f); q.name = "Other";
         lm.StartCoroutine(lm.FindAndCreateElectricZones());
-        Play.Frames(3);
-        var m = GameObject.Find("mine"); var a = m.GetComponent<tk2dSpriteAnimator>();
-        p.transform.position = new Vector3(1.2f, 0.7f, 0.05f);
+        playerscript.isActive = true;
+        var d = GameObject.Find("Drone");
         for (int i = 0; i < 150; i++)
         {
             Play.Frames(1);
-            if (i == 0) m.AddComponent<Spy>();
-            if (i % 5 == 0) o.WriteLine($"{i} {(bool)m} {a.CurrentClip?.name} {a.CurrentFrame} {m.renderer.enabled} {m.audio.isPlaying} {playerscript.isDead} {p.transform.position}");
+            if (i == 60) { p.GetComponent<playerscript>().enabled = false; playerscript.hitBox = q.transform.Find("player-hitbox").GetComponent<BoxCollider>(); }
+            if (i % 5 == 0) o.WriteLine($"{i} {p.transform.position} {playerscript.isDead} {d.transform.position} {playerscript.hitBox.transform.position}");
         }
-        var e = GameObject.Find("Elec/elecSprite"); o.WriteLine($"{e.GetComponent<tk2dTiledSprite>().dimensions} {e.GetComponent<tk2dSpriteAnimator>().CurrentClip.name}");
         foreach (var l in Debug.lines) o.WriteLine(l);
     }
 }

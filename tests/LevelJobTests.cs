@@ -34,7 +34,7 @@ public class LevelJobTests
         Assert.True(levelManager.levelReady);
         var music = GameObject.FindGameObjectsWithTag("Music");
         Assert.Equal(3, music.Single().GetComponents(typeof(AudioSource)).Length);
-        foreach (var n in new[] { "_Localization", "_UIRoot(Clone)", "_CameraSystem(Clone)", "_VirtualCursorManager(Clone)", "simple", "enemy-model5",
+        foreach (var n in new[] { "_Localization(Clone)", "_UIRoot(Clone)", "_CameraSystem(Clone)", "_VirtualCursorManager(Clone)", "simple", "enemy-model5",
             "laserStatic", "mine", "ElectricFloor/elecSprite", "citizen-simple", "PortalStart/TextMesh", "PortalExit/TextMesh" })
             Assert.True(GameObject.Find(n) != null, n);
         var player = Player();
@@ -44,5 +44,25 @@ public class LevelJobTests
         Assert.Equal("Sector 00 - The Docks", UI<UILabel>("Panel-HUD/Center/DistrictLabel").text);
         Play.Frames(5);
         Assert.True(UI<UILabel>("Panel-HUD/Center/AreaLabel").color.a > 0f);
+    }
+
+    [Fact]
+    public void HudIntroSpinsFadesZoomsAndUnlocks()
+    {
+        Level();
+        PlayerPrefs.SetInt("haveTaser", 1);
+        Play.Frames(5);
+        var loading = UserInterfaceManager.UIroot.transform.Find("Panel-HUD/Bottom/Loading");
+        Assert.True(loading.gameObject.activeSelf && loading.localRotation != Quaternion.identity);
+        Assert.True(UserInterfaceManager.lockControls);
+        Play.Frames(45);
+        Assert.False(loading.gameObject.activeSelf);
+        Assert.Equal(1f, UI<UILabel>("Panel-HUD/Center/AreaLabel").color.a);
+        Play.Frames(150);
+        Assert.Equal(0f, UI<UILabel>("Panel-HUD/Center/DistrictLabel").color.a);
+        Assert.Equal(0f, UI<UIPanel>("Panel-BG").alpha);
+        Assert.Equal(cameraSystem.minCamSize, cameraSystem.camSizes);
+        Assert.False(UserInterfaceManager.lockControls || UserInterfaceManager.isFrozen);
+        Assert.True(Player().haveTaser);
     }
 }

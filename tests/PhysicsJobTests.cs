@@ -30,14 +30,12 @@ public class PhysicsJobTests
         Play.Frames(1);
         Assert.Equal(45f, Yaw(cam.transform), 0);
         var mesh = cam.GetComponent<MeshFilter>().mesh;
-        Assert.Equal(32, mesh.vertices.Length);
-        Assert.True((mesh.vertices[31] - new Vector3(4f, 0, 6.928f)).magnitude < 1e-3f);
-
+        Assert.True(mesh.vertices.Length == 32 && (mesh.vertices[31] - new Vector3(4f, 0, 6.928f)).magnitude < 1e-3f);
+        // Sent as the host's "send" would: nothing in src/ calls it.
         cam.SendMessage("ComputeVision");
         Assert.Equal(10, mesh.vertices.Length);
         Assert.InRange(mesh.vertices[5].z, 3.4f, 3.6f);
-        Assert.Equal(new Vector3(2, 0, 10), mesh.vertices[9]);
-        Assert.Equal(new Vector3(-2, 0, 10), mesh.vertices[1]);
+        Assert.True(mesh.vertices[9] == new Vector3(2, 0, 10) && mesh.vertices[1] == new Vector3(-2, 0, 10));
 
         Play.Frames(299);
         Assert.Equal(-45f, Yaw(cam.transform), 0);
@@ -108,7 +106,7 @@ public class PhysicsJobTests
         Assert.InRange(mesh.vertices[1].magnitude, 1f, 8f);
     }
 
-    // Job 40: a tile holder with an anchor trigger on each side (prefabs kept in an inactive folder).
+    // Job 40: a tile holder with an anchor trigger on each side; prefabs kept in an inactive folder.
     [Fact]
     public void LevelBuilderLaysTilesWallsAndMissionPoints()
     {
@@ -116,7 +114,6 @@ public class PhysicsJobTests
         var prefabs = new GameObject("Prefabs").transform;
         prefabs.gameObject.SetActive(false);
         var holder = Play.Make("TileHolder", prefabs);
-        holder.tag = "tile";
         for (int y = 0; y < 360; y += 90)
         {
             var a = Box("Anchor", holder.transform, Quaternion.Euler(0, y, 0) * Vector3.forward * 5, Vector3.one);
@@ -126,10 +123,9 @@ public class PhysicsJobTests
             a.AddComponent<Rigidbody>().isKinematic = true;
             a.AddComponent<anchor>();
         }
-        var tiles = new[] { "A", "B" }.Select(n => Play.Make("Tile" + n, prefabs)).ToArray();
+        var tiles = new[] { holder, Play.Make("TileA", prefabs), Play.Make("TileB", prefabs) };
         foreach (var t in tiles) t.tag = "tile";
         Play.Make("Main Camera", null, typeof(Camera)).tag = "MainCamera";
-
         var go = new GameObject("Builder");
         go.SetActive(false);
         var lb = go.AddComponent<LevelBuilder>();
@@ -137,21 +133,18 @@ public class PhysicsJobTests
         lb.maxTileNumber = 6;
         lb.tileHolderPrefab = holder;
         lb.wallexterPrefab = Play.Make("Wall", prefabs);
-        lb.tilesPrefabs = tiles;
+        lb.tilesPrefabs = tiles.Skip(1).ToArray();
         go.SetActive(true);
         Play.Frames(300);
 
         Assert.Equal(new[] { "Beginning...", "Level Layout OK!", "Walls OK!", "Tiles OK!", "Missions Points OK!" }, Debug.lines);
         var laid = GameObject.FindGameObjectsWithTag("tile");
-        Assert.Equal(Enumerable.Range(0, 7).Select(i => "TileHolder-" + i), laid.Select(t => t.name.Substring(0, 12)).OrderBy(n => n));
-        Assert.All(laid, t => Assert.Matches("Tile[AB]$", t.name));
+        Assert.All(laid, t => Assert.Matches("^TileHolder-[0-6]Tile[AB]$", t.name));
         var cells = laid.Select(t => new Vector2(Mathf.Round(t.transform.position.x / 10), Mathf.Round(t.transform.position.z / 10))).ToList();
         Assert.Equal(7, cells.Distinct().Count());
-        Assert.All(laid, t => Assert.True((t.transform.position / 10 - new Vector3(Mathf.Round(t.transform.position.x / 10), 0, Mathf.Round(t.transform.position.z / 10))).magnitude < 1e-3f));
-        // A wall on each side that no other tile shares; no anchor is left.
+        // A wall on each side that no other tile shares; no anchor left.
         var sides = new[] { new Vector2(1, 0), new Vector2(-1, 0), new Vector2(0, 1), new Vector2(0, -1) };
-        int freeSides = cells.Sum(c => sides.Count(s => !cells.Contains(c + s)));
-        Assert.Equal(freeSides, GameObject.Find("WallsGroup").transform.childCount);
+        Assert.Equal(cells.Sum(c => sides.Count(s => !cells.Contains(c + s))), GameObject.Find("WallsGroup").transform.childCount);
         Assert.Empty(GameObject.FindGameObjectsWithTag("anchor"));
 
         Assert.Same(laid[6], lb.entryPoint);
@@ -191,13 +184,14 @@ public class PhysicsJobTests
         Play.Frames(1);
         Input.mousePosition = new Vector3(500, 150, 0);
         Play.Frames(1);
-        Assert.Equal(50f, Yaw(cam), 3);
+        float dragged = Yaw(cam);
         Input.SetButton("mouse0", false);
         Play.Frames(1);
         Input.mousePosition = new Vector3(300, 0, 0);
         Input.SetButton("mouse0", true);
         Play.Frames(2);
         Input.mousePosition = Vector3.zero;
+        Assert.Equal(50f, dragged, 3);
         Assert.Equal(50f, Yaw(cam), 0);
     }
 

@@ -21,7 +21,20 @@ public class PlayerJobTests
         var sw = System.Diagnostics.Stopwatch.StartNew();
         Prefab.LoadScene(Path.Combine(d.FullName, "examples/Host/scenes/level.scene"));
         Log("load " + sw.ElapsedMilliseconds);
-        for (int i = 0; i < 20; i++) { Play.Frames(1); Log(i + " " + sw.ElapsedMilliseconds); }
+        var ph = Engine.physicsStep; long pt = 0; Engine.physicsStep = () => { var t = sw.ElapsedMilliseconds; ph(); pt += sw.ElapsedMilliseconds - t; };
+        for (int i = 0; i < 60; i++) { Play.Frames(1); Log(i + " " + sw.ElapsedMilliseconds + " phys " + pt + " objs " + Engine.objects.Count); }
+        Engine.physicsStep = ph;
+        var tm = new System.Collections.Generic.Dictionary<string, long>();
+        for (int k = 0; k < 20; k++)
+        foreach (var b in Engine.objects.ToArray().SelectMany(g => g.GetComponents(typeof(MonoBehaviour)).Cast<MonoBehaviour>()).ToArray()) {
+            var m = b.GetType().GetMethod("Update", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            if (m == null || !b.gameObject.activeInHierarchy || !b.enabled) continue;
+            var t0 = System.Diagnostics.Stopwatch.GetTimestamp();
+            try { m.Invoke(b, null); } catch {}
+            var dt = System.Diagnostics.Stopwatch.GetTimestamp() - t0;
+            tm[b.GetType().Name] = (tm.TryGetValue(b.GetType().Name, out var v) ? v : 0) + dt;
+        }
+        foreach (var kv in tm.OrderByDescending(x => x.Value).Take(10)) Log(kv.Key + " " + kv.Value / 1000 + "us");
         for (int i = 0; i < 400 && (UserInterfaceManager.lockControls || !levelManager.levelReady); i++) Play.Frames(1);
         return GameObject.FindWithTag("Player").GetComponent<playerscript>();
     }

@@ -99,7 +99,7 @@ public class ResourceJobTests
         cam.transform.position = new Vector3(0, 0, -10);
         var camera = cam.AddComponent<Camera>();
         var rain = Play.Make("Rain", null, typeof(menuRain));
-        Play.Frames(3);
+        Play.Frames(2);
         Assert.Null(rain.GetComponent<MeshFilter>().sharedMesh);
         Play.Frames(1);
         var v = rain.GetComponent<MeshFilter>().mesh.vertices;
