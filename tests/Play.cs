@@ -14,6 +14,7 @@ static class Play
         Debug.lines.Clear();
         Gizmos.drawn.Clear();
         Time.timeScale = 1f;
+        Time.time = 0f;
     }
 
     public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(); }

@@ -51,7 +51,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return At(downAt, "mouse" + button); }
         public static bool GetMouseButtonUp(int button) { return At(upAt, "mouse" + button); }
         public static bool anyKeyDown { get { return anyKeyAt == Time.frameCount; } }
-        public static void Reset() { axes.Clear(); downAt.Clear(); upAt.Clear(); held.Clear(); anyKeyAt = -1; }
+        public static void Reset() { axes.Clear(); downAt.Clear(); upAt.Clear(); held.Clear(); anyKeyAt = -1; mousePosition = acceleration = Vector3.zero; }
     }
 
     public static class Debug
