@@ -693,6 +693,7 @@ public class UserInterfaceManager : MonoBehaviour
 		// FREEZE GAME
 		isFrozen = true;
 		lockControls = true;
+		lockMenuButtons = true;
 		
 		// FADE TO BLACK
 		yield return StartCoroutine(FadeToBlack(0.25f));
@@ -700,9 +701,12 @@ public class UserInterfaceManager : MonoBehaviour
 		// SHOW OUTRO
 		panelOutro.alpha = 1;
 		
-		// UNLOCK INPUTS
-		StartCoroutine(UnlockUI());
+		// UNLOCK INPUTS: only the outro buttons answer, so the pause menu stays shut.
 		ShowMouse();
+		yield return StartCoroutine(UnlockUI());
+		lockMenuButtons = true;
+		if(PlayerPrefs.GetInt("Controls", 0) != 0)
+			UICamera.selectedObject = (transform.Find("Panel-Outro/Anchor-Center/03-NextLevel") as Transform).gameObject;
 	}
 	
 	//-------------------------------------------------

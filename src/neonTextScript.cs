@@ -33,6 +33,7 @@ public class neonTextScript : MonoBehaviour //Inherits from MonoBehaviour
                     lightSprite.color = Color.blue;
                     neon.color = Color.black;
                     textmesh.gameObject.active = true;
+                    textmesh.text = "";
                     StartCoroutine(Typewriter());
                 }
                 else

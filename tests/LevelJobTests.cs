@@ -252,6 +252,9 @@ public class LevelJobTests
         Play.Frames(15);
         Assert.Equal(1f, UI<UIPanel>("Panel-BG").alpha);
         Assert.Equal(1f, UI<UIPanel>("Panel-Outro").alpha);
+        Press("Escape");
+        Play.Frames(20);
+        Assert.Equal(0f, UI<UIPanel>("Panel-Pause").alpha);
         Click("Panel-Outro/Anchor-Center/01-Restart");
         Assert.Equal(0f, UI<UIPanel>("Panel-Outro").alpha);
         Play.Frames(40);

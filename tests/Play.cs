@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -6,8 +9,17 @@ using UnityEngine;
 // Test helper: a fresh engine state, objects built as a scene holds them, and frames run.
 static class Play
 {
+    static Dictionary<FieldInfo, object> statics;
+
+    // A fresh run: the static fields of the game's scripts and of the libraries' stand-ins take their first values again.
     public static void Reset()
     {
+        if (statics == null)
+            statics = new[] { typeof(levelManager).Assembly, typeof(tk2dSprite).Assembly }.SelectMany(a => a.GetTypes())
+                .Where(t => t.Namespace == null && !t.ContainsGenericParameters)
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                .Where(f => !f.IsInitOnly && !f.IsLiteral).ToDictionary(f => f, f => f.GetValue(null));
+        foreach (var p in statics) p.Key.SetValue(null, p.Value);
         Engine.Clear(true);
         PlayerPrefs.DeleteAll();
         Input.Reset();

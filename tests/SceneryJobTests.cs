@@ -6,14 +6,23 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class SceneryJobTests
+public class SceneryJobTests : IDisposable
 {
+    // Leaves the statics these jobs touch as a fresh run has them.
+    public void Dispose() { Statics(); }
+    static void Statics()
+    {
+        levelManager.glitchMode = levelManager.isGlitching = UserInterfaceManager.isFrozen = false;
+        virtualCursorManager.currentMatrixConnector = cameraSystem.target = null;
+        Application.isPlaying = true;
+    }
+
     static readonly string level = Path.Combine(AppContext.BaseDirectory, "scenes", "level.scene");
 
     static void Reset(string language)
     {
         Play.Reset();
-        levelManager.glitchMode = levelManager.isGlitching = UserInterfaceManager.isFrozen = false;
+        Statics();
         playerscript.lastPortalID = 0;
         Application.dataPath = Path.Combine(Path.GetTempPath(), "SceneryJobTests");
         if (language != null) PlayerPrefs.SetString("Language", language);
@@ -293,7 +302,6 @@ public class SceneryJobTests
             string k = b.GetType().Name;
             drawn[k] = drawn.GetValueOrDefault(k, new List<string>()).Concat(Gizmos.drawn).ToList();
         }
-        Application.isPlaying = true;
         Assert.Equal(new[] { "LevelEnd", "droneLaser", "enemySpawn", "glitchedRoom", "laserSpawn", "levelManager", "matrixConnection", "matrixManager",
             "mineSpawn", "monologueNPC", "portalScript", "splinedSprite", "weatherMaster" }, drawn.Keys.OrderBy(k => k, StringComparer.Ordinal));
         Assert.DoesNotContain(drawn.Values, l => l.Count == 0);

@@ -101,8 +101,13 @@ namespace UnityEngine
         static AsyncOperation pendingOp;
 
         public static string SceneName(string file) { return Path.GetFileNameWithoutExtension(file); }
-        static string Resolve(int index) { return scenes[index]; }
-        static string Resolve(string name) { return scenes.First(s => SceneName(s) == name); }
+        static string Resolve(int index) { return Resolved(index < scenes.Count ? scenes[index] : null, index); }
+        static string Resolve(string name) { return Resolved(scenes.FirstOrDefault(s => SceneName(s) == name), name); }
+        static string Resolved(string file, object level)
+        {
+            if (file == null) Debug.LogError("Level " + level + " couldn't be loaded: it is not in the scene list");
+            return file;
+        }
         public static void LoadLevel(int index) { pendingLoad = Resolve(index); }
         public static void LoadLevel(string name) { pendingLoad = Resolve(name); }
         public static AsyncOperation LoadLevelAsync(int index) { pendingLoad = Resolve(index); return pendingOp = new AsyncOperation(); }
