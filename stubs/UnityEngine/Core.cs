@@ -278,7 +278,8 @@ namespace UnityEngine
             return methods[key] = m;
         }
 
-        // Calls a message on one behaviour; an IEnumerator result runs as a coroutine.
+        // Calls a message on one behaviour; an IEnumerator result runs as a coroutine. As in Unity, an exception
+        // thrown by the message is logged and the frame goes on.
         internal static bool Call(MonoBehaviour b, string name, object value, bool withValue)
         {
             var m = FindMethod(b.GetType(), name);
@@ -288,7 +289,7 @@ namespace UnityEngine
             if (args != null && args[0] == null && ps[0].ParameterType.IsValueType) args[0] = Activator.CreateInstance(ps[0].ParameterType);
             object r;
             try { r = m.Invoke(b, args); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+            catch (TargetInvocationException e) { Debug.LogError(e.InnerException.ToString()); return true; }
             if (r is IEnumerator) StartCoroutine(b, (IEnumerator)r, name);
             return true;
         }
