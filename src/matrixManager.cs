@@ -344,7 +344,8 @@ public class matrixManager : MonoBehaviour
 		allRooms = array.ToBuiltin(typeof(Transform)) as Transform[];
 		Vector3 vector2 = player.position - thisTransform.position;
 		// The player's offset is snapped to the nearest grid point. The room found there is the
-		// line that may not move.
+		// line that may not move; with no room there, no line is blocked.
+		blockerRoomName = null;
 		Vector2 vector3 = new Vector2(Mathf.Round(vector2.x / roomsSize) * roomsSize, Mathf.Round(vector2.y / roomsSize) * roomsSize);
 		int j = 0;
 		Transform[] array2 = allRooms;
