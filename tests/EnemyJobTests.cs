@@ -9,7 +9,6 @@ public class EnemyJobTests
     static void Level(string extra)
     {
         Play.Reset();
-        UserInterfaceManager.isFrozen = levelManager.glitchMode = false;
         string f = Path.GetTempFileName();
         File.WriteAllText(f, "<Scene><GameObject name='Floor' layer='SolidStaticEnv' position='0,-0.5,0'><BoxCollider size='8,1,2'/></GameObject>"
             + "<GameObject name='Wall' layer='SolidStaticEnv' position='4,1,0'><BoxCollider size='1,4,2'/></GameObject>" + extra + "</Scene>");

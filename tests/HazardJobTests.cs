@@ -12,7 +12,6 @@ public class HazardJobTests
     levelManager Level(string objs, float px = 0, float py = 0.7f)
     {
         Play.Reset();
-        levelManager.glitchMode = levelManager.isGlitching = UserInterfaceManager.isFrozen = playerscript.isActive = false;
         player = (GameObject)Object.Instantiate(Resources.Load("Prefabs/IA/Player"), new Vector3(px, py, 0.05f), Quaternion.identity);
         string f = Path.GetTempFileName();
         File.WriteAllText(f, "<Scene><GameObject name='Level'><levelManager enabled='false'/></GameObject><GameObject name='Floor' layer='SolidStaticEnv' "

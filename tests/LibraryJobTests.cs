@@ -9,7 +9,7 @@ public class LibraryJobTests
     static GameObject MainMenu()
     {
         Play.Reset();
-        Prefab.LoadScene(Path.Combine(AppContext.BaseDirectory, "../../../../examples/Host/scenes/mainMenu.scene"));
+        Prefab.LoadScene(Path.Combine(AppContext.BaseDirectory, "scenes", "mainMenu.scene"));
         Play.Frames(1);
         return GameObject.Find("MainMenuManager");
     }

@@ -11,10 +11,8 @@ public class MenuJobTests
     {
         Play.Reset();
         Engine.quit = false;
-        var d = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!Directory.Exists(Path.Combine(d.FullName, "examples/Host/scenes"))) d = d.Parent;
         Application.scenes.Clear();
-        Application.scenes.AddRange(new[] { "mainMenu", "level" }.Select(n => Path.Combine(d.FullName, "examples/Host/scenes", n + ".scene")));
+        Application.scenes.AddRange(new[] { "mainMenu", "level" }.Select(n => Path.Combine(AppContext.BaseDirectory, "scenes", n + ".scene")));
         Application.dataPath = Path.Combine(Path.GetTempPath(), "MenuJobTests");
         Application.loadedLevelName = "mainMenu";
         Prefab.LoadScene(Application.scenes[0]);

@@ -27,6 +27,8 @@ static class Play
         Gizmos.drawn.Clear();
         Time.timeScale = 1f;
         Time.time = 0f;
+        Application.isPlaying = true;
+        Application.isEditor = false;
     }
 
     public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(); }

@@ -10,11 +10,9 @@ public class PlayerJobTests
     static playerscript Level(bool enemies = false, Action before = null)
     {
         Play.Reset();
-        var d = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!Directory.Exists(Path.Combine(d.FullName, "examples/Host/scenes"))) d = d.Parent;
         Application.dataPath = Path.Combine(Path.GetTempPath(), "PlayerJobTests");
         playerscript.lastPortalID = 0;
-        Prefab.LoadScene(Path.Combine(d.FullName, "examples/Host/scenes/level.scene"));
+        Prefab.LoadScene(Path.Combine(AppContext.BaseDirectory, "scenes", "level.scene"));
         if (!enemies) foreach (var n in new[] { "EnemySpawnSimple", "EnemySpawnModel5" }) GameObject.Find(n).SetActive(false);
         if (before != null) before();
         for (int i = 0; i < 400 && (UserInterfaceManager.lockControls || !levelManager.levelReady); i++) Play.Frames(1);
@@ -288,8 +286,8 @@ public class PlayerJobTests
         File.WriteAllText(all, "m1-m2-m3-");
         UnityEngine.Object.DestroyImmediate(Play.Make("m1", null, typeof(matrixDelete)));
         Application.isPlaying = false; Application.isEditor = true;
-        try { foreach (var n in new[] { "Matrix", "m2" }) UnityEngine.Object.DestroyImmediate(Play.Make(n, null, typeof(matrixDelete))); }
-        finally { Application.isPlaying = true; Application.isEditor = false; }
+        foreach (var n in new[] { "Matrix", "m2" }) UnityEngine.Object.DestroyImmediate(Play.Make(n, null, typeof(matrixDelete)));
+        Application.isPlaying = true;
         Assert.Equal("m1-m3-", File.ReadAllText(all));
         // readTextAsset reads txtMatrices/<all>.txt and writes, deletes Matrices/<writeTextAsset>.txt and the folder.
         File.WriteAllText(dir + "/txtMatrices/m.txt", "1/2\n3.5/-4");

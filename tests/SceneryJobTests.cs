@@ -6,23 +6,13 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class SceneryJobTests : IDisposable
+public class SceneryJobTests
 {
-    // Leaves the statics these jobs touch as a fresh run has them.
-    public void Dispose() { Statics(); }
-    static void Statics()
-    {
-        levelManager.glitchMode = levelManager.isGlitching = UserInterfaceManager.isFrozen = false;
-        virtualCursorManager.currentMatrixConnector = cameraSystem.target = null;
-        Application.isPlaying = true;
-    }
-
     static readonly string level = Path.Combine(AppContext.BaseDirectory, "scenes", "level.scene");
 
     static void Reset(string language)
     {
         Play.Reset();
-        Statics();
         playerscript.lastPortalID = 0;
         Application.dataPath = Path.Combine(Path.GetTempPath(), "SceneryJobTests");
         if (language != null) PlayerPrefs.SetString("Language", language);

@@ -210,13 +210,11 @@ namespace UnityEngine
             touching = now;
         }
 
-        // As in Unity, an exception in a trigger message is logged and the other pairs still get theirs.
         static void Send(KeyValuePair<Collider, Collider> p, string message)
         {
+            p.Key.gameObject.SendMessage(message, p.Value, SendMessageOptions.DontRequireReceiver);
             var r = p.Key.attachedRigidbody;
-            foreach (var g in r != null && r.gameObject != p.Key.gameObject ? new[] { p.Key.gameObject, r.gameObject } : new[] { p.Key.gameObject })
-                try { g.SendMessage(message, p.Value, SendMessageOptions.DontRequireReceiver); }
-                catch (Exception e) { Debug.LogError(e.ToString()); }
+            if (r != null && r.gameObject != p.Key.gameObject) r.gameObject.SendMessage(message, p.Value, SendMessageOptions.DontRequireReceiver);
         }
     }
 }
