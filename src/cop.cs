@@ -193,6 +193,14 @@ public class cop : MonoBehaviour {
         }
     }
 	
+	public virtual void OnTriggerEnter(Collider other) {
+		playerNear = true;
+	}
+	
+	public virtual void OnTriggerExit(Collider other) {
+		playerNear = false;
+	}
+	
 	public virtual void SpawnExclam() {
 		spriteAnim.Play("copExclam");
 		spriteAnim.animationCompleteDelegate = new tk2dAnimatedSprite.AnimationCompleteDelegate(HitCompleteDelegate);

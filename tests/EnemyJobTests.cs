@@ -199,7 +199,8 @@ public class EnemyJobTests
     [Fact]
     public void OldCopWalksTurnsAtWallsAndEdgesExclaimsAndShoots()
     {
-        Level("<GameObject name='Cop' position='0,0.4,0'><cop staticEnvMask='SolidStaticEnv' viewMasks='SolidStaticEnv,playerHitBox' shootRate='0.5' playerNear='true'/>"
+        Level("<GameObject name='Cop' position='0,0.4,0'><cop staticEnvMask='SolidStaticEnv' viewMasks='SolidStaticEnv,playerHitBox' shootRate='0.5'/>"
+            + "<SphereCollider isTrigger='true' radius='6'/><Rigidbody isKinematic='true' useGravity='false'/>"
             + "<GameObject name='Cop-sprite' position='0,-0.4,0'><tk2dAnimatedSprite collection='Sprites/Cop-Sprites Data/Cop-Sprites' library='Sprites/Anims/Cop-Animations' clipId='11'/></GameObject>"
             + "<GameObject name='Cop-bulletSlot' position='0.6,0.12,0'/><GameObject name='Cop-bulletSlotUp' position='0.5,0.6,0'/></GameObject>");
         var c = GameObject.Find("Cop");
