@@ -91,8 +91,6 @@ public class droneLaser : MonoBehaviour
 		
 		this.stopTesting = false;
 		
-		this.player = GameObject.FindGameObjectWithTag ("playerTarget").transform;
-		
 		Quaternion newRot = new Quaternion ();
 		// Points the local up axis, which is the beam direction, along movingLookDir.
 		newRot.SetLookRotation (Vector3.forward, movingLookDir);
@@ -107,6 +105,8 @@ public class droneLaser : MonoBehaviour
 	}
 	
 	public virtual void Update () {
+		if (!player && playerscript.hitBox) this.player = playerscript.hitBox.transform;
+		if (!player) return;
 
 
 		

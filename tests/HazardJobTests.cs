@@ -7,18 +7,25 @@ public class HazardJobTests
 {
     GameObject player;
 
-    // The player first (drone lasers look it up on Awake), then a small scene of placeholders; its levelManager
-    // is disabled so that only the hazard coroutines the test calls run.
-    levelManager Level(string objs, float px = 0, float py = 0.7f)
+    // The player, then a small scene of placeholders; its levelManager is disabled so that only the hazard coroutines
+    // the test calls run. With spawn, the player comes after the scene as in a level: levelManager spawns it at the Portal.
+    levelManager Level(string objs, float px = 0, float py = 0.7f, bool spawn = false)
     {
         Play.Reset();
-        player = (GameObject)Object.Instantiate(Resources.Load("Prefabs/IA/Player"), new Vector3(px, py, 0.05f), Quaternion.identity);
+        if (!spawn) player = (GameObject)Object.Instantiate(Resources.Load("Prefabs/IA/Player"), new Vector3(px, py, 0.05f), Quaternion.identity);
         string f = Path.GetTempFileName();
         File.WriteAllText(f, "<Scene><GameObject name='Level'><levelManager enabled='false'/></GameObject><GameObject name='Floor' layer='SolidStaticEnv' "
             + "position='0,-0.5,0'><BoxCollider size='20,1,2'/></GameObject>" + objs + "</Scene>");
         Prefab.LoadScene(f);
         File.Delete(f);
-        return (levelManager)Object.FindObjectOfType(typeof(levelManager));
+        var lm = (levelManager)Object.FindObjectOfType(typeof(levelManager));
+        if (spawn)
+        {
+            lm.StartCoroutine(lm.SpawnPlayer(0));
+            Play.Frames(1);
+            player = GameObject.Find("Player");
+        }
+        return lm;
     }
 
     static string Clip(Component c) { return c.GetComponent<tk2dSpriteAnimator>().CurrentClip.name; }
@@ -117,7 +124,8 @@ public class HazardJobTests
             + "<GameObject name='Blocked' position='2,6,0'><drone1 viewMasks='SolidStaticEnv,playerHitBox' minimumOffset='0,2,0'/></GameObject>"
             + "<GameObject name='Platform' layer='SolidStaticEnv' position='2,4.5,0'><BoxCollider size='2,0.2,2'/></GameObject>"
             + "<GameObject name='DroneLaser' position='-3,4,0'><droneLaser viewMasks='SolidStaticEnv,playerHitBox' movingLookDir='0,-1,0'/>"
-            + "<GameObject name='droneLaser'><tk2dSprite/></GameObject><GameObject name='droneBlast'/></GameObject>", 2);
+            + "<GameObject name='droneLaser'><tk2dSprite/></GameObject><GameObject name='droneBlast'/></GameObject>"
+            + "<GameObject tag='Portal' position='2,0.7,0'><portalScript/></GameObject>", spawn: true);
         var drone = GameObject.Find("Drone").transform;
         Play.Frames(2);
         Assert.InRange(drone.position.x, -3.99f, -2f); // smoothed, not snapped
