@@ -78,7 +78,9 @@ static class Program
                 if (w.Length < 4) { go.SendMessage(w[2]); break; }
                 string text = string.Join(" ", w.Skip(3));
                 int i; float f;
-                go.SendMessage(w[2], int.TryParse(text, out i) ? i : float.TryParse(text, out f) ? f : (object)text);
+                float[] numbers = text.Split(',').Select(x => float.TryParse(x, out f) ? f : float.NaN).ToArray();
+                object vector = numbers.Any(float.IsNaN) ? null : numbers.Length == 2 ? new Vector2(numbers[0], numbers[1]) : numbers.Length == 3 ? new Vector3(numbers[0], numbers[1], numbers[2]) : null;
+                go.SendMessage(w[2], vector ?? (int.TryParse(text, out i) ? i : float.TryParse(text, out f) ? f : (object)text));
                 break;
             case "get":
                 if (w.Length < 3) Console.WriteLine(w[1] + " position " + go.transform.position + " active " + go.activeInHierarchy);

@@ -130,8 +130,10 @@ namespace UnityEngine
     // Values kept for the run, written to a plain file by Save and at quit.
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, string> values = new Dictionary<string, string>();
+        static Dictionary<string, string> loaded;
         public static string path = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.txt");
+        // Read back from the file that Save writes, the first time they are used.
+        static Dictionary<string, string> values { get { return loaded ?? (loaded = File.Exists(path) ? File.ReadAllLines(path).Select(l => l.Split(new[] { '=' }, 2)).ToDictionary(p => p[0], p => p[1]) : new Dictionary<string, string>()); } }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { string v; return values.TryGetValue(key, out v) ? int.Parse(v) : defaultValue; }
