@@ -716,8 +716,14 @@ public class UserInterfaceManager : MonoBehaviour
 		// HIDE OUTRO
 		panelOutro.alpha = 0;
 		
-		if(choice == "Restart") yield return StartCoroutine(FadeAndRestart());
-		else if(choice == "Quit") yield return StartCoroutine(FadeAndQuit());
+		if(choice == "Restart")
+		{
+			yield return StartCoroutine(FadeAndRestart());
+		}
+		else if(choice == "Quit")
+		{
+			yield return StartCoroutine(FadeAndQuit());
+		}
 		else
 		{
 			// LOAD NEXT LEVEL
