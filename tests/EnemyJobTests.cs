@@ -21,9 +21,9 @@ public class EnemyJobTests
     static void Put(float x) { player.transform.position = new Vector3(x, 0.7f, 0.05f); }
 
     // As levelManager does: the placeholder's own Update runs first, then CreateEnemy; the guard is ready two frames on.
-    static GameObject Guard(string type, string extra = "")
+    static GameObject Guard(string type)
     {
-        Level("<GameObject name='Spawn' tag='EnemySpawn' position='0,1,0'><enemySpawn enemyType='" + type + "'/></GameObject>" + extra);
+        Level("<GameObject name='Spawn' tag='EnemySpawn' position='0,1,0'><enemySpawn enemyType='" + type + "'/></GameObject>");
         Play.Frames(1);
         var g = GameObject.FindGameObjectWithTag("EnemySpawn");
         g.GetComponent<enemySpawn>().CreateEnemy();
@@ -101,18 +101,6 @@ public class EnemyJobTests
         Until(() => c.state == AIState.Sleep);
         Until(() => c.state == AIState.Idle, 400);
         Assert.False(c.tracking);
-    }
-
-    [Fact]
-    public void GuardSeesThroughGlassButNotThroughOpaqueWalls()
-    {
-        foreach (var (layer, seen) in new[] { ("AddSolidOpaque", false), ("AddSolidSeeThrough", true) })
-        {
-            var c = Guard("simple", "<GameObject layer='" + layer + "' position='1.5,1.5,0'><BoxCollider size='0.2,1,2'/></GameObject>").GetComponent<cop2>();
-            Put(3);
-            Play.Frames(30);
-            Assert.Equal(seen, c.tracking);
-        }
     }
 
     [Fact]

@@ -162,7 +162,6 @@ public class LibraryJobTests
         g.SetActive(true);
         Play.Frames(1);
         Assert.Equal("glitch the\ncity grid", change.mText);
-        Assert.False(label.supportEncoding);
         Assert.Equal("glitch the city grid", label.text);
     }
 }

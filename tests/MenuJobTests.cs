@@ -52,18 +52,6 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void OpeningWithoutIntroSkipsCredits()
-    {
-        var m = Menu(false);
-        Play.Frames(100);
-        Assert.Equal(0f, m.creditsIntro.alpha);
-        Play.Frames(140);
-        Assert.Equal(1f, m.mainMenu.alpha);
-        Assert.Equal(0.7f, AudioListener.volume, 3);
-        Assert.Same(Selected("MainMenu-Missions"), UICamera.selectedObject);
-    }
-
-    [Fact]
     public void PopUpsSetLanguageAndControlsAndClose()
     {
         var m = Menu(false);

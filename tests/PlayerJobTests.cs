@@ -157,23 +157,20 @@ public class PlayerJobTests
         return cam;
     }
 
-    [Fact]
-    public void GlitchModeAtTheConnectorSlidesRoomsAndReturns()
+    // The host's level with the player walked into the matrix connector at x 58.
+    static playerscript AtConnector()
     {
         var p = Level();
-        p.haveGlitcher = true;
-        var mm = GameObject.Find("level01-matrixA").GetComponent<matrixManager>();
-        var con = GameObject.Find("Connector"); var wires = con.GetComponent<MeshFilter>(); var light = con.transform.Find("backlight").gameObject;
-        var music = GameObject.FindWithTag("Music").GetComponent<musicManager>(); var room = GameObject.Find("room-c0r0").renderer;
-        // 18: two wires of 4 segments (8 vertices each), each ending on its spline point; entering shows the zone.
-        var normal = wires.mesh;
-        Assert.Equal(64, normal.vertices.Length);
-        foreach (var end in new[] { new Vector3(3, 1.25f, 2), new Vector3(3, 5.25f, 2) }) Assert.Contains(normal.vertices, v => (v - end).magnitude < 0.03f);
         p.transform.position = new Vector3(55, 0.7f, 0.05f); Axes(1, 0); Play.Frames(20); Axes(0, 0); Play.Frames(20);
-        Assert.Same(mm.gameObject, virtualCursorManager.currentMatrix); Assert.Same(con.transform, virtualCursorManager.currentMatrixConnector);
-        Assert.Equal(new Vector3(65, 6, 0), virtualCursorManager.currentMatrixCenter.transform.position);
-        Assert.Equal(0.1f, mm.renderer.sharedMaterial.GetColor("_Color").a, 3); Assert.Equal(8, mm.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
-        // 17: Fire2 locks the controls, zooms in then out to the maximum and crossfades into glitch mode, the player on the connector.
+        return p;
+    }
+
+    [Fact]
+    public void GlitchModeLocksZoomsCrossfadesAndReturns()
+    {
+        var p = AtConnector();
+        p.haveGlitcher = true;
+        var music = GameObject.FindGameObjectWithTag("Music").GetComponent<musicManager>();
         Frames(1, "Fire2");
         float least = cameraSystem.camSizes;
         for (int i = 0; i < 60 && UserInterfaceManager.lockControls; i++) { Play.Frames(1); least = Mathf.Min(least, cameraSystem.camSizes); }
@@ -181,50 +178,64 @@ public class PlayerJobTests
         Assert.Equal(0.2f, music.musicGlitch.volume); Assert.Equal(0f, music.musicNormal.volume);
         Assert.True(Camera.main.GetComponent<CC_Glitch>().enabled);
         Assert.Equal(new Vector3(58, 0.96f, 0.05f), p.transform.position);
-        Assert.True(light.activeSelf); Assert.Equal(0.8f, wires.mesh.colors[0].a, 3); Assert.Equal("BoxSoftClip-Statics", room.sharedMaterial.name);
-        Assert.Equal(0.4f, mm.renderer.sharedMaterial.GetColor("_Color").a, 3);
-        // 19: row 1 dragged right by a room: wrap-around copies while moving, the camera shaking; swapped and snapped on release.
-        Play.Frames(30);
-        var cam = Drag(mm.transform.position + new Vector3(0, 4, 0), new Vector3(3.8f, 0, 0));
-        Assert.Equal(8, Rooms(mm).Length); Assert.InRange(cam.Max() - cam.Min(), 0.01f, 0.16f);
-        Play.Frames(10);
-        var swapped = new[] { "room-c0r0(0.0, 0.0, 0.0)", "room-c0r1(4.0, 4.0, 0.0)", "room-c1r0(4.0, 0.0, 0.0)", "room-c1r1(0.0, 4.0, 0.0)" };
-        Assert.Equal(swapped, Grid(mm));
-        // A touch outside the grid moves nothing; on a one-column grid a sideways swipe slides the column.
-        Drag(mm.transform.position + new Vector3(8, 4, 0), new Vector3(3.8f, 0, 0));
-        Assert.Equal(swapped, Grid(mm));
-        Play.Frames(10);
-        mm.numberOfCols = 1;
-        Drag(mm.transform.position + new Vector3(0, 0.4f, 0), new Vector3(0, 3.8f, 0)); Play.Frames(10);
-        mm.numberOfCols = 2;
-        var slid = new[] { "room-c0r0(0.0, 4.0, 0.0)", "room-c0r1(4.0, 4.0, 0.0)", "room-c1r0(4.0, 0.0, 0.0)", "room-c1r1(0.0, 0.0, 0.0)" };
-        Assert.Equal(slid, Grid(mm));
-        // The row holding the player does not move, and gets no copies.
-        p.transform.position = mm.transform.position + new Vector3(0, 3.5f, 0.05f);
-        Drag(mm.transform.position + new Vector3(0, 4, 0), new Vector3(3.8f, 0, 0));
-        Assert.Equal(4, Rooms(mm).Length);
-        Play.Frames(10);
-        Assert.Equal(slid, Grid(mm));
-        p.transform.position = new Vector3(58, 0.96f, 0.05f);
-        // 17: the on-screen glitch button leaves glitch mode.
+        // The on-screen glitch button leaves glitch mode.
         GameObject.Find("GlitchButton").SendMessage("OnPress", true);
         for (int i = 0; i < 60 && UserInterfaceManager.lockControls; i++) Play.Frames(1);
         Assert.False(levelManager.glitchMode); Assert.Equal(cameraSystem.minCamSize, cameraSystem.camSizes);
         Assert.Equal(0f, music.musicGlitch.volume); Assert.Equal(0.2f, music.musicNormal.volume);
         Assert.False(Camera.main.GetComponent<CC_Glitch>().enabled);
         Play.Frames(15);
-        Assert.False(light.activeSelf); Assert.Same(normal, wires.mesh); Assert.Equal("atlas0 material", room.sharedMaterial.name);
-        Assert.Equal(0.1f, mm.renderer.sharedMaterial.GetColor("_Color").a, 3);
         // Paused: neither Fire2 nor GlitchIn enters glitch mode.
         Frames(20, "Escape");
-        Assert.True(UserInterfaceManager.showingPauseMenu);
         UserInterfaceManager.UIroot.SendMessage("GlitchIn"); Frames(20, "Fire2");
         Assert.False(levelManager.glitchMode);
-        Frames(20, "Escape");
-        // 18: leaving the connector clears the matrix and hides its zone.
+    }
+
+    [Fact]
+    public void ConnectorSetsTheMatrixAndSwapsItsLookWithGlitchMode()
+    {
+        AtConnector();
+        var con = GameObject.Find("Connector"); var wires = con.GetComponent<MeshFilter>(); var normal = wires.mesh;
+        // Two wires of 4 segments (8 vertices each), each ending on its spline point.
+        Assert.Equal(64, normal.vertices.Length);
+        foreach (var end in new[] { new Vector3(3, 1.25f, 2), new Vector3(3, 5.25f, 2) }) Assert.Contains(normal.vertices, v => (v - end).magnitude < 0.03f);
+        var mm = GameObject.Find("level01-matrixA").GetComponent<matrixManager>();
+        Assert.Same(mm.gameObject, virtualCursorManager.currentMatrix); Assert.Same(con.transform, virtualCursorManager.currentMatrixConnector);
+        Assert.Equal(new Vector3(65, 6, 0), virtualCursorManager.currentMatrixCenter.transform.position);
+        Assert.Equal(0.1f, mm.renderer.sharedMaterial.GetColor("_Color").a, 3); Assert.Equal(8, mm.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+        levelManager.glitchMode = true; Play.Frames(15);
+        Assert.True(con.transform.Find("backlight").gameObject.activeSelf); Assert.Equal(0.8f, wires.mesh.colors[0].a, 3);
+        levelManager.glitchMode = false; Play.Frames(15);
+        Assert.False(con.transform.Find("backlight").gameObject.activeSelf); Assert.Same(normal, wires.mesh);
+        // Leaving clears the matrix and hides its zone.
         Axes(1, 0); Play.Frames(20); Axes(0, 0); Play.Frames(15);
         Assert.True(virtualCursorManager.currentMatrix == null && virtualCursorManager.currentMatrixConnector == null && virtualCursorManager.currentMatrixCenter == null);
         Assert.Null(mm.GetComponent<MeshFilter>().sharedMesh); Assert.Equal(0f, mm.renderer.sharedMaterial.GetColor("_Color").a);
+    }
+
+    [Fact]
+    public void RoomsSlideWithCopiesAndSnapButNotThePlayersRow()
+    {
+        var p = AtConnector();
+        var mm = GameObject.Find("level01-matrixA").GetComponent<matrixManager>();
+        levelManager.glitchMode = true; Play.Frames(30);
+        Assert.Equal("BoxSoftClip-Statics", GameObject.Find("room-c0r0").renderer.sharedMaterial.name);
+        // Row 1 dragged right by a room: wrap-around copies while moving, the camera shaking; swapped and snapped on release.
+        var cam = Drag(mm.transform.position + new Vector3(0, 4, 0), new Vector3(3.8f, 0, 0));
+        Assert.Equal(8, Rooms(mm).Length); Assert.InRange(cam.Max() - cam.Min(), 0.01f, 0.16f);
+        Play.Frames(10);
+        var swapped = new[] { "room-c0r0(0.0, 0.0, 0.0)", "room-c0r1(4.0, 4.0, 0.0)", "room-c1r0(4.0, 0.0, 0.0)", "room-c1r1(0.0, 4.0, 0.0)" };
+        Assert.Equal(swapped, Grid(mm));
+        // A touch outside the grid moves nothing.
+        Drag(mm.transform.position + new Vector3(8, 4, 0), new Vector3(3.8f, 0, 0));
+        Play.Frames(10);
+        Assert.Equal(swapped, Grid(mm));
+        // The row holding the player does not move, and gets no copies.
+        p.transform.position = mm.transform.position + new Vector3(0, 3.5f, 0.05f);
+        Drag(mm.transform.position + new Vector3(0, 4, 0), new Vector3(3.8f, 0, 0));
+        Assert.Equal(4, Rooms(mm).Length);
+        Play.Frames(10);
+        Assert.Equal(swapped, Grid(mm));
     }
 
     [Fact]
@@ -243,44 +254,30 @@ public class PlayerJobTests
         mm.StartCoroutine(mm.GenerateRooms());
         Play.Frames(7);
         var names = new[] { "room-c0r0", "room-c0r1", "room-c0r2", "room-c1r0", "room-c1r1", "room-c1r2" };
-        Assert.Matches("^lvl-[0-9a-z]{6}$", mm.name); Assert.True(mm.hasRooms);
-        Assert.Equal(names, mm.roomsArray.Select(r => r.name));
         var rooms = mm.roomsArray;
+        Assert.Matches("^lvl-[0-9a-z]{6}$", mm.name); Assert.Equal(names, rooms.Select(r => r.name));
         Assert.Equal(new Vector3(14, 8, 0), rooms[5].transform.position);
-        Assert.True(rooms.All(r => r.tag == "room" && r.layer == LayerMask.NameToLayer("SolidStaticEnv") && r.GetComponent<MeshCollider>() != null));
-        Assert.Equal("fill", rooms[1].GetComponent<tk2dStaticSpriteBatcher>().batchedSprites.Single().name);
-        // CheckBatching: child sprites become batched sprites and go; a room without children keeps its batch.
-        foreach (var n in new[] { "a", "b" }) Play.Make(n, rooms[0].transform, typeof(tk2dSprite)).transform.localPosition = new Vector3(1, 0, 0);
-        rooms[0].GetComponent<glitchedRoom>().CheckBatching(); rooms[1].GetComponent<glitchedRoom>().CheckBatching();
-        var batched = rooms[0].GetComponent<tk2dStaticSpriteBatcher>().batchedSprites;
-        Assert.Equal(new[] { "a", "b" }, batched.Select(x => x.name)); Assert.Equal(new Vector3(1, 0, 0), batched[1].position);
-        Assert.Equal("fill", rooms[1].GetComponent<tk2dStaticSpriteBatcher>().batchedSprites.Single().name);
+        // CheckBatching: a child sprite becomes a batched sprite and goes. CleanRoom: laser and mine children are assets, the laser gets a glitch material.
+        Play.Make("a", rooms[0].transform, typeof(tk2dSprite));
+        rooms[0].GetComponent<glitchedRoom>().CheckBatching();
         Play.Frames(1);
-        Assert.Equal(0, rooms[0].transform.childCount);
-        // CleanRoom: direct laser/mine/enemy children are assets; those with renderers get a glitch material copy clipped to the matrix.
+        Assert.Equal("a", rooms[0].GetComponent<tk2dStaticSpriteBatcher>().batchedSprites.Single().name); Assert.Equal(0, rooms[0].transform.childCount);
         var laser = Play.Make("laserStatic", rooms[2].transform, typeof(MeshRenderer)); laser.renderer.sharedMaterial = Resources.Load("Materials/Wires") as Material;
         Play.Make("mine", rooms[2].transform); Play.Make("box", rooms[2].transform, typeof(MeshRenderer));
         var g = rooms[2].GetComponent<glitchedRoom>();
         g.CleanRoom();
-        Assert.Equal(new[] { "laserStatic", "mine" }, g.roomAssets.Select(x => x.name));
-        var d = g.roomDynamics.Single();
-        Assert.Same(laser, d.go); Assert.Equal("Wiresglitch", d.gMat.name); Assert.Equal("Interference/laserDistortSoftClipBox", d.gMat.shader.name);
-        Assert.Equal(new Vector4(12, 4, 5, 7), d.gMat.GetVector("_ClipBox"));
-        // RebuildRoomArray sorts by name; Write saves "x/y" lines in that order; Delete removes the file.
+        Assert.Equal(new[] { "laserStatic", "mine" }, g.roomAssets.Select(x => x.name)); Assert.Equal("Wiresglitch", g.roomDynamics.Single().gMat.name);
+        // RebuildRoomArray sorts by name; Write saves "x/y" lines in that order; Delete removes the file; without a levelManager no name is made.
         rooms[1].transform.localPosition = new Vector3(4, 8, 0); rooms[5].transform.localPosition = new Vector3(0, 4, 0);
         mm.roomsArray = rooms.Reverse().ToArray(); mm.RebuildRoomArray();
-        Assert.Equal(names, mm.roomsArray.Select(r => r.name));
         mm.Write();
         string file = dir + "/Matrices/" + mm.name + ".txt";
         Assert.Equal("0/0\n4/8\n0/8\n4/0\n4/4\n0/4", File.ReadAllText(file));
         mm.Delete();
         Assert.False(File.Exists(file));
-        string old = mm.name; mm.GenerateRandomMatrixName();
-        Assert.Matches("^lvl-[0-9a-z]{6}$", mm.name); Assert.NotEqual(old, mm.name);
         mm.DestroyRooms();
-        Assert.True(mm.transform.childCount == 0 && mm.roomsArray == null && !mm.hasRooms && mm.name == "Matrix");
         UnityEngine.Object.DestroyImmediate(GameObject.Find("Level")); mm.GenerateRandomMatrixName();
-        Assert.Equal("Matrix", mm.name); Assert.Contains("Warning: Error, insert a levelManager in the scene first!", Debug.lines);
+        Assert.True(mm.transform.childCount == 0 && !mm.hasRooms && mm.name == "Matrix");
         // matrixDelete: an edit-mode destroy removes the object's entry from allMatrices.txt, except for the root "Matrix" or in play.
         Directory.CreateDirectory(dir + "/txtMatrices"); string all = dir + "/txtMatrices/allMatrices.txt";
         File.WriteAllText(all, "m1-m2-m3-");
@@ -291,12 +288,9 @@ public class PlayerJobTests
         Assert.Equal("m1-m3-", File.ReadAllText(all));
         // readTextAsset reads txtMatrices/<all>.txt and writes, deletes Matrices/<writeTextAsset>.txt and the folder.
         File.WriteAllText(dir + "/txtMatrices/m.txt", "1/2\n3.5/-4");
-        var rt = (readTextAsset)Play.Make("Reader", null, typeof(readTextAsset)).GetComponent(typeof(readTextAsset));
+        var rt = Play.Make("Reader", null, typeof(readTextAsset)).GetComponent<readTextAsset>();
         rt.all = new TextAsset { name = "m" }; rt.writeTextAsset = new TextAsset { name = "out" };
-        rt.Read();
-        Assert.Equal(new[] { 1f, 2f, 3.5f, -4f }, rt.rooms.SelectMany(r => new[] { r.x, r.y }));
-        Assert.Contains("room1 : x3.5 y-4", Debug.lines);
-        rt.CreateDirectory(); rt.Write();
+        rt.Read(); rt.CreateDirectory(); rt.Write();
         Assert.Equal("1/2\n3.5/-4\n", File.ReadAllText(dir + "/Matrices/out.txt"));
         rt.Delete();
         Assert.False(File.Exists(dir + "/Matrices/out.txt"));

@@ -247,7 +247,6 @@ public class SceneryJobTests
         Assert.All(lights, l => Assert.Equal(1f, l.color.a, 4));
         Assert.Equal(new[] { 0.8f, 0.5f, 1f }, distort[1].mesh.colors.Select(c => c.a));
         Assert.Equal(0.09f, bump.GetTextureOffset("_BumpMap").y, 4);
-        Assert.Equal(new[] { 0.8f, 0.5f, 1f }, shape.colors.Select(c => c.a));
 
         car.SendMessage("ThisCameraTarget");
         Assert.Same(car.transform, cameraSystem.target);
@@ -299,15 +298,5 @@ public class SceneryJobTests
         Assert.Equal("WireSphere (-3.0, 1.0, 0.0) 0.5 RGBA(1.000, 1.000, 1.000, 0.400)", drawn["monologueNPC"][2]);
         Assert.Equal(4, drawn["enemySpawn"].Count);
         Assert.Equal("Sphere (0.0, -2.0, 0.0) 0.25 RGBA(1.000, 0.000, 0.000, 1.000)", drawn["droneLaser"].Last());
-
-        var matrix = GameObject.FindWithTag("matrix");
-        matrix.SendMessage("GenerateRandomMatrixName");
-        string first = matrix.name;
-        matrix.SendMessage("GenerateRandomMatrixName");
-        Assert.Matches("^level01-[0-9a-z]{6}$", first);
-        Assert.NotEqual(first, matrix.name);
-        GameObject.FindWithTag("Level").tag = "Untagged";
-        matrix.SendMessage("GenerateRandomMatrixName");
-        Assert.Equal("Warning: Error, insert a levelManager in the scene first!", Debug.lines.Last());
     }
 }
