@@ -166,7 +166,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	public tk2dSpriteAnimationClip CurrentClip { get { return P.clip; } }
 	public int CurrentFrame { get { return P.frame; } }
 	public bool Playing { get { return P.playing; } }
-	public bool Paused { get { return P.paused; } }
 	public tk2dBaseSprite Sprite { get { return GetComponent<tk2dBaseSprite>(); } }
 
 	public tk2dSpriteAnimationClip GetClipByName(string name)

@@ -79,8 +79,10 @@ public class CoreJobTests
         Play.Reset();
         var t = Play.Make("Dialogue", null, typeof(test)).GetComponent<test>();
         t.diallo = new Dialogue { protagonists = new[] { new Dialogue.DialogueProtagonist { name = "Ada" }, new Dialogue.DialogueProtagonist { name = "Bo" } } };
+        var log = new System.Collections.Generic.List<string>();
+        Debug.onLog = log.Add;
         Play.Frames(1);
-        Assert.Equal(new[] { "Ada", "Bo" }, Debug.lines);
+        Assert.Equal(new[] { "Ada", "Bo" }, log);
     }
 
     [Fact]

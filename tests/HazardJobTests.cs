@@ -18,7 +18,7 @@ public class HazardJobTests
             + "position='0,-0.5,0'><BoxCollider size='20,1,2'/></GameObject>" + objs + "</Scene>");
         Prefab.LoadScene(f);
         File.Delete(f);
-        return (levelManager)Object.FindObjectOfType(typeof(levelManager));
+        return GameObject.Find("Level").GetComponent<levelManager>();
     }
 
     static string Clip(Component c) { return c.GetComponent<tk2dSpriteAnimator>().CurrentClip.name; }

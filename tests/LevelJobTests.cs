@@ -22,7 +22,7 @@ public class LevelJobTests
         Application.loadedLevel = 1;
         Application.loadedLevelName = Application.SceneName(Application.scenes[1]);
         Prefab.LoadScene(Application.scenes[1]);
-        var lm = GameObject.FindWithTag("Level").GetComponent<levelManager>();
+        var lm = GameObject.FindGameObjectWithTag("Level").GetComponent<levelManager>();
         lm.cinematicOnStart = cinematic;
         Play.Frames(22);
         return lm;
@@ -38,7 +38,7 @@ public class LevelJobTests
     }
 
     static T UI<T>(string path) where T : Component { return UserInterfaceManager.UIroot.transform.Find(path).GetComponent<T>(); }
-    static playerscript Player() { return GameObject.FindWithTag("Player").GetComponent<playerscript>(); }
+    static playerscript Player() { return GameObject.FindGameObjectWithTag("Player").GetComponent<playerscript>(); }
     static float Alpha(string path) { return UI<UIWidget>(path).color.a; }
     static void Move(Vector3 p) { Player().transform.position = p; }
     static void Click(string path) { UserInterfaceManager.UIroot.transform.Find(path).gameObject.SendMessage("OnClick"); }
@@ -202,8 +202,8 @@ public class LevelJobTests
         PlayerPrefs.SetInt("haveTaser", 1);
         Click("Panel-Pause/Anchor-Bottom/02-Restart");
         Play.Frames(20);
-        Assert.NotSame(lm, GameObject.FindWithTag("Level").GetComponent<levelManager>());
-        Assert.False(PlayerPrefs.HasKey("haveTaser"));
+        Assert.NotSame(lm, GameObject.FindGameObjectWithTag("Level").GetComponent<levelManager>());
+        Assert.Equal(-1, PlayerPrefs.GetInt("haveTaser", -1));
         Play.Frames(25);
         Assert.Single(GameObject.FindGameObjectsWithTag("Music"));
         Assert.Null(GameObject.Find("CinematicManager(Clone)"));
@@ -215,7 +215,7 @@ public class LevelJobTests
         Click("Panel-Pause/Anchor-Bottom/03-Quit");
         Play.Frames(20);
         Assert.Equal("mainMenu", Application.loadedLevelName);
-        Assert.False(GameObject.FindWithTag("Level").GetComponent<mainMenuManager>().showIntro);
+        Assert.False(GameObject.FindGameObjectWithTag("Level").GetComponent<mainMenuManager>().showIntro);
     }
 
     [Fact]
@@ -258,7 +258,7 @@ public class LevelJobTests
         Click("Panel-Outro/Anchor-Center/01-Restart");
         Assert.Equal(0f, UI<UIPanel>("Panel-Outro").alpha);
         Play.Frames(40);
-        Assert.NotSame(lm, GameObject.FindWithTag("Level").GetComponent<levelManager>());
+        Assert.NotSame(lm, GameObject.FindGameObjectWithTag("Level").GetComponent<levelManager>());
         Assert.Equal("level", Application.loadedLevelName);
 
         Move(new Vector3(77f, 1f, 0.05f));

@@ -31,7 +31,7 @@ public class LibraryJobTests
 
     static touchLevelsRoller Drag(float fromY, float toY)
     {
-        var roller = (touchLevelsRoller)UnityEngine.Object.FindObjectOfType(typeof(touchLevelsRoller));
+        var roller = GameObject.Find("Panel-Missions").GetComponent<touchLevelsRoller>();
         roller.SendMessage("On_TouchStart", new Gesture { position = new Vector2(100, fromY) });
         roller.SendMessage("On_TouchDown", new Gesture { position = new Vector2(100, toY) });
         return roller;
@@ -55,7 +55,7 @@ public class LibraryJobTests
     public void StoryListIgnoresDragUnderPopUpOrOptions()
     {
         MainMenu();
-        var roller = (touchLevelsRoller)UnityEngine.Object.FindObjectOfType(typeof(touchLevelsRoller));
+        var roller = GameObject.Find("Panel-Missions").GetComponent<touchLevelsRoller>();
         foreach (var panel in new[] { roller.LaunchLevelPopUp, roller.OptionMenuPanel })
         {
             panel.SetActive(true);
@@ -73,7 +73,7 @@ public class LibraryJobTests
         var template = (GameObject)Resources.Load("Prefabs/Utilities/_CameraSystem");
         var cam = (GameObject)UnityEngine.Object.Instantiate(template.transform.Find("01-Game Camera").gameObject);
         var gc = cam.GetComponent<glitchController>();
-        var tex = new Texture2D();
+        var tex = new RenderTexture(1, 1, 0);
         gc.normText = tex;
         var render = cam.transform.Find("02-Glitch Render Camera").GetComponent<renderGlitch>();
         var grab = renderGlitch.screenGrab;

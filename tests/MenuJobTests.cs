@@ -16,7 +16,7 @@ public class MenuJobTests
         Application.dataPath = Path.Combine(Path.GetTempPath(), "MenuJobTests");
         Application.loadedLevelName = "mainMenu";
         Prefab.LoadScene(Application.scenes[0]);
-        var m = GameObject.FindWithTag("Level").GetComponent<mainMenuManager>();
+        var m = GameObject.FindGameObjectWithTag("Level").GetComponent<mainMenuManager>();
         m.showIntro = showIntro;
         m.introWaitingTime = 1f;
         return m;
@@ -35,7 +35,7 @@ public class MenuJobTests
         new GameObject("OldMusic") { tag = "Music" };
         Play.Frames(2);
         Assert.Equal(0, playerscript.lastPortalID);
-        Assert.False(PlayerPrefs.HasKey("haveGlitcher") || PlayerPrefs.HasKey("haveTaser") || PlayerPrefs.HasKey("TaserAmmo"));
+        Assert.All(new[] { "haveGlitcher", "haveTaser", "TaserAmmo" }, k => Assert.Equal(-1, PlayerPrefs.GetInt(k, -1)));
         Assert.False(Directory.Exists(Application.dataPath + "/Matrices"));
         Assert.Null(GameObject.Find("OldMusic"));
         Assert.Equal(1f, m.black.alpha);
@@ -61,11 +61,11 @@ public class MenuJobTests
         Assert.Equal(1f, language.GetComponent<UIPanel>().alpha);
         Assert.Same(language, m.currentPopUp);
         language.SelectFrench();
-        Assert.Equal("French", PlayerPrefs.GetString("Language"));
+        Assert.Equal("French", PlayerPrefs.GetString("Language", ""));
         Assert.Equal("Quartier Est", Localization.instance.Get("Level00Name"));
         Assert.Equal(0f, language.GetComponent<UIPanel>().alpha);
         language.SelectEnglish();
-        Assert.Equal("English", PlayerPrefs.GetString("Language"));
+        Assert.Equal("English", PlayerPrefs.GetString("Language", ""));
         Assert.Equal("English", Localization.instance.currentLanguage);
 
         GameObject.Find("Options-Controls").SendMessage("OnClick");
@@ -94,7 +94,7 @@ public class MenuJobTests
         PlayerPrefs.SetInt("Controls", 1);
         GameObject.Find("Options-Reset").SendMessage("OnClick");
         GameObject.Find("PopUp-Reset").SendMessage("Confirm");
-        Assert.False(m.uiSettings.useMouse || PlayerPrefs.HasKey("Language") || PlayerPrefs.HasKey("Controls"));
+        Assert.False(m.uiSettings.useMouse || PlayerPrefs.GetString("Language", "") != "" || PlayerPrefs.GetInt("Controls", -1) != -1);
         Play.Frames(110);
         Assert.False(m.showIntro);
         Assert.Equal(0f, GameObject.Find("PopUp-Reset").GetComponent<UIPanel>().alpha);

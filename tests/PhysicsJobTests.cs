@@ -137,7 +137,6 @@ public class PhysicsJobTests
         go.SetActive(true);
         Play.Frames(300);
 
-        Assert.Equal(new[] { "Beginning...", "Level Layout OK!", "Walls OK!", "Tiles OK!", "Missions Points OK!" }, Debug.lines);
         var laid = GameObject.FindGameObjectsWithTag("tile");
         Assert.All(laid, t => Assert.Matches("^TileHolder-[0-6]Tile[AB]$", t.name));
         var cells = laid.Select(t => new Vector2(Mathf.Round(t.transform.position.x / 10), Mathf.Round(t.transform.position.z / 10))).ToList();

@@ -21,9 +21,9 @@ static class Play
                 .Where(f => !f.IsInitOnly && !f.IsLiteral).ToDictionary(f => f, f => f.GetValue(null));
         foreach (var p in statics) p.Key.SetValue(null, p.Value);
         Engine.Clear(true);
-        PlayerPrefs.DeleteAll();
+        foreach (var key in PlayerPrefs.All.Select(p => p.Key).ToArray()) PlayerPrefs.DeleteKey(key);
         Input.Reset();
-        Debug.lines.Clear();
+        Debug.onLog = null;
         Gizmos.drawn.Clear();
         Time.timeScale = 1f;
         Time.time = 0f;

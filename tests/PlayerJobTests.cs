@@ -16,7 +16,7 @@ public class PlayerJobTests
         if (!enemies) foreach (var n in new[] { "EnemySpawnSimple", "EnemySpawnModel5" }) GameObject.Find(n).SetActive(false);
         if (before != null) before();
         for (int i = 0; i < 400 && (UserInterfaceManager.lockControls || !levelManager.levelReady); i++) Play.Frames(1);
-        return GameObject.FindWithTag("Player").GetComponent<playerscript>();
+        return GameObject.FindGameObjectWithTag("Player").GetComponent<playerscript>();
     }
 
     static tk2dSpriteAnimator Anim(Component p) { return p.transform.Find("player-sprite").GetComponent<tk2dSpriteAnimator>(); }
@@ -118,7 +118,7 @@ public class PlayerJobTests
     public void TaserStunsModel5FromBehindAndSpendsAmmo()
     {
         var p = Level(true, () => { PlayerPrefs.SetInt("haveTaser", 1); PlayerPrefs.SetInt("TaserAmmo", 3); GameObject.Find("EnemySpawnSimple").SetActive(false); });
-        var m = (model5)UnityEngine.Object.FindObjectOfType(typeof(model5));
+        var m = GameObject.Find("enemy-model5").GetComponent<model5>();
         var a = Anim(p); var bar = GameObject.Find("TaserAmmo").GetComponent<UIFilledSprite>();
         p.haveTaser = false;
         Frames(10, "Fire1");

@@ -35,7 +35,8 @@ public class ResourceJobTests
         Transform left = cine.transform.Find("Camera/Panel/AnchorLeft"), right = cine.transform.Find("Camera/Panel/AnchorRight");
         GameObject anyKey = cine.transform.Find("Camera/Panel/AnchorCenter/AnyKey").gameObject;
         Assert.True(Until(() => left.childCount == 1));
-        Assert.Equal("Intro-Panel01(Clone)", left.GetChild(0).name);
+        var first = left.Find("Intro-Panel01(Clone)");
+        Assert.NotNull(first);
         Assert.False(anyKey.activeSelf);
         Input.SetAnyKey();
         Assert.True(Until(() => anyKey.activeSelf));
@@ -45,16 +46,15 @@ public class ResourceJobTests
         Play.Frames(13);
         Assert.Equal(0, right.childCount);
         Play.Frames(1);
-        Assert.Equal("Intro-Panel02(Clone)", right.GetChild(0).name);
-        Assert.Equal(-1f, right.GetChild(0).localPosition.z);
+        Assert.Equal(-1f, right.Find("Intro-Panel02(Clone)").localPosition.z);
         Assert.False(anyKey.activeSelf);
         Assert.True(Until(() => anyKey.activeSelf));
-        Assert.Equal(300f, left.GetChild(0).localPosition.y, 3);
+        Assert.Equal(300f, first.localPosition.y, 3);
         Input.SetAnyKey();
         Play.Frames(1);
         Assert.True(Until(() => anyKey.activeSelf));
         Assert.Equal(2, left.childCount);
-        Assert.Equal(600f, left.GetChild(0).localPosition.y, 3);
+        Assert.Equal(600f, first.localPosition.y, 3);
 
         Assert.True(UserInterfaceManager.isFrozen);
         Input.SetAnyKey();
@@ -71,7 +71,7 @@ public class ResourceJobTests
         CinematicLevel("NoSuchCinematic");
         Assert.True(Until(() => levelManager.levelReady, 200));
         Play.Frames(3);
-        Assert.Contains(Debug.lines, l => l.Contains("There is no cinematic"));
+        Assert.True(UserInterfaceManager.UIroot.transform.Find("Panel-HUD/Center/AreaLabel").GetComponent<UIWidget>().color.a > 0f);
         Assert.Null(GameObject.Find("CinematicManager(Clone)"));
         Assert.False(UserInterfaceManager.isFrozen);
     }

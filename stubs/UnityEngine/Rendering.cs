@@ -75,7 +75,6 @@ namespace UnityEngine
     }
 
     public class Texture : Object { public int width, height; }
-    public class Texture2D : Texture { }
     public class RenderTexture : Texture { public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; } public void Release() { } }
 
     // Nothing is drawn: the renderer is not rebuilt.
@@ -96,11 +95,9 @@ namespace UnityEngine
         public void SetColor(string key, Color value) { values[key] = value; }
         public Color GetColor(string key) { return values.ContainsKey(key) ? Get<Color>(key) : Color.white; }
         public void SetVector(string key, Vector4 value) { values[key] = value; }
-        public Vector4 GetVector(string key) { return Get<Vector4>(key); }
         public void SetTexture(string key, Texture value) { values[key] = value; }
         public Texture GetTexture(string key) { return Get<Texture>(key); }
         public void SetTextureOffset(string key, Vector2 offset) { values[key + "_Offset"] = offset; }
-        public Vector2 GetTextureOffset(string key) { return Get<Vector2>(key + "_Offset"); }
         internal override Object CloneAsset() { return new Material(this) { name = name + "(Clone)" }; }
     }
 

@@ -56,9 +56,8 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static readonly List<string> lines = new List<string>();
         public static Action<string> onLog;
-        public static void Log(object message) { lines.Add(message + ""); if (onLog != null) onLog(message + ""); }
+        public static void Log(object message) { if (onLog != null) onLog(message + ""); }
         public static void LogWarning(object message) { Log("Warning: " + message); }
         public static void LogError(object message) { Log("Error: " + message); }
         public static void DrawRay(Vector3 start, Vector3 dir) { DrawRay(start, dir, Color.white); }
@@ -132,17 +131,14 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, string> values = new Dictionary<string, string>();
         public static string path = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.txt");
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { string v; return values.TryGetValue(key, out v) ? int.Parse(v) : defaultValue; }
-        public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { string v; return values.TryGetValue(key, out v) ? v : defaultValue; }
         public static float GetFloat(string key, float defaultValue = 0f) { string v; return values.TryGetValue(key, out v) ? float.Parse(v) : defaultValue; }
         public static void SetInt(string key, int value) { values[key] = value.ToString(); }
         public static void SetString(string key, string value) { values[key] = value; }
         public static void SetFloat(string key, float value) { values[key] = value.ToString("R"); }
         public static void DeleteKey(string key) { values.Remove(key); }
-        public static void DeleteAll() { values.Clear(); }
         public static void Save() { File.WriteAllLines(path, values.Select(p => p.Key + "=" + p.Value)); }
         public static IEnumerable<KeyValuePair<string, string>> All { get { return values; } }
     }

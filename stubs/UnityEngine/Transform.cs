@@ -29,7 +29,6 @@ namespace UnityEngine
         }
         public Transform root { get { return parentRef == null ? this : parentRef.root; } }
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
         public void DetachChildren() { foreach (var c in children.ToArray()) c.parent = null; }
         public bool IsChildOf(Transform p) { return this == p || (parentRef != null && parentRef.IsChildOf(p)); }
