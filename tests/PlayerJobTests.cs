@@ -187,6 +187,7 @@ public class PlayerJobTests
         Play.Frames(15);
         // Paused: neither Fire2 nor GlitchIn enters glitch mode.
         Frames(20, "Escape");
+        Assert.True(UserInterfaceManager.showingPauseMenu);
         UserInterfaceManager.UIroot.SendMessage("GlitchIn"); Frames(20, "Fire2");
         Assert.False(levelManager.glitchMode);
     }
