@@ -18,7 +18,7 @@ public class HazardJobTests
             + "position='0,-0.5,0'><BoxCollider size='20,1,2'/></GameObject>" + objs + "</Scene>");
         Prefab.LoadScene(f);
         File.Delete(f);
-        var lm = (levelManager)Object.FindObjectOfType(typeof(levelManager));
+        var lm = GameObject.Find("Level").GetComponent<levelManager>();
         if (spawn)
         {
             lm.StartCoroutine(lm.SpawnPlayer(0));
