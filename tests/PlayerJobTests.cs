@@ -145,7 +145,7 @@ public class PlayerJobTests
     static float[] Drag(Vector3 w, Vector3 d)
     {
         var cam = new float[20];
-        Input.SetAxis("Mouse X", 1); Input.SetButton("Fire1", true);
+        Input.SetAxis("Mouse X", d.x); Input.SetAxis("Mouse Y", d.y); Input.SetButton("Fire1", true);
         for (int i = 0; i < 20; i++)
         {
             var v = Camera.main.WorldToViewportPoint(w + d * i / 19f);
@@ -227,9 +227,13 @@ public class PlayerJobTests
         Play.Frames(10);
         var swapped = new[] { "room-c0r0(0.0, 0.0, 0.0)", "room-c0r1(4.0, 4.0, 0.0)", "room-c1r0(4.0, 0.0, 0.0)", "room-c1r1(0.0, 4.0, 0.0)" };
         Assert.Equal(swapped, Grid(mm));
-        // A touch outside the grid moves nothing.
+        // A touch outside the grid moves nothing; an upward drag slides the column.
         Drag(mm.transform.position + new Vector3(8, 4, 0), new Vector3(3.8f, 0, 0));
         Play.Frames(10);
+        Assert.Equal(swapped, Grid(mm));
+        Drag(mm.transform.position + new Vector3(4, 0.4f, 0), new Vector3(0, 3.8f, 0));
+        Play.Frames(10);
+        swapped = new[] { "room-c0r0(0.0, 0.0, 0.0)", "room-c0r1(4.0, 0.0, 0.0)", "room-c1r0(4.0, 4.0, 0.0)", "room-c1r1(0.0, 4.0, 0.0)" };
         Assert.Equal(swapped, Grid(mm));
         // The row holding the player does not move, and gets no copies.
         p.transform.position = mm.transform.position + new Vector3(0, 3.5f, 0.05f);

@@ -239,9 +239,12 @@ public class SceneryJobTests
         Play.Frames(1);
         Assert.All(lights, l => Assert.Equal(0.2f, l.color.a, 4));
         Assert.All(distort, d => Assert.All(d.mesh.colors, c => Assert.Equal(0.2f, c.a, 4)));
+        var bumpOffset = typeof(t).GetField("offset", BindingFlags.NonPublic | BindingFlags.Instance);
+        Assert.Equal(0.01f, (float)bumpOffset.GetValue(v), 4);
         v.boostIntensity = 1f;
         Play.Frames(1);
         Assert.All(lights, l => Assert.Equal(1f, l.color.a, 4));
+        Assert.Equal(0.09f, (float)bumpOffset.GetValue(v), 4);
         Assert.Equal(new[] { 0.8f, 0.5f, 1f }, distort[1].mesh.colors.Select(c => c.a));
 
         car.SendMessage("ThisCameraTarget");
