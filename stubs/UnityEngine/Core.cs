@@ -8,16 +8,12 @@ using System.Reflection;
 namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum Space { World, Self }
-    public enum HideFlags { None }
 
     public class Object
     {
         internal bool destroyed, asset;
         string objectName = "";
         public virtual string name { get { return objectName; } set { objectName = value; } }
-        public HideFlags hideFlags;
-        public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         static bool IsNull(Object o) { return (object)o == null || o.destroyed; }
@@ -57,7 +53,6 @@ namespace UnityEngine
         public int layer;
         public Transform transform { get { return (Transform)components[0]; } }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
         internal GameObject(string name, bool template)
         {
@@ -77,18 +72,10 @@ namespace UnityEngine
             activeSelfFlag = value;
             if (was != activeInHierarchy) Engine.ActivationChanged(this, !was);
         }
-        public void SetActiveRecursively(bool value)
-        {
-            foreach (Transform c in transform) c.gameObject.SetActiveRecursively(value);
-            SetActive(value);
-        }
-        public bool CompareTag(string t) { return tag == t; }
 
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
         public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-        public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type); }
         public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
-        public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type).FirstOrDefault(); }
         public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
@@ -117,7 +104,6 @@ namespace UnityEngine
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
@@ -126,11 +112,6 @@ namespace UnityEngine
                     if (c is MonoBehaviour && !c.destroyed && Engine.Call((MonoBehaviour)c, methodName, value, true)) received = true;
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform c in transform.Cast<Transform>().ToArray()) c.gameObject.BroadcastMessage(methodName, value, options);
         }
 
         public static GameObject Find(string path)
@@ -167,18 +148,13 @@ namespace UnityEngine
         public string tag { get { return go.tag; } set { go.tag = value; } }
         public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
-        public Component GetComponent(string type) { return go.GetComponent(type); }
         public Component[] GetComponents(Type type) { return go.GetComponents(type); }
-        public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
         public Component[] GetComponentsInChildren(Type type) { return go.GetComponentsInChildren(type); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return go.GetComponentsInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(); }
         public bool CompareTag(string t) { return go.tag == t; }
         public void SendMessage(string methodName) { go.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(methodName, value, options); }
         public Renderer renderer { get { return go.renderer; } }
         public Collider collider { get { return go.collider; } }
         public Rigidbody rigidbody { get { return go.rigidbody; } }
@@ -189,25 +165,15 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool enabledFlag = true;
+        public bool enabled = true;
         [NonSerialized] internal bool awoken, started;
-        public bool enabled
-        {
-            get { return enabledFlag; }
-            set
-            {
-                if (enabledFlag == value) return;
-                enabledFlag = value;
-                if (awoken && go.activeInHierarchy && this is MonoBehaviour) Engine.Call((MonoBehaviour)this, value ? "OnEnable" : "OnDisable", null, false);
-            }
-        }
     }
 
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public class AsyncOperation : YieldInstruction { public bool isDone; public float progress { get { return isDone ? 1f : 0f; } } public bool allowSceneActivation = true; }
+    public class AsyncOperation : YieldInstruction { public bool isDone; }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -217,32 +183,19 @@ namespace UnityEngine
         internal object waitFor;
         internal float until;
         internal int frame;
-        internal string methodName;
         internal readonly List<Coroutine> waiters = new List<Coroutine>();
     }
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
-        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = Engine.FindMethod(GetType(), methodName);
-            var args = m.GetParameters().Length == 0 ? null : new[] { value };
-            return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, args), methodName);
-        }
+        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
         public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-        public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-        public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { StartCoroutine(Repeat(methodName, time, repeatRate)); }
         IEnumerator Repeat(string methodName, float time, float repeatRate)
         {
             yield return new WaitForSeconds(time);
-            do { Engine.Call(this, methodName, null, false); if (repeatRate >= 0f) yield return new WaitForSeconds(repeatRate); } while (repeatRate >= 0f);
+            for (;;) { Engine.Call(this, methodName, null, false); yield return new WaitForSeconds(repeatRate); }
         }
-        public void CancelInvoke() { Engine.StopCoroutines(this, "Repeat"); }
         public static void print(object message) { Debug.Log(message); }
     }
 
@@ -290,7 +243,7 @@ namespace UnityEngine
             object r;
             try { r = m.Invoke(b, args); }
             catch (TargetInvocationException e) { Debug.LogError(e.InnerException.ToString()); return true; }
-            if (r is IEnumerator) StartCoroutine(b, (IEnumerator)r, name);
+            if (r is IEnumerator) StartCoroutine(b, (IEnumerator)r);
             return true;
         }
 
@@ -301,7 +254,6 @@ namespace UnityEngine
             b.awoken = true;
             if (!(b is MonoBehaviour)) return;
             Call((MonoBehaviour)b, "Awake", null, false);
-            if (b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Call((MonoBehaviour)b, "OnEnable", null, false);
         }
 
         // Awake for a whole hierarchy that has just entered the scene (or become active).
@@ -315,28 +267,17 @@ namespace UnityEngine
         internal static void ActivationChanged(GameObject g, bool nowActive)
         {
             if (g.isTemplate) return;
-            if (nowActive) { AwakeHierarchyReenable(g); return; }
-            foreach (var b in Behaviours(g)) { coroutines.RemoveAll(c => c.owner == b); if (b.awoken && b.enabled) Call(b, "OnDisable", null, false); }
-        }
-        static void AwakeHierarchyReenable(GameObject g)
-        {
-            if (!g.activeSelf) return;
-            foreach (var c in g.components.ToArray())
-            {
-                var b = c as Behaviour;
-                if (b == null) continue;
-                if (!b.awoken) Awaken(b); else if (b.enabled && b is MonoBehaviour) Call((MonoBehaviour)b, "OnEnable", null, false);
-            }
-            foreach (Transform t in g.transform.Cast<Transform>().ToArray()) AwakeHierarchyReenable(t.gameObject);
+            if (nowActive) { AwakeHierarchy(g); return; }
+            foreach (var b in Behaviours(g)) coroutines.RemoveAll(c => c.owner == b);
         }
         static IEnumerable<MonoBehaviour> Behaviours(GameObject g)
         {
             return g.GetComponentsInChildren(typeof(MonoBehaviour), true).Cast<MonoBehaviour>();
         }
 
-        public static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        public static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { routine = routine, owner = owner, methodName = methodName };
+            var co = new Coroutine { routine = routine, owner = owner };
             Resume(co);
             return co;
         }
@@ -362,11 +303,6 @@ namespace UnityEngine
             co.done = true;
             foreach (var w in co.waiters.ToArray()) Resume(w);
             co.waiters.Clear();
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner, string methodName)
-        {
-            coroutines.RemoveAll(c => c.owner == owner && (methodName == null || c.methodName == methodName));
         }
 
         // Resumes, in the order they yielded, the coroutines whose wait is over in this phase.
@@ -412,7 +348,7 @@ namespace UnityEngine
             }
         }
 
-        // One frame: Start, FixedUpdate and physics, Update, coroutines, LateUpdate, end of frame.
+        // One frame: Start, FixedUpdate and physics, Update, coroutines, end of frame.
         public static void Step()
         {
             Time.frameCount++;
@@ -427,7 +363,6 @@ namespace UnityEngine
             }
             CallAll("Update");
             RunCoroutines(Ready);
-            CallAll("LateUpdate");
             RunCoroutines(c => c.waitFor is WaitForEndOfFrame);
             RunCoroutines(c => !(c.waitFor is YieldInstruction) && c.waitFor != null && !(c.waitFor is Coroutine) && c.frame < Time.frameCount);
             foreach (var d in destroyQueue.ToArray())
@@ -442,7 +377,7 @@ namespace UnityEngine
             if (go == null && obj is Component)
             {
                 var c = (Component)obj;
-                if (c is MonoBehaviour && ((MonoBehaviour)c).awoken) { if (((MonoBehaviour)c).enabled) Call((MonoBehaviour)c, "OnDisable", null, false); Call((MonoBehaviour)c, "OnDestroy", null, false); }
+                if (c is MonoBehaviour && ((MonoBehaviour)c).awoken) Call((MonoBehaviour)c, "OnDestroy", null, false);
                 coroutines.RemoveAll(x => x.owner == c);
                 c.destroyed = true;
                 c.go.components.Remove(c);
@@ -515,7 +450,7 @@ namespace UnityEngine
         static bool Serialized(FieldInfo f)
         {
             return !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false)
-                && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
+                && f.IsPublic;
         }
 
         public static void CopyFields(object from, object to, Dictionary<object, object> map)

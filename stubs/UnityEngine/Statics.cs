@@ -8,19 +8,17 @@ using System.Linq;
 namespace UnityEngine
 {
     public class HideInInspector : Attribute { }
-    public class SerializeField : Attribute { }
     public class ExecuteInEditMode : Attribute { }
-    public class ContextMenu : Attribute { public readonly string menuItem; public ContextMenu(string itemName) { menuItem = itemName; } }
+    public class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
     public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, LinuxPlayer }
-    public enum KeyCode { None, Escape, Space, Return }
+    public enum RuntimePlatform { OSXPlayer, LinuxPlayer }
+    public enum KeyCode { Escape }
 
     public static class Time
     {
         public static float deltaTime, time, timeScale = 1f;
         public static int frameCount;
-        public static float fixedDeltaTime { get { return Engine.step; } }
     }
 
     // What the host sets: axes, buttons, keys and the mouse that the following frames see.
@@ -46,7 +44,6 @@ namespace UnityEngine
         public static bool GetButtonDown(string name) { return At(downAt, name); }
         public static bool GetButtonUp(string name) { return At(upAt, name); }
         public static bool GetKeyDown(KeyCode key) { return At(downAt, key.ToString()); }
-        public static bool GetKey(KeyCode key) { return held.Contains(key.ToString()); }
         public static bool GetMouseButton(int button) { return held.Contains("mouse" + button); }
         public static bool GetMouseButtonDown(int button) { return At(downAt, "mouse" + button); }
         public static bool GetMouseButtonUp(int button) { return At(upAt, "mouse" + button); }
@@ -64,7 +61,6 @@ namespace UnityEngine
         public static void DrawRay(Vector3 start, Vector3 dir) { DrawRay(start, dir, Color.white); }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { Gizmos.Record("Ray", start, dir, color); }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { DrawRay(start, dir, color); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { Gizmos.Record("Line", start, end, color); }
     }
 
     // Records each shape drawn, so that a caller can read it.
@@ -137,10 +133,8 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue) { string v; return values.TryGetValue(key, out v) ? int.Parse(v) : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { string v; return values.TryGetValue(key, out v) ? v : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { string v; return values.TryGetValue(key, out v) ? float.Parse(v) : defaultValue; }
         public static void SetInt(string key, int value) { values[key] = value.ToString(); }
         public static void SetString(string key, string value) { values[key] = value; }
-        public static void SetFloat(string key, float value) { values[key] = value.ToString("R"); }
         public static void DeleteKey(string key) { values.Remove(key); }
         public static void DeleteAll() { values.Clear(); }
         public static void Save() { File.WriteAllLines(path, values.Select(p => p.Key + "=" + p.Value)); }
@@ -151,7 +145,6 @@ namespace UnityEngine
     {
         static string[] names;
         public int value;
-        public static implicit operator int(LayerMask m) { return m.value; }
         public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
         // ProjectSettings/Layers.txt: one "number name" line a layer.
         static string[] Names()
@@ -166,6 +159,5 @@ namespace UnityEngine
             return names;
         }
         public static int NameToLayer(string layerName) { return Array.IndexOf(Names(), layerName); }
-        public static string LayerToName(int layer) { return Names()[layer] ?? ""; }
     }
 }
