@@ -2,7 +2,7 @@
 namespace UnityEngine
 {
     public class AudioClip : Object { public float length; }
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { Linear }
     public class AudioSource : Behaviour
     {
         public AudioClip clip; public float volume = 1f, pitch = 1f, minDistance = 1f, maxDistance = 500f; public bool loop, playOnAwake = true;
@@ -10,7 +10,6 @@ namespace UnityEngine
         bool played; float playUntil = -1f, shotUntil = -1f;
         public bool isPlaying { get { return played && loop || Time.time < Mathf.Max(playUntil, shotUntil); } }
         public void Play() { if (clip == null) return; played = true; playUntil = Time.time + clip.length; }
-        public void Stop() { played = false; playUntil = shotUntil = -1f; }
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
         public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) shotUntil = Mathf.Max(shotUntil, Time.time + c.length); }
     }

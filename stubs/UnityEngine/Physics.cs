@@ -5,9 +5,9 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedSides = 1, CollidedAbove = 2, CollidedBelow = 4 }
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-    public enum RigidbodyConstraints { None = 0, FreezePositionZ = 8, FreezeRotation = 112, FreezeAll = 126 }
+    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedAbove = 2 }
+    public enum ForceMode { Impulse }
+    public enum RigidbodyConstraints { FreezeAll = 126 }
 
     public class Collider : Component
     {
@@ -41,7 +41,7 @@ namespace UnityEngine
         }
     }
 
-    public class ControllerColliderHit { public Collider collider; public Vector3 point, normal, moveDirection; public GameObject gameObject { get { return collider.gameObject; } } public Transform transform { get { return collider.transform; } } }
+    public class ControllerColliderHit { public Collider collider; }
 
     public class CharacterController : Collider
     {
@@ -62,11 +62,7 @@ namespace UnityEngine
     {
         public Vector3 velocity, angularVelocity; public bool isKinematic, useGravity = true; public float mass = 1f;
         public RigidbodyConstraints constraints;
-        public void AddForce(Vector3 force, ForceMode mode)
-        {
-            float dt = mode == ForceMode.Force || mode == ForceMode.Acceleration ? Time.deltaTime : 1f;
-            velocity += force * (mode == ForceMode.Force || mode == ForceMode.Impulse ? dt / mass : dt);
-        }
+        public void AddForce(Vector3 force, ForceMode mode) { velocity += force / mass; }
     }
 
     public struct RaycastHit
@@ -147,12 +143,7 @@ namespace UnityEngine
                     if (Overlap(before, ob) || !Overlap(b, ob)) continue;
                     float p = d > 0f ? ob.min[i] - b.max[i] : ob.max[i] - b.min[i];
                     if (Mathf.Abs(p) > Mathf.Abs(push)) { push = p; hitCol = o; }
-                    if (hits != null && !hits.Any(h => h.collider == o))
-                    {
-                        Vector3 n = Vector3.zero; n[i] = -Mathf.Sign(d);
-                        Vector3 point = b.center; point[i] = d > 0f ? ob.min[i] : ob.max[i];
-                        hits.Add(new ControllerColliderHit { collider = o, point = point, normal = n, moveDirection = motion.normalized });
-                    }
+                    if (hits != null && !hits.Any(h => h.collider == o)) hits.Add(new ControllerColliderHit { collider = o });
                 }
                 if (hitCol == null) continue;
                 step = Vector3.zero; step[i] = push;

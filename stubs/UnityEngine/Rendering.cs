@@ -33,20 +33,20 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        public Vector3[] vertices = new Vector3[0], normals = new Vector3[0];
+        public Vector3[] vertices = new Vector3[0];
         public Vector2[] uv = new Vector2[0];
         public Color[] colors = new Color[0];
         public int[] triangles = new int[0];
         public Bounds bounds;
         public Color32[] colors32 { get { return colors.Select(c => (Color32)c).ToArray(); } set { colors = value.Select(c => (Color)c).ToArray(); } }
-        public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
+        public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
         public void RecalculateBounds()
         {
             if (vertices.Length == 0) { bounds = new Bounds(); return; }
             bounds = new Bounds(vertices[0], Vector3.zero);
             foreach (var v in vertices) bounds.Encapsulate(v);
         }
-        public void RecalculateNormals() { normals = vertices.Select(v => new Vector3(0f, 0f, -1f)).ToArray(); }
+        public void RecalculateNormals() { }
         public void CombineMeshes(CombineInstance[] combine)
         {
             var vs = new List<Vector3>(); var us = new List<Vector2>(); var cs = new List<Color>(); var ts = new List<int>();
@@ -88,8 +88,6 @@ namespace UnityEngine
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { name = source.name; shader = source.shader; values = new Dictionary<string, object>(source.values); }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         T Get<T>(string key) { object v; return values.TryGetValue(key, out v) ? (T)v : default(T); }
         public void SetFloat(string key, float value) { values[key] = value; }
         public float GetFloat(string key) { return Get<float>(key); }
