@@ -35,7 +35,7 @@ public class UILabel : UIWidget
 // thus wraps lineWidth / scale local units at lineWidth pixels.
 public class UIFont : MonoBehaviour
 {
-	public enum SymbolStyle { None, Uncolored, Colored }
+	public enum SymbolStyle { None, Uncolored }
 	public float charWidth = 0.5f;
 
 	// Greedy wrap on spaces at maxWidth (0: no limit); words longer than a line are cut; at most maxLineCount lines (0: any).
@@ -128,10 +128,8 @@ public class Localization : MonoBehaviour
 public class UILocalize : MonoBehaviour
 {
 	public string key;
-	bool mStarted;
 
-	void OnEnable() { if (mStarted) Localize(); }
-	void Start() { mStarted = true; Localize(); }
+	void Start() { Localize(); }
 	internal void OnLocalize(Localization loc) { Localize(); }
 
 	public void Localize()

@@ -23,7 +23,7 @@ namespace UnityScript.Lang
         public Array(IEnumerable values) { foreach (object v in values) items.Add(v); }
         public int length => items.Count;
         public int Count => items.Count;
-        public object this[int i] { get => items[i]; set => items[i] = value; }
+        public object this[int i] { get => items[i]; }
         public void Add(object v) => items.Add(v);
         public void Push(object v) => items.Add(v);
         public object Pop() { object v = items[items.Count - 1]; items.RemoveAt(items.Count - 1); return v; }

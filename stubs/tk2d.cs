@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace UnityEngine { public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight } }
+namespace UnityEngine { public enum TextAnchor { UpperLeft, MiddleCenter, LowerLeft } }
 
 public class tk2dSpriteCollectionData : UnityEngine.Object
 {
@@ -52,7 +52,6 @@ class tk2dClipPlayer
 	public readonly Component owner;
 	public tk2dSpriteAnimationClip clip;
 	public bool playing, paused;
-	public int frame;
 	float time;
 	int step, ver;
 	readonly Action<tk2dSpriteAnimationFrame, int> onFrame;
@@ -91,8 +90,7 @@ class tk2dClipPlayer
 				if (c.wrapMode != tk2dSpriteAnimationClip.WrapMode.Loop) { playing = false; onDone(c); return; }
 				step -= n; time -= n;
 			}
-			frame = step;
-			onFrame(c.frames[step], step);
+				onFrame(c.frames[step], step);
 			if (v != ver) return;
 		}
 	}
@@ -117,8 +115,6 @@ public class tk2dBaseSprite : MonoBehaviour
 	public tk2dSpriteCollectionData Collection { get { return collection; } }
 
 	public void SetSprite(tk2dSpriteCollectionData newCollection, int newSpriteId) { collection = newCollection; spriteId = newSpriteId; }
-	public void SetSprite(int newSpriteId) { spriteId = newSpriteId; }
-	public void SetSprite(string spriteName) { spriteId = collection.GetSpriteIdByName(spriteName); }
 
 	public virtual void Awake() { AddMesh(gameObject); }
 
@@ -161,12 +157,9 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		}
 	}
 
-	public tk2dSpriteAnimation Library { get { return library; } set { library = value; } }
+	public tk2dSpriteAnimation Library { set { library = value; } }
 	public tk2dSpriteAnimationClip DefaultClip { get { return library != null && defaultClipId >= 0 && defaultClipId < library.clips.Length ? library.clips[defaultClipId] : null; } }
 	public tk2dSpriteAnimationClip CurrentClip { get { return P.clip; } }
-	public int CurrentFrame { get { return P.frame; } }
-	public bool Playing { get { return P.playing; } }
-	public bool Paused { get { return P.paused; } }
 	public tk2dBaseSprite Sprite { get { return GetComponent<tk2dBaseSprite>(); } }
 
 	public tk2dSpriteAnimationClip GetClipByName(string name)
@@ -178,7 +171,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
 	public void Play() { P.Play(CurrentClip ?? DefaultClip, 0, false); }
 	public void Play(string name) { P.Play(GetClipByName(name), 0, false); }
-	public void Play(tk2dSpriteAnimationClip clip) { P.Play(clip, 0, false); }
 	public void PlayFrom(float clipStartTime) { var c = CurrentClip ?? DefaultClip; if (c != null) P.Play(c, clipStartTime * c.fps, true); }
 	public void PlayFrom(string name, float clipStartTime) { var c = GetClipByName(name); if (c != null) P.Play(c, clipStartTime * c.fps, true); }
 	public void PlayFromFrame(int frame) { P.Play(CurrentClip ?? DefaultClip, frame, true); }
@@ -186,7 +178,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	public void Pause() { P.paused = true; }
 	public void Resume() { P.paused = false; }
 	public bool IsPlaying(string name) { return P.playing && P.clip.name == name; }
-	public bool IsPlaying(tk2dSpriteAnimationClip clip) { return P.playing && P.clip == clip; }
 
 	public virtual void Awake() { if (playAutomatically) Play(); }
 	public virtual void Start() { if (playAutomatically && P.clip == null) Play(); }
@@ -219,7 +210,7 @@ public class tk2dAnimatedSprite : tk2dSprite
 		}
 	}
 
-	public tk2dSpriteAnimation Library { get { return library; } set { library = value; } }
+	public tk2dSpriteAnimation Library { set { library = value; } }
 	public tk2dSpriteAnimationClip CurrentClip { get { return P.clip; } }
 	public bool Playing { get { return P.playing; } }
 
@@ -282,37 +273,11 @@ public class tk2dTextMesh : MonoBehaviour
 	public int wordWrapWidth;
 	public int maxChars = 255;
 	public float LineSpacing;
-	// What the last Commit applied: the shown text (cut to maxChars, wrapped to wordWrapWidth) and settings.
-	public string committedText = "";
-	public Color committedColor = Color.white;
-	public Vector3 committedScale = Vector3.one;
-	public TextAnchor committedAnchor = TextAnchor.LowerLeft;
 
 	public virtual void Awake() { tk2dBaseSprite.AddMesh(gameObject); }
 
-	public void Commit()
-	{
-		string s = text ?? "";
-		if (s.Length > maxChars) s = s.Substring(0, maxChars);
-		if (wordWrapWidth > 0 && font != null && font.charWidth > 0) s = Wrap(s, Math.Max(1, (int)(wordWrapWidth / font.charWidth)));
-		committedText = s; committedColor = color; committedScale = scale; committedAnchor = anchor;
-	}
-
-	static string Wrap(string s, int max)
-	{
-		var lines = new List<string>();
-		foreach (var para in s.Split('\n'))
-		{
-			string cur = "";
-			foreach (var w in para.Split(' '))
-			{
-				if (cur.Length > 0 && cur.Length + 1 + w.Length > max) { lines.Add(cur); cur = w; }
-				else cur = cur.Length > 0 ? cur + " " + w : w;
-			}
-			lines.Add(cur);
-		}
-		return string.Join("\n", lines);
-	}
+	// Nothing is drawn: the settings stay as they are set.
+	public void Commit() { }
 }
 
 [Serializable]
