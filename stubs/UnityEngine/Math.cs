@@ -62,12 +62,10 @@ namespace UnityEngine
         public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime) =>
-            SmoothDamp(current, target, ref velocity, smoothTime, Mathf.Infinity, Mathf.DeltaTime);
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime, float maxSpeed, float deltaTime)
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime)
         {
             var r = new Vector3();
-            for (int i = 0; i < 3; i++) { float v = velocity[i]; r[i] = Mathf.SmoothDamp(current[i], target[i], ref v, smoothTime, maxSpeed, deltaTime); velocity[i] = v; }
+            for (int i = 0; i < 3; i++) { float v = velocity[i]; r[i] = Mathf.SmoothDamp(current[i], target[i], ref v, smoothTime); velocity[i] = v; }
             return r;
         }
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -312,11 +310,8 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float PI = (float)Math.PI;
-        public const float Infinity = float.PositiveInfinity;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-
-        internal static float DeltaTime => Time.deltaTime;
 
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Abs(float f) => Math.Abs(f);
@@ -325,7 +320,6 @@ namespace UnityEngine
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
         public static float Round(float f) => (float)Math.Round(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
-        public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1.1e-44f);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
@@ -343,23 +337,14 @@ namespace UnityEngine
             return length - Math.Abs(t - length);
         }
 
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) =>
-            SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, DeltaTime);
-
-        // Critically damped spring (approximated exponential), clamped to maxSpeed and never overshooting.
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+        // A critically damped spring toward target, settling in about smoothTime; the velocity is kept in currentVelocity.
+        // Over one frame dt the offset from target goes as (off + (v + k off) t) e^(-k t), k = 2 / smoothTime.
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
         {
-            smoothTime = Math.Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime, x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float goal = target, maxChange = maxSpeed * smoothTime;
-            float change = Clamp(current - target, -maxChange, maxChange);
-            target = current - change;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            float output = target + (change + temp) * exp;
-            if (goal - current > 0f == output > goal) { output = goal; currentVelocity = 0f; }
-            return output;
+            float k = 2f / Math.Max(smoothTime, 1e-4f), dt = Time.deltaTime, off = current - target;
+            float slope = currentVelocity + k * off, decay = (float)Math.Exp(-k * dt);
+            currentVelocity = (currentVelocity - k * slope * dt) * decay;
+            return target + (off + slope * dt) * decay;
         }
     }
 
@@ -407,11 +392,11 @@ namespace UnityEngine
         public Vector3 normal;
         public float distance;
         public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
+        // How far along the ray it meets the plane (0 for a ray along the plane); true when that is ahead of the origin.
         public bool Raycast(Ray ray, out float enter)
         {
-            float v = Vector3.Dot(ray.direction, normal), n = -Vector3.Dot(ray.origin, normal) - distance;
-            if (Mathf.Approximately(v, 0f)) { enter = 0f; return false; }
-            enter = n / v;
+            float along = Vector3.Dot(normal, ray.direction);
+            enter = along == 0f ? 0f : -(Vector3.Dot(normal, ray.origin) + distance) / along;
             return enter > 0f;
         }
     }
