@@ -143,7 +143,7 @@ public class PhysicsJobTests
         Assert.Equal(7, cells.Distinct().Count());
         // A wall on each side that no other tile shares; no anchor left.
         var sides = new[] { new Vector2(1, 0), new Vector2(-1, 0), new Vector2(0, 1), new Vector2(0, -1) };
-        Assert.Equal(cells.Sum(c => sides.Count(s => !cells.Contains(c + s))), GameObject.Find("WallsGroup").transform.childCount);
+        Assert.Equal(cells.Sum(c => sides.Count(s => !cells.Contains(c + s))), GameObject.Find("WallsGroup").transform.Cast<Transform>().Count());
         Assert.Empty(GameObject.FindGameObjectsWithTag("anchor"));
 
         Assert.Same(laid[6], lb.entryPoint);

@@ -266,7 +266,7 @@ public class PlayerJobTests
         Play.Make("a", rooms[0].transform, typeof(tk2dSprite));
         rooms[0].GetComponent<glitchedRoom>().CheckBatching();
         Play.Frames(1);
-        Assert.Equal("a", rooms[0].GetComponent<tk2dStaticSpriteBatcher>().batchedSprites.Single().name); Assert.Equal(0, rooms[0].transform.childCount);
+        Assert.Equal("a", rooms[0].GetComponent<tk2dStaticSpriteBatcher>().batchedSprites.Single().name); Assert.Equal(0, rooms[0].transform.Cast<Transform>().Count());
         var laser = Play.Make("laserStatic", rooms[2].transform, typeof(MeshRenderer)); laser.renderer.sharedMaterial = Resources.Load("Materials/Wires") as Material;
         Play.Make("mine", rooms[2].transform); Play.Make("box", rooms[2].transform, typeof(MeshRenderer));
         var g = rooms[2].GetComponent<glitchedRoom>();
@@ -282,7 +282,7 @@ public class PlayerJobTests
         Assert.False(File.Exists(file));
         mm.DestroyRooms();
         UnityEngine.Object.DestroyImmediate(GameObject.Find("Level")); mm.GenerateRandomMatrixName();
-        Assert.True(mm.transform.childCount == 0 && !mm.hasRooms && mm.name == "Matrix");
+        Assert.True(mm.transform.Cast<Transform>().Count() == 0 && !mm.hasRooms && mm.name == "Matrix");
         // matrixDelete: an edit-mode destroy removes the object's entry from allMatrices.txt, except for the root "Matrix" or in play.
         Directory.CreateDirectory(dir + "/txtMatrices"); string all = dir + "/txtMatrices/allMatrices.txt";
         File.WriteAllText(all, "m1-m2-m3-");

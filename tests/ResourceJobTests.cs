@@ -34,17 +34,17 @@ public class ResourceJobTests
         Assert.True(Until(() => (cine = GameObject.Find("CinematicManager(Clone)")) != null));
         Transform left = cine.transform.Find("Camera/Panel/AnchorLeft"), right = cine.transform.Find("Camera/Panel/AnchorRight");
         GameObject anyKey = cine.transform.Find("Camera/Panel/AnchorCenter/AnyKey").gameObject;
-        Assert.True(Until(() => left.childCount == 1));
+        Assert.True(Until(() => left.Cast<Transform>().Count() == 1));
         var first = left.Find("Intro-Panel01(Clone)");
         Assert.NotNull(first);
         Assert.False(anyKey.activeSelf);
         Input.SetAnyKey();
         Assert.True(Until(() => anyKey.activeSelf));
-        Assert.Equal(0, right.childCount);
+        Assert.Equal(0, right.Cast<Transform>().Count());
 
         Input.SetAnyKey();
         Play.Frames(13);
-        Assert.Equal(0, right.childCount);
+        Assert.Equal(0, right.Cast<Transform>().Count());
         Play.Frames(1);
         Assert.Equal(-1f, right.Find("Intro-Panel02(Clone)").localPosition.z);
         Assert.False(anyKey.activeSelf);
@@ -53,7 +53,7 @@ public class ResourceJobTests
         Input.SetAnyKey();
         Play.Frames(1);
         Assert.True(Until(() => anyKey.activeSelf));
-        Assert.Equal(2, left.childCount);
+        Assert.Equal(2, left.Cast<Transform>().Count());
         Assert.Equal(600f, first.localPosition.y, 3);
 
         Assert.True(UserInterfaceManager.isFrozen);
@@ -115,7 +115,7 @@ public class ResourceJobTests
     {
         Play.Reset();
         UserInterfaceManager.isFrozen = false;
-        var b = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Bullet"), Vector3.zero, Quaternion.LookRotation(Vector3.right));
+        var b = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Bullet"), Vector3.zero, Quaternion.Euler(0, 90, 0));
         var sprite = b.GetComponent<tk2dSprite>();
         Play.Frames(25);
         Assert.Equal(5f, b.transform.position.x, 3);
@@ -133,7 +133,7 @@ public class ResourceJobTests
         UserInterfaceManager.isFrozen = false;
         Play.Make("player-hitbox", null, typeof(BoxCollider)).transform.position = new Vector3(2, 0, 0);
         Play.Make("Wall", null, typeof(BoxCollider)).transform.position = new Vector3(4, 0, 0);
-        var b = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Bullet"), Vector3.zero, Quaternion.LookRotation(Vector3.right));
+        var b = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Bullet"), Vector3.zero, Quaternion.Euler(0, 90, 0));
         Play.Frames(15);
         Assert.True(b && GameObject.Find("impactBullet(Clone)") == null);
         Assert.True(Until(() => !b, 10));

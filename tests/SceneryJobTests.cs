@@ -176,7 +176,7 @@ public class SceneryJobTests
         var w = GameObject.Find("Weather").GetComponent<weatherMaster>();
         Play.Frames(1);
         var cloud = (Transform)GameObject.Find("Clouds").GetComponentsInChildren(typeof(Transform))[1];
-        Assert.Equal(0, GameObject.Find("Ships").transform.childCount);
+        Assert.Equal(0, GameObject.Find("Ships").transform.Cast<Transform>().Count());
         Play.Frames(5);
         var mesh = w.GetComponent<MeshFilter>().mesh;
         Assert.Equal(new Vector3(-2, -1, 0), mesh.vertices[0]);
@@ -201,7 +201,7 @@ public class SceneryJobTests
         Assert.True(cloud.position.x < x);
         Play.Frames(100);
         Assert.True(cloud == null);
-        Assert.True(GameObject.Find("Ships").transform.childCount > 0);
+        Assert.True(GameObject.Find("Ships").transform.Cast<Transform>().Count() > 0);
 
         w.selectedZone = 1;
         w.AddZone();

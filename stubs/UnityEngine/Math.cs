@@ -152,7 +152,6 @@ namespace UnityEngine
             if (r == Vector3.zero) return FromToRotation(Vector3.forward, f);
             return FromBasis(r, Vector3.Cross(f, r), f);
         }
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
         public void SetLookRotation(Vector3 view, Vector3 up) => this = LookRotation(view, up);
 
         public static Quaternion FromToRotation(Vector3 from, Vector3 to)

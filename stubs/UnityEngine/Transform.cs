@@ -28,7 +28,6 @@ namespace UnityEngine
             }
         }
         public Transform root { get { return parentRef == null ? this : parentRef.root; } }
-        public int childCount { get { return children.Count; } }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
         public bool IsChildOf(Transform p) { return this == p || (parentRef != null && parentRef.IsChildOf(p)); }
 
