@@ -266,7 +266,7 @@ public class PlayerJobTests
         Play.Make("a", rooms[0].transform, typeof(tk2dSprite));
         rooms[0].GetComponent<glitchedRoom>().CheckBatching();
         Play.Frames(1);
-        Assert.Equal("a", rooms[0].GetComponent<tk2dStaticSpriteBatcher>().batchedSprites.Single().name); Assert.Equal(0, rooms[0].transform.Cast<Transform>().Count());
+        Assert.Equal("a", rooms[0].GetComponent<tk2dStaticSpriteBatcher>().batchedSprites.Single().name); Assert.Empty(rooms[0].transform.Cast<Transform>());
         var laser = Play.Make("laserStatic", rooms[2].transform, typeof(MeshRenderer)); laser.renderer.sharedMaterial = Resources.Load("Materials/Wires") as Material;
         Play.Make("mine", rooms[2].transform); Play.Make("box", rooms[2].transform, typeof(MeshRenderer));
         var g = rooms[2].GetComponent<glitchedRoom>();

@@ -40,11 +40,11 @@ public class ResourceJobTests
         Assert.False(anyKey.activeSelf);
         Input.SetAnyKey();
         Assert.True(Until(() => anyKey.activeSelf));
-        Assert.Equal(0, right.Cast<Transform>().Count());
+        Assert.Empty(right.Cast<Transform>());
 
         Input.SetAnyKey();
         Play.Frames(13);
-        Assert.Equal(0, right.Cast<Transform>().Count());
+        Assert.Empty(right.Cast<Transform>());
         Play.Frames(1);
         Assert.Equal(-1f, right.Find("Intro-Panel02(Clone)").localPosition.z);
         Assert.False(anyKey.activeSelf);

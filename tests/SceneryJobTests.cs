@@ -176,7 +176,7 @@ public class SceneryJobTests
         var w = GameObject.Find("Weather").GetComponent<weatherMaster>();
         Play.Frames(1);
         var cloud = (Transform)GameObject.Find("Clouds").GetComponentsInChildren(typeof(Transform))[1];
-        Assert.Equal(0, GameObject.Find("Ships").transform.Cast<Transform>().Count());
+        Assert.Empty(GameObject.Find("Ships").transform.Cast<Transform>());
         Play.Frames(5);
         var mesh = w.GetComponent<MeshFilter>().mesh;
         Assert.Equal(new Vector3(-2, -1, 0), mesh.vertices[0]);
