@@ -105,9 +105,10 @@ public class SimpleCamera : MonoBehaviour
     public virtual void  ComputeVision()
     {
 
-        // This is the mesh instance created in Start. Each step below reads it back, so each
-        // rebuilt array starts from the values the previous step wrote.
+        // This is the mesh instance created in Start. Each step below writes one vertex of its
+        // array, which keeps its length so the triangles stay valid.
         Mesh mesh = ((MeshFilter)this.GetComponent(typeof(MeshFilter))).mesh;
+        Vector3[] vertices = mesh.vertices;
         // cast rays from the center lines
 
         // since linetraces are not accurate we introduce a slightly wider ray index beforehand
@@ -116,15 +117,13 @@ public class SimpleCamera : MonoBehaviour
         // fan stops at the obstacle.
         if (Physics.Raycast(this.transform.position, this.transform.forward, out hit11, 10))
         {
-            // Every branch builds a 10-element array copied from the current vertices 0 to 9. This
-            // needs at least 10 vertices in the mesh and leaves only 10 afterwards.
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], mesh.vertices[2], mesh.vertices[3], mesh.vertices[4], this.transform.InverseTransformPoint(hit11.point), mesh.vertices[6], mesh.vertices[7], mesh.vertices[8], mesh.vertices[9]};
+            vertices[5] = this.transform.InverseTransformPoint(hit11.point);
         }
         else
         {
             // On a miss, the end point is a fixed local point 10 units ahead, offset sideways by
             // ten times the ray's right factor; here that factor is 0, so the offset is 0.
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], mesh.vertices[2], mesh.vertices[3], mesh.vertices[4], new Vector3(0, 0, 10), mesh.vertices[6], mesh.vertices[7], mesh.vertices[8], mesh.vertices[9]};
+            vertices[5] = new Vector3(0, 0, 10);
 
         }
 
@@ -135,11 +134,11 @@ public class SimpleCamera : MonoBehaviour
         // uses a matching -0.5 sideways offset at 10 forward.
         if (Physics.Raycast(this.transform.position, this.transform.forward - 0.05f * this.transform.right, out hit10, 10))
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], mesh.vertices[2], mesh.vertices[3], this.transform.InverseTransformPoint(hit10.point), mesh.vertices[5], mesh.vertices[6], mesh.vertices[7], mesh.vertices[8], mesh.vertices[9]};
+            vertices[4] = this.transform.InverseTransformPoint(hit10.point);
         }
         else
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], mesh.vertices[2], mesh.vertices[3], new Vector3(-0.5f, 0f, 10), mesh.vertices[5], mesh.vertices[6], mesh.vertices[7], mesh.vertices[8], mesh.vertices[9]};
+            vertices[4] = new Vector3(-0.5f, 0f, 10);
 
         }
 
@@ -149,11 +148,11 @@ public class SimpleCamera : MonoBehaviour
         // Tilt of 0.1 toward the left; the miss point is x = -1.
         if (Physics.Raycast(this.transform.position, this.transform.forward - 0.1f * this.transform.right, out hit9, 10))
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], mesh.vertices[2], this.transform.InverseTransformPoint(hit9.point), mesh.vertices[4], mesh.vertices[5], mesh.vertices[6], mesh.vertices[7], mesh.vertices[8], mesh.vertices[9]};
+            vertices[3] = this.transform.InverseTransformPoint(hit9.point);
         }
         else
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], mesh.vertices[2], new Vector3(-1f, 0f, 10), mesh.vertices[4], mesh.vertices[5], mesh.vertices[6], mesh.vertices[7], mesh.vertices[8], mesh.vertices[9]};
+            vertices[3] = new Vector3(-1f, 0f, 10);
 
         }
 
@@ -163,11 +162,11 @@ public class SimpleCamera : MonoBehaviour
         // Tilt of 0.15 toward the left; the miss point is x = -1.5.
         if (Physics.Raycast(this.transform.position, this.transform.forward - 0.15f * this.transform.right, out hit8, 10))
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], this.transform.InverseTransformPoint(hit8.point), mesh.vertices[3], mesh.vertices[4], mesh.vertices[5], mesh.vertices[6], mesh.vertices[7], mesh.vertices[8], mesh.vertices[9]};
+            vertices[2] = this.transform.InverseTransformPoint(hit8.point);
         }
         else
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], new Vector3(-1.5f, 0f, 10), mesh.vertices[3], mesh.vertices[4], mesh.vertices[5], mesh.vertices[6], mesh.vertices[7], mesh.vertices[8], mesh.vertices[9]};
+            vertices[2] = new Vector3(-1.5f, 0f, 10);
 
         }
         // since linetraces are not accurate we introduce a slightly wider ray index
@@ -176,11 +175,11 @@ public class SimpleCamera : MonoBehaviour
         // Widest left ray, with a tilt of 0.2. It writes vertex 1.
         if (Physics.Raycast(this.transform.position, this.transform.forward - 0.2f * this.transform.right, out hit7, 10))
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], this.transform.InverseTransformPoint(hit7.point), mesh.vertices[2], mesh.vertices[3], mesh.vertices[4], mesh.vertices[5], mesh.vertices[6], mesh.vertices[7], mesh.vertices[8], mesh.vertices[9]};
+            vertices[1] = this.transform.InverseTransformPoint(hit7.point);
         }
         else
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], new Vector3(-2f, 0f, 10), mesh.vertices[2], mesh.vertices[3], mesh.vertices[4], mesh.vertices[5], mesh.vertices[6], mesh.vertices[7], mesh.vertices[8], mesh.vertices[9]};
+            vertices[1] = new Vector3(-2f, 0f, 10);
 
         }
 
@@ -193,11 +192,11 @@ public class SimpleCamera : MonoBehaviour
         // = 0.5.
         if (Physics.Raycast(this.transform.position, this.transform.forward + 0.05f * this.transform.right, out hit12, 10))
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], mesh.vertices[2], mesh.vertices[3], mesh.vertices[4], mesh.vertices[5], this.transform.InverseTransformPoint(hit12.point), mesh.vertices[7], mesh.vertices[8], mesh.vertices[9]};
+            vertices[6] = this.transform.InverseTransformPoint(hit12.point);
         }
         else
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], mesh.vertices[2], mesh.vertices[3], mesh.vertices[4], mesh.vertices[5], new Vector3(0.5f, 0f, 10), mesh.vertices[7], mesh.vertices[8], mesh.vertices[9]};
+            vertices[6] = new Vector3(0.5f, 0f, 10);
 
         }
 
@@ -208,11 +207,11 @@ public class SimpleCamera : MonoBehaviour
         // Tilt of +0.1; the miss point is x = 1.
         if (Physics.Raycast(this.transform.position, this.transform.forward + 0.1f * this.transform.right, out hit13, 10))
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], mesh.vertices[2], mesh.vertices[3], mesh.vertices[4], mesh.vertices[5], mesh.vertices[6], this.transform.InverseTransformPoint(hit13.point), mesh.vertices[8], mesh.vertices[9]};
+            vertices[7] = this.transform.InverseTransformPoint(hit13.point);
         }
         else
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], mesh.vertices[2], mesh.vertices[3], mesh.vertices[4], mesh.vertices[5], mesh.vertices[6], new Vector3(1f, 0f, 10), mesh.vertices[8], mesh.vertices[9]};
+            vertices[7] = new Vector3(1f, 0f, 10);
         }
 
 
@@ -222,27 +221,28 @@ public class SimpleCamera : MonoBehaviour
         // Tilt of +0.15; the miss point is x = 1.5.
         if (Physics.Raycast(this.transform.position, this.transform.forward + 0.15f * this.transform.right, out hit14, 10))
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], mesh.vertices[2], mesh.vertices[3], mesh.vertices[4], mesh.vertices[5], mesh.vertices[6], mesh.vertices[7], this.transform.InverseTransformPoint(hit14.point), mesh.vertices[9]};
+            vertices[8] = this.transform.InverseTransformPoint(hit14.point);
         }
         else
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], mesh.vertices[2], mesh.vertices[3], mesh.vertices[4], mesh.vertices[5], mesh.vertices[6], mesh.vertices[7], new Vector3(1.5f, 0f, 10), mesh.vertices[9]};
+            vertices[8] = new Vector3(1.5f, 0f, 10);
 
         }
 
         // since linetraces are not accurate we introduce a slightly wider ray index
 
         RaycastHit hit15 = new RaycastHit();
-        // Widest right ray, with a tilt of 0.2. It writes vertex 9, the last slot of the array.
+        // Widest right ray, with a tilt of 0.2. It writes vertex 9.
         if (Physics.Raycast(this.transform.position, this.transform.forward + 0.2f * this.transform.right, out hit15, 10))
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], mesh.vertices[2], mesh.vertices[3], mesh.vertices[4], mesh.vertices[5], mesh.vertices[6], mesh.vertices[7], mesh.vertices[8], this.transform.InverseTransformPoint(hit15.point)};
+            vertices[9] = this.transform.InverseTransformPoint(hit15.point);
         }
         else
         {
-            mesh.vertices = new Vector3[]{mesh.vertices[0], mesh.vertices[1], mesh.vertices[2], mesh.vertices[3], mesh.vertices[4], mesh.vertices[5], mesh.vertices[6], mesh.vertices[7], mesh.vertices[8], new Vector3(2f, 0f, 10)};
+            vertices[9] = new Vector3(2f, 0f, 10);
 
         }
+        mesh.vertices = vertices;
 
 
 

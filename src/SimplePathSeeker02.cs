@@ -124,9 +124,9 @@ public class SimplePathSeeker02 : MonoBehaviour
 	
 	public virtual void AvoidWall ()
 	{
-		// Keeps the target in 0..<360. Targets below 0 or at 360 and above reset to 0.
+		// Keeps the target in 0..<360: 360 wraps to 0 and -90 to 270.
 		if (targetRotation == 360 || targetRotation > 360 || targetRotation < 0) {
-			targetRotation = 0;
+			targetRotation = Mathf.Repeat(targetRotation, 360);
 		}
 		if ((Mathf.Round(transform.eulerAngles.y) != targetRotation)) {
 			// Turns the way randomDir chose when the target was set: under 0.5 counter-clockwise

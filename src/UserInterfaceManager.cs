@@ -470,7 +470,7 @@ public class UserInterfaceManager : MonoBehaviour
 		uiSettings.useMouse = false;
 		uiSettings.useController = false;
 		
-		lockMenuButtons = false;
+		lockMenuButtons = true;
 	}
 	
 	//-------------------------------------------------

@@ -15,17 +15,17 @@ public class camControls : MonoBehaviour {
 	
 	public void Update () 
 	{
+		if (Input.GetMouseButtonDown (0)) 
+		{
+			startPos = (int)Input.mousePosition.y;
+		}
+		if (Input.GetMouseButtonUp (0)) 
+		{
+			currentCamRot = (int)this.transform.eulerAngles.y;
+		}
 		// Drags only count where the pointer is beyond x = 400 pixels.
 		if (Input.mousePosition.x > 400) 
 		{
-			if (Input.GetMouseButtonDown (0)) 
-			{
-				startPos = (int)Input.mousePosition.y;
-			}
-			if (Input.GetMouseButtonUp (0)) 
-			{
-				currentCamRot = (int)this.transform.eulerAngles.y;
-			}
 			if (Input.GetMouseButton (0))
 			{
 				normMousePos = (int)(Input.mousePosition.y - startPos); 

@@ -149,10 +149,10 @@ public class cameraSystem : MonoBehaviour{
 		// Layers follow 0.1, 0.2, 0.3 and 0.5 of the camera's x, so a 10-unit pan moves BG1 by 1
 		// and BG4 by 5.
 		float camPos = gameCam.transform.position.x-player.transform.position.x;
-		bg1Offset = camPos*0.1f-bg1.position.x;
-		bg2Offset = camPos*0.2f-bg2.position.x;
-		bg3Offset = camPos*0.3f-bg3.position.x;
-		bg4Offset = camPos*0.5f-bg4.position.x;
+		bg1Offset = bg1.position.x-camPos*0.1f;
+		bg2Offset = bg2.position.x-camPos*0.2f;
+		bg3Offset = bg3.position.x-camPos*0.3f;
+		bg4Offset = bg4.position.x-camPos*0.5f;
 		#endregion
 		
 		camSizes = maxCamSize;

@@ -217,8 +217,7 @@ public class droneLaser : MonoBehaviour
 			
 			float tmpY = 0;
 			Vector3 localBlPos = laserBlast.localPosition;
-			// On a miss this sets z rather than y, so the blast keeps its last y offset.
-			localBlPos.z = tmpY;
+			localBlPos.y = tmpY;
 			laserBlast.localPosition = localBlPos;
 			
 		}

@@ -67,7 +67,7 @@ public class dynamicsSpritesBG : MonoBehaviour
 	
 	public virtual System.Collections.IEnumerator Main () {
 		if (spawnClouds)
-			yield return StartCoroutine_Auto(SpawnCloud());
+			StartCoroutine_Auto(SpawnCloud());
 		if (spawnShips)
 			yield return StartCoroutine_Auto(SpawnShip());	
 	}

@@ -51,9 +51,8 @@ public class glitchedRoom : MonoBehaviour
 			if (renderer)
 			{
 				staticsOriginalMat = renderer.sharedMaterial;
-				// The loaded material is shared by every room, so each room's SetTexture replaces
-				// the texture for all rooms using it.
-				staticsGlitchMat = Resources.Load("Materials/BoxSoftClip-Statics") as Material;
+				// Each room takes its own copy of the loaded material, so each keeps its own texture.
+				staticsGlitchMat = new Material(Resources.Load("Materials/BoxSoftClip-Statics") as Material);
 				Texture texture;
 				texture = staticsOriginalMat.GetTexture("_MainTex");
 				staticsGlitchMat.SetTexture("_MainTex", texture);
@@ -98,6 +97,8 @@ public class glitchedRoom : MonoBehaviour
 		}
 		// Read before the wait so CatchDynamics builds its clip box from the parent's matrixBox.
 		matrixClipBox = ((matrixManager)(object)transform.parent.GetComponent(typeof(matrixManager))).matrixBox;
+		// The copy misses the clip box that matrixManager sets on the loaded material.
+		if (staticsGlitchMat) staticsGlitchMat.SetVector("_ClipBox", new Vector4(matrixClipBox.x, matrixClipBox.y, matrixClipBox.z - 1, matrixClipBox.w - 1));
 		// CatchDynamics waits three seconds after Start before gathering children.
 		yield return new WaitForSeconds(3f);
 		CatchDynamics();

@@ -160,7 +160,7 @@ public class matrixConnection : MonoBehaviour {
 		
 		// The player is placed 0.21 above the connector at z 0.05.
 		if (!yPosOnly) newPos = new Vector3(transform.position.x, transform.position.y + 0.21f, 0.05f);
-		else newPos = new Vector3(transform.position.x, transform.position.y + 0.21f, 0.05f);
+		else newPos = new Vector3(playerPos.x, transform.position.y + 0.21f, 0.05f);
 		
 		while (timer <= 1){
 			// Multiplying by 6 makes the move take about a sixth of a second. The last step can
@@ -218,9 +218,10 @@ public class matrixConnection : MonoBehaviour {
 	IEnumerator CreateWireMesh(){
 		//Before we do anything, we check if the user defined a renderer, and if not, we create one:
 		if (!renderer){
-			meshFilter = (MeshFilter)gameObject.AddComponent(typeof(MeshFilter));
+			gameObject.AddComponent(typeof(MeshFilter));
 			gameObject.AddComponent(typeof(MeshRenderer));
 		}
+		meshFilter = (MeshFilter)GetComponent(typeof(MeshFilter));
 		
 		//Load both materials (it's always good to have them loaded in memory, you should avoid runtime reads).
 		normalMat = (Material) Resources.Load("Materials/Wires");

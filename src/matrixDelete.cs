@@ -32,14 +32,14 @@ public class matrixDelete : MonoBehaviour {
 		string[] Rooms = SRString.Split(new char[] {'-'});
 		
 		UnityScript.Lang.Array newArray = new UnityScript.Lang.Array((IEnumerable)Rooms);
+		// Drops that empty last entry, so the rewrite does not add an extra '-'.
+		newArray.Pop();
 		
 		for(var i = 0; i < newArray.length; i++)
 		{
 			if((newArray[i] as string) == gameObject.name)
 			{
 				newArray.RemoveAt(i);
-				// Drops that empty last entry, so the rewrite does not add an extra '-'.
-				newArray.Pop();
 				break;
 			}
 		}

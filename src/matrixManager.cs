@@ -717,7 +717,7 @@ public class matrixManager : MonoBehaviour
 				yield return null;
 			}
 		}
-		roomsArray = (GameObject[])tempArray.ToBuiltin(typeof(GameObject));
+		roomsArray = (GameObject[])SortToBuiltinGO(tempArray);
 		GenerateRandomMatrixName();
 		hasRooms = true;
 	}

@@ -44,7 +44,8 @@ public class mineScript : MonoBehaviour {
 	}
 	
 	public virtual void OnTriggerEnter ( Collider other ) {		
-		// Expects the entering collider to be a child of the player object.
+		// Only the player's hitbox, a child of the player object, sets the mine off.
+		if(other.tag != "playerTarget") return;
 		player = other.transform.parent.gameObject;
 		near = true;
 		animSprite.Play("mine-bip");

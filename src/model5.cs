@@ -550,9 +550,11 @@ public class model5 : MonoBehaviour
 			RaycastHit hit = new RaycastHit();
 			Vector3 startRay = visionTr.position + dir;
 			shootLaser.transform.position = startRay;
-			// The laser tip moves 50 units per second. Each frame, only the last 1-unit segment is
-			// raycast, so hits are checked along the whole path without a full-length cast.
+			// The laser tip moves 50 units per second. Each frame, only the segment the tip covered
+			// (at least 1 unit) is raycast, so hits are checked along the whole path without a
+			// full-length cast.
 			dist += Time.deltaTime * 50;
+			float covered = Mathf.Max(1, Time.deltaTime * 50);
 			var tmp = dist * 2; var scala = shootLaser.scale; scala.x = tmp; shootLaser.scale = scala;
 			Debug.DrawRay(startRay + dir * (dist - 1), dir, Color.red);
 			// Fully opaque up to 2×viewLength, it then fades to 0 at 3×viewLength, where the shot
@@ -571,7 +573,7 @@ public class model5 : MonoBehaviour
 				yield break;
 			}
 
-			if (Physics.Raycast(startRay + dir * (dist - 1), dir, out hit, 1, viewMasks.value))
+			if (Physics.Raycast(startRay + dir * (dist - covered), dir, out hit, covered, viewMasks.value))
 			{
 				shootLaser.renderer.enabled = false;
 				shootParticle.transform.parent = transform;

@@ -68,7 +68,7 @@ public class monologueNPC : MonoBehaviour
 		Gizmos.DrawSphere(fromHere,0.3f);
 
 		//COLLIDER
-		if(this.transform.collider)
+		if(this.GetComponent(typeof(SphereCollider)))
 		{
 			col = this.GetComponent(typeof(SphereCollider)) as SphereCollider;
 			
@@ -109,14 +109,16 @@ public class monologueNPC : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Any collider entering the trigger counts. Update then decides the fade direction from the
-	/// player's distance alone.
+	/// Any collider entering the trigger counts, once Start has found the bubble. Update then
+	/// decides the fade direction from the player's distance alone.
 	/// </summary>
 	public void OnTriggerEnter(Collider other)
 	{
+		if(!bubble) return;
 		playerNear = true;
 		// This moves the shared bubble to this NPC's offset and gives it this NPC's colours, whose
 		// alpha is 0, so the fade starts invisible.
+		lerpFactor = 0;
 		bubble.position = new Vector3(thisTransform.position.x + offsetDial.x, thisTransform.position.y + offsetDial.y, bubble.position.z); 
 		bubbleTextMesh.text = text;
 		bubbleTextMesh.color = textColor;

@@ -39,8 +39,9 @@ public class neonTextScript : MonoBehaviour //Inherits from MonoBehaviour
                 else
                 {
                     lightSprite.color = lightColor;
-                    // Resetting these makes the next Typewriter start from the first character
-                    // with no delay.
+                    // Stopping the running Typewriter and resetting these makes the next one
+                    // start alone from the first character with no delay.
+                    StopAllCoroutines();
                     offset = 0;
                     nextChar = 0;
                     textmesh.Commit();

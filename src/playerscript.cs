@@ -42,6 +42,7 @@ public class playerscript : MonoBehaviour {
     private Vector3 moveDirection = Vector3.zero;
     private float fakeGrav;
     private Vector3 normalAlignVelocity = Vector3.zero;
+    private Vector3 spriteOffsetVelocity = Vector3.zero;
     private Vector3 nextClimbPos = Vector3.zero;
     private bool grabbing = false;
     private bool canGrab = true;
@@ -404,7 +405,7 @@ public class playerscript : MonoBehaviour {
                     inputLerp = hit.normal;
                 }
                 spriteAnim.transform.up = Vector3.SmoothDamp(spriteAnim.transform.up, inputLerp, ref normalAlignVelocity, 0.02f);
-                spriteAnim.transform.localPosition = Vector3.SmoothDamp(spriteAnim.transform.localPosition, new Vector3(0, -0.72f, 0), ref normalAlignVelocity, 0.02f);
+                spriteAnim.transform.localPosition = Vector3.SmoothDamp(spriteAnim.transform.localPosition, new Vector3(0, -0.72f, 0), ref spriteOffsetVelocity, 0.02f);
                 fakeGrav = -6;
             } else {
                 spriteAnim.transform.up = Vector3.SmoothDamp(spriteAnim.transform.up, Vector3.up, ref normalAlignVelocity, 0.02f);

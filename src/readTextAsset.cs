@@ -25,6 +25,7 @@ public class readTextAsset : MonoBehaviour {
 		// Reads from txtMatrices, while Write saves to Matrices.
 		StreamReader SR = new StreamReader(Application.dataPath + "/txtMatrices/" + all.name + ".txt");
 		string SRString = SR.ReadToEnd();
+		SR.Close();
 		// Every line, including the last, must be "x/y". A blank line or one with no '/' fails to
 		// parse.
 		string[] Rooms = SRString.Split(new char[] {'\n'});

@@ -28,7 +28,7 @@ public class splinedSprite : MonoBehaviour {
 			return;
 		
 		Gizmos.DrawSphere(transform.position, 0.2f);
-		if (steps == null)
+		if (steps == null || steps.Length == 0)
 			return;
 		Gizmos.DrawSphere(steps[steps.Length-1], 0.2f);
 		

@@ -61,13 +61,13 @@ public class t : MonoBehaviour
 
     public virtual void DropPlayer()
     {
-        Transform player = GameObject.FindGameObjectWithTag("Player").transform;
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
         if (!player)
         {
             return;
         }
         // Unparents the player, reactivates it and makes it the camera target again.
-        player.parent = null;
+        player.transform.parent = null;
         playerscript.isActive = true;
         cameraSystem.target = GameObject.FindGameObjectWithTag("Player").transform;
     }

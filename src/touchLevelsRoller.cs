@@ -31,6 +31,7 @@ public class touchLevelsRoller : MonoBehaviour{
 			// Positions are stored as fractions of screen height, so drag distance is
 			// resolution-independent; dragging 270 px on a 1080 px screen moves the anchor 0.25.
 			startPos = gesture.position.y/Screen.height;
+			touchPos = startPos;
 		}
 	}
 	public void  On_TouchDown ( Gesture gesture  ){

@@ -33,7 +33,7 @@ public class PhysicsJobTests
         Assert.True(mesh.vertices.Length == 32 && (mesh.vertices[31] - new Vector3(4f, 0, 6.928f)).magnitude < 1e-3f);
         // Sent as the host's "send" would: nothing in src/ calls it.
         cam.SendMessage("ComputeVision");
-        Assert.Equal(10, mesh.vertices.Length);
+        Assert.True(mesh.vertices.Length == 32 && mesh.triangles.Max() == 31);
         Assert.InRange(mesh.vertices[5].z, 3.4f, 3.6f);
         Assert.True(mesh.vertices[9] == new Vector3(2, 0, 10) && mesh.vertices[1] == new Vector3(-2, 0, 10));
 
@@ -184,11 +184,16 @@ public class PhysicsJobTests
         Input.mousePosition = new Vector3(500, 150, 0);
         Play.Frames(1);
         float dragged = Yaw(cam);
+        // Released and pressed again left of x 400, then dragged back onto the right side.
+        Input.mousePosition = new Vector3(300, 150, 0);
         Input.SetButton("mouse0", false);
         Play.Frames(1);
         Input.mousePosition = new Vector3(300, 0, 0);
         Input.SetButton("mouse0", true);
         Play.Frames(2);
+        Assert.Equal(50f, Yaw(cam), 0);
+        Input.mousePosition = new Vector3(500, 0, 0);
+        Play.Frames(1);
         Input.mousePosition = Vector3.zero;
         Assert.Equal(50f, dragged, 3);
         Assert.Equal(50f, Yaw(cam), 0);

@@ -186,6 +186,7 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
         public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
+        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { StartCoroutine(Repeat(methodName, time, repeatRate)); }
         IEnumerator Repeat(string methodName, float time, float repeatRate)
         {
@@ -264,8 +265,9 @@ namespace UnityEngine
         {
             if (g.isTemplate) return;
             if (nowActive) { AwakeHierarchy(g); return; }
-            foreach (var b in Behaviours(g)) coroutines.RemoveAll(c => c.owner == b);
+            foreach (var b in Behaviours(g)) StopCoroutines(b);
         }
+        internal static void StopCoroutines(MonoBehaviour b) { coroutines.RemoveAll(c => c.owner == b); }
         static IEnumerable<MonoBehaviour> Behaviours(GameObject g)
         {
             return g.GetComponentsInChildren(typeof(MonoBehaviour), true).Cast<MonoBehaviour>();
