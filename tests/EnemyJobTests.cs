@@ -126,6 +126,19 @@ public class EnemyJobTests
     }
 
     [Fact]
+    public void Model5LaserHitsThePlayerAtALowFrameRate()
+    {
+        var g = Guard("model5");
+        var m = g.GetComponent<model5>();
+        Until(() => m.state == model5State.Walk && g.transform.right.x < 0);
+        Engine.step = 0.05f; // the tip moves 2.5 units a frame
+        Put(g.transform.position.x - 4.5f);
+        Until(() => m.shootLaser.renderer.enabled);
+        Until(() => !m.shootLaser.renderer.enabled);
+        Assert.True(playerscript.isDead);
+    }
+
+    [Fact]
     public void Model5IsElectrocutedFromJustBehindSleepsWakesAndPunchesClose()
     {
         var g = Guard("model5");

@@ -145,6 +145,13 @@ public class HazardJobTests
         var mine = GameObject.Find("mine");
         var a = mine.GetComponent<tk2dSpriteAnimator>();
         Assert.True(a.IsPlaying("mine-idle"));
+        // Anything but the player's hitbox passing through leaves it idle.
+        var rock = Play.Make("Rock", new GameObject("Cart").transform, typeof(SphereCollider), typeof(Rigidbody));
+        rock.rigidbody.isKinematic = true;
+        Play.Frames(2);
+        rock.transform.position = Vector3.up * 50;
+        Play.Frames(1);
+        Assert.True(a.IsPlaying("mine-idle"));
         player.transform.position = new Vector3(1.2f, 0.7f, 0.05f);
         Play.Frames(5);
         Assert.True(a.IsPlaying("mine-bip"));

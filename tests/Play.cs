@@ -25,6 +25,7 @@ static class Play
         Input.Reset();
         Debug.onLog = null;
         Gizmos.drawn.Clear();
+        Engine.step = 0.02f;
         Time.timeScale = 1f;
         Time.time = 0f;
         Application.isPlaying = true;
