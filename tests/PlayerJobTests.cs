@@ -204,8 +204,19 @@ public class PlayerJobTests
         Assert.Same(mm.gameObject, virtualCursorManager.currentMatrix); Assert.Same(con.transform, virtualCursorManager.currentMatrixConnector);
         Assert.Equal(new Vector3(65, 6, 0), virtualCursorManager.currentMatrixCenter.transform.position);
         Assert.Equal(0.1f, mm.renderer.sharedMaterial.GetColor("_Color").a, 3); Assert.Equal(8, mm.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+        // On the same matrix: two rooms with textures of their own, and a connector that brings its own renderer.
+        var texs = new[] { new Texture { name = "tex-a" }, new Texture { name = "tex-b" } }; var rooms = new Renderer[2];
+        for (int i = 0; i < 2; i++)
+        {
+            rooms[i] = Play.Make("room-c" + (i + 2) + "r0", mm.transform, typeof(MeshFilter), typeof(MeshRenderer)).renderer;
+            rooms[i].sharedMaterial = new Material(Shader.Find("tk2d/BlendVertexColor")); rooms[i].sharedMaterial.SetTexture("_MainTex", texs[i]); rooms[i].gameObject.AddComponent<glitchedRoom>();
+        }
+        var con2 = Play.Make("Connector2", null, typeof(MeshFilter), typeof(MeshRenderer), typeof(matrixConnection)).GetComponent<matrixConnection>();
+        con2.associateMatrix = mm.gameObject; con2.splines = new[] { new Vector2(3, 3) }; Play.Frames(5);
         levelManager.glitchMode = true; Play.Frames(15);
         Assert.True(con.transform.Find("backlight").gameObject.activeSelf); Assert.Equal(0.8f, wires.mesh.colors[0].a, 3);
+        Assert.Equal(0.8f, con2.GetComponent<MeshFilter>().mesh.colors[0].a, 3);
+        Assert.All(rooms, r => Assert.Equal("BoxSoftClip-Statics", r.sharedMaterial.name)); Assert.Equal(texs, rooms.Select(r => r.sharedMaterial.GetTexture("_MainTex")));
         levelManager.glitchMode = false; Play.Frames(15);
         Assert.False(con.transform.Find("backlight").gameObject.activeSelf); Assert.Same(normal, wires.mesh);
         // Leaving clears the matrix and hides its zone.
@@ -283,12 +294,15 @@ public class PlayerJobTests
         mm.DestroyRooms();
         UnityEngine.Object.DestroyImmediate(GameObject.Find("Level")); mm.GenerateRandomMatrixName();
         Assert.True(mm.transform.Cast<Transform>().Count() == 0 && !mm.hasRooms && mm.name == "Matrix");
-        // matrixDelete: an edit-mode destroy removes the object's entry from allMatrices.txt, except for the root "Matrix" or in play.
+        // Past ten columns roomsArray still follows name order, the order Write saves and LoadMatrixChanges reads.
+        mm.numberOfCols = 11; mm.numberOfRows = 1; mm.StartCoroutine(mm.GenerateRooms()); Play.Frames(12);
+        Assert.Equal(Enumerable.Range(0, 11).Select(c => "room-c" + c + "r0").OrderBy(n => n, StringComparer.Ordinal), mm.roomsArray.Select(r => r.name));
+        // matrixDelete: an edit-mode destroy removes the object's entry from allMatrices.txt, except for the root "Matrix" or in play; an unlisted name changes nothing.
         Directory.CreateDirectory(dir + "/txtMatrices"); string all = dir + "/txtMatrices/allMatrices.txt";
         File.WriteAllText(all, "m1-m2-m3-");
         UnityEngine.Object.DestroyImmediate(Play.Make("m1", null, typeof(matrixDelete)));
         Application.isPlaying = false; Application.isEditor = true;
-        foreach (var n in new[] { "Matrix", "m2" }) UnityEngine.Object.DestroyImmediate(Play.Make(n, null, typeof(matrixDelete)));
+        foreach (var n in new[] { "Matrix", "m2", "m9" }) UnityEngine.Object.DestroyImmediate(Play.Make(n, null, typeof(matrixDelete)));
         Application.isPlaying = true;
         Assert.Equal("m1-m3-", File.ReadAllText(all));
         // readTextAsset reads txtMatrices/<all>.txt and writes, deletes Matrices/<writeTextAsset>.txt and the folder.

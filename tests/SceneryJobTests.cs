@@ -59,7 +59,12 @@ public class SceneryJobTests
         Scene("<GameObject name='NpcFr' position='2,0.8,0'><monologueNPC french='Salut' english='Hi' offsetDial='0,1'/></GameObject>"
             + "<GameObject name='Pop' position='-4,0.8,0'><SphereCollider isTrigger='true'/><simpleTextPop citizenSpeach='guard'/></GameObject>");
         GameObject.Find("NpcFr").GetComponent<monologueNPC>().SetUpNPC();
-        Play.Frames(55);
+        // Walked into before its first second is over, the NPC has no bubble yet and lets the visit pass.
+        var log = new List<string>();
+        Debug.onLog = log.Add;
+        Put(player, 1.9f, 2);
+        Put(player, -5.5f, 53);
+        Assert.Empty(log);
         PlayerPrefs.SetString("Language", "English");
         Scene("<GameObject name='NpcEn' position='3.2,0.8,0'><monologueNPC french='Salut' english='Hi' offsetDial='0,1'/></GameObject>");
         GameObject.Find("NpcEn").GetComponent<monologueNPC>().SetUpNPC();
@@ -68,6 +73,10 @@ public class SceneryJobTests
         Assert.Equal("Salut", text.text);
         Assert.Equal(1f, text.color.a);
         Assert.Equal(1.9f, bubble.position.y, 3);
+        // A second body walking in after the fade shows the bubble again.
+        Play.Make("Walker", null, typeof(BoxCollider)).transform.position = new Vector3(2f, 0.8f, 0f);
+        Play.Frames(15);
+        Assert.Equal(1f, text.color.a);
         Put(player, 3.3f, 15);
         Assert.Equal("Hi", text.text);
         var pop = GameObject.Find("Pop");
@@ -93,6 +102,10 @@ public class SceneryJobTests
         Play.Frames(10);
         string typed = neon.GetComponent<tk2dTextMesh>().text;
         Assert.True(typed.Length > 2 && typed.Length < 8 && "MATRIX HOTEL".StartsWith(typed), typed);
+        // Switched off and on again mid-line, it types the line afresh, once.
+        levelManager.glitchMode = false;
+        Play.Frames(1);
+        levelManager.glitchMode = true;
         Play.Frames(40);
         Assert.Equal("MATRIX HOTEL", neon.GetComponent<tk2dTextMesh>().text);
     }
@@ -142,6 +155,14 @@ public class SceneryJobTests
         levelManager.glitchMode = true;
         var shaken = Enumerable.Range(0, 10).Select(i => { Play.Frames(1); return cam.transform.position; }).ToArray();
         Assert.Contains(shaken, p => p != still && (p - still).magnitude < 0.06f);
+
+        // A layer placed at x 5 follows 0.1 of the camera's x, less 0.1 of the 5.5 the camera starts (x 0) right of the player (x -5.5).
+        Reset(null);
+        Prefab.LoadScene(level);
+        var placed = GameObject.Find("BG1").transform;
+        placed.position = new Vector3(5f, 0f, 20f);
+        Play.Frames(10);
+        Assert.Equal(5f - 0.1f * 5.5f + 0.1f * Camera.main.transform.position.x, placed.position.x, 3);
     }
 
     [Fact]
@@ -169,6 +190,7 @@ public class SceneryJobTests
             + "<GameObject name='Weather' position='2,1,0'><weatherMaster weatherZones='0,0,2,3;5,1,1,1' weatherPoints='1,1;4,2'/></GameObject>"
             + "<GameObject name='Clouds' position='-15.9,0,5'><dynamicsSpritesBG spawnClouds='true' spawnTimeInSec='0.5'/></GameObject>"
             + "<GameObject name='Ships' position='20,0,5'><dynamicsSpritesBG spawnShips='true' spawnTimeInSec='0.5'/></GameObject>"
+            + "<GameObject name='Both' position='20,20,5'><dynamicsSpritesBG spawnClouds='true' spawnShips='true' spawnTimeInSec='0.5'/></GameObject>"
             + "<GameObject name='Fog'><fog fogSubObjs='/Fog/A;/Fog/B'/><GameObject name='A'><tk2dSprite/></GameObject><GameObject name='B'><tk2dSprite/></GameObject>"
             + "<GameObject name='fog-show' position='0,-10,0'><BoxCollider isTrigger='true'/><fogTrigger/></GameObject>"
             + "<GameObject name='fog-hide' position='5,-10,0'><BoxCollider isTrigger='true'/><fogTrigger/></GameObject></GameObject>"
@@ -202,6 +224,7 @@ public class SceneryJobTests
         Play.Frames(100);
         Assert.True(cloud == null);
         Assert.True(GameObject.Find("Ships").transform.Cast<Transform>().Count() > 0);
+        Assert.Contains("Env00-ship00(Clone)", GameObject.Find("Both").transform.Cast<Transform>().Select(c => c.name));
 
         w.selectedZone = 1;
         w.AddZone();
@@ -267,7 +290,7 @@ public class SceneryJobTests
         Prefab.LoadScene(level);
         Scene("<GameObject name='Npc' position='-3,1,2'><monologueNPC offsetDial='0,1'/></GameObject>"
             + "<GameObject name='Weather'><weatherMaster weatherZones='0,0,2,3' weatherPoints='1,1' selectedZone='0'/></GameObject>"
-            + "<GameObject name='Target' tag='playerTarget' position='0,-2,0'/><GameObject name='Spline' position='0,3,0'><splinedSprite/></GameObject>"
+            + "<GameObject name='Target' tag='playerTarget' position='0,-2,0'/><GameObject name='Spline' position='0,3,0'><splinedSprite steps=''/></GameObject>"
             + "<GameObject name='Drone' position='0,3,0'><droneLaser xPosMin='-2' xPosMax='2' movingLookDir='0,-1,0'/>"
             + "<GameObject name='droneLaser'><tk2dSprite/></GameObject><GameObject name='droneBlast'/></GameObject>");
         var npc = GameObject.Find("Npc").GetComponent<monologueNPC>();
@@ -296,6 +319,7 @@ public class SceneryJobTests
         Assert.Equal("WireCube (35.0, 5.0, 0.0) (90.0, 20.0, 1.0) RGBA(1.000, 1.000, 1.000, 1.000)", drawn["levelManager"][0]);
         Assert.Equal("WireSphere (-3.0, 1.0, 0.0) 0.5 RGBA(1.000, 1.000, 1.000, 0.400)", drawn["monologueNPC"][2]);
         Assert.Equal(4, drawn["enemySpawn"].Count);
+        Assert.StartsWith("Sphere (0.0, 3.0, 0.0) 0.2 ", Assert.Single(drawn["splinedSprite"]));
         Assert.Equal("Sphere (0.0, -2.0, 0.0) 0.25 RGBA(1.000, 0.000, 0.000, 1.000)", drawn["droneLaser"].Last());
     }
 }
