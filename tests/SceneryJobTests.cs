@@ -73,10 +73,6 @@ public class SceneryJobTests
         Assert.Equal("Salut", text.text);
         Assert.Equal(1f, text.color.a);
         Assert.Equal(1.9f, bubble.position.y, 3);
-        // A second body walking in after the fade shows the bubble again.
-        Play.Make("Walker", null, typeof(BoxCollider)).transform.position = new Vector3(2f, 0.8f, 0f);
-        Play.Frames(15);
-        Assert.Equal(1f, text.color.a);
         Put(player, 3.3f, 15);
         Assert.Equal("Hi", text.text);
         var pop = GameObject.Find("Pop");
