@@ -48,7 +48,7 @@ public class SimplePathSeeker01 : MonoBehaviour
 		}
 		// Turns 5 degrees per frame. From a right angle, 5-degree steps land exactly on the next
 		// multiple of 90, so the rounded compare can match.
-		if ((Mathf.Round(transform.eulerAngles.y) != targetRotation)) {
+		if ((Mathf.Repeat(Mathf.Round(transform.eulerAngles.y), 360) != targetRotation)) {
 			Vector3 angles = transform.eulerAngles;
 			angles.y = transform.eulerAngles.y + 5;
 			transform.eulerAngles = angles;

@@ -128,7 +128,7 @@ public class SimplePathSeeker02 : MonoBehaviour
 		if (targetRotation == 360 || targetRotation > 360 || targetRotation < 0) {
 			targetRotation = Mathf.Repeat(targetRotation, 360);
 		}
-		if ((Mathf.Round(transform.eulerAngles.y) != targetRotation)) {
+		if ((Mathf.Repeat(Mathf.Round(transform.eulerAngles.y), 360) != targetRotation)) {
 			// Turns the way randomDir chose when the target was set: under 0.5 counter-clockwise
 			// in yaw (+5), otherwise clockwise (-5).
 			if ((randomDir < 0.5f)) {

@@ -485,7 +485,7 @@ public void Awake (){
 				if (hasShot){
 					// After a shot or kick, the guard waits shootRate seconds before Alert picks
 					// the next attack.
-					if (shootTimer < 0.25f + shootRate){
+					if (shootTimer < shootRate){
 						shootTimer = shootTimer + Time.deltaTime;
 					}
 					else{

@@ -89,6 +89,24 @@ public class PhysicsJobTests
         Play.Frames(300);
         Assert.True(w.position.x > 10f);
         Assert.Null(w.parent);
+
+        // Walled in, it turns round the grid and settles on 0 again, which reads back as 360.
+        Play.Reset();
+        Box("Floor", null, new Vector3(0, -0.5f, 0), new Vector3(20, 1, 20));
+        foreach (int s in new[] { 1, -1 })
+        {
+            Box("Wall", null, new Vector3(0, 1, 3.8f * s), new Vector3(20, 2, 1));
+            Box("Wall", null, new Vector3(3.8f * s, 1, 0), new Vector3(1, 2, 20));
+        }
+        w = Play.Make("Walker", null, typeof(MeshFilter), typeof(SimplePathSeeker01)).transform;
+        w.position = new Vector3(0, 0.5f, 0);
+        bool west = false;
+        for (int i = 0; i < 1000 && !(west && Mathf.Abs(Yaw(w)) < 0.5f); i++) { Play.Frames(1); west |= Mathf.Abs(Yaw(w) + 90) < 0.5f; }
+        Play.Frames(10);
+        Assert.True(west);
+        Assert.Equal(0f, Yaw(w), 0);
+        Play.Frames(200);
+        Assert.Equal(90f, Yaw(w), 0);
     }
 
     [Fact]
@@ -104,6 +122,12 @@ public class PhysicsJobTests
         Assert.Equal(new Vector3(0, 0, 10), mesh.vertices[5]);
         Assert.Equal(new Vector3(4, 0, 10), mesh.vertices[9]);
         Assert.InRange(mesh.vertices[1].magnitude, 1f, 8f);
+        // A turn from 355 that ends on 0, read back as 360, settles there.
+        var s = w.GetComponent<SimplePathSeeker02>();
+        w.transform.eulerAngles = new Vector3(0, 355, 0);
+        s.targetRotation = 0; s.randomDir = 0.25f; s.turnAround = true;
+        Play.Frames(2);
+        Assert.Equal(0f, Yaw(w.transform), 0);
     }
 
     // Job 40: a tile holder with an anchor trigger on each side; prefabs kept in an inactive folder.
