@@ -57,7 +57,7 @@ public class monologueNPC : MonoBehaviour
 	public void OnDrawGizmos()
 	{
 		//a reference for the collider
-		SphereCollider col = null;
+		SphereCollider col = this.GetComponent(typeof(SphereCollider)) as SphereCollider;
 
 		//text position
 		Vector3 fromHere;
@@ -68,9 +68,8 @@ public class monologueNPC : MonoBehaviour
 		Gizmos.DrawSphere(fromHere,0.3f);
 
 		//COLLIDER
-		if(this.GetComponent(typeof(SphereCollider)))
+		if(col)
 		{
-			col = this.GetComponent(typeof(SphereCollider)) as SphereCollider;
 			
 			//sphere around collider
 			Gizmos.color = new Color(1f,1f,1f,0.2f);

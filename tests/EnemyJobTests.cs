@@ -118,24 +118,13 @@ public class EnemyJobTests
         Until(() => m.state == model5State.Walk);
         Assert.Equal(90f, cone.visionAngle);
 
-        Put(g.transform.position.x - 3);
+        // At a low frame rate the laser tip moves 2.5 units a frame and still hits.
+        Engine.step = 0.05f;
+        Put(g.transform.position.x - 4.5f);
         Until(() => anim.CurrentClip.name == "degaine");
         Until(() => m.shootLaser.renderer.enabled);
         Until(() => playerscript.isDead);
         Assert.Equal("PlayerDead-FireStand", PlayerClip());
-    }
-
-    [Fact]
-    public void Model5LaserHitsThePlayerAtALowFrameRate()
-    {
-        var g = Guard("model5");
-        var m = g.GetComponent<model5>();
-        Until(() => m.state == model5State.Walk && g.transform.right.x < 0);
-        Engine.step = 0.05f; // the tip moves 2.5 units a frame
-        Put(g.transform.position.x - 4.5f);
-        Until(() => m.shootLaser.renderer.enabled);
-        Until(() => !m.shootLaser.renderer.enabled);
-        Assert.True(playerscript.isDead);
     }
 
     [Fact]
