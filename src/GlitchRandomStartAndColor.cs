@@ -6,7 +6,7 @@ using UnityEngine;
 public class GlitchRandomStartAndColor : MonoBehaviour
 {
 	private tk2dAnimatedSprite spriteAnim;
-	private int clipName;
+	private int clipId;
 
 	public GlitchRandomStartAndColor()
 	{
@@ -16,30 +16,24 @@ public class GlitchRandomStartAndColor : MonoBehaviour
 	{
 		// Assumes a tk2dAnimatedSprite on the same object; without one the cast gives null and the
 		// clip lookup throws.
-		spriteAnim = (tk2dAnimatedSprite)(object)GetComponent(typeof(tk2dAnimatedSprite));
-		clipName = spriteAnim.GetClipIdByName("Glitch");
+		spriteAnim = (tk2dAnimatedSprite)GetComponent(typeof(tk2dAnimatedSprite));
+		clipId = spriteAnim.GetClipIdByName("Glitch");
 		// Picks one of four right-angle z rotations at random, keeping the current x and y Euler
 		// angles.
-		object[] angles = new object[] { 0f, 90f, 180f, 270f };
-		int num = UnityEngine.Random.Range(0, angles.Length);
-		object val = angles[num];
+		float[] angles = new float[] { 0f, 90f, 180f, 270f };
 		Quaternion rotation = transform.rotation;
 		Vector3 eulerAngles = rotation.eulerAngles;
-		eulerAngles.z = Boo.Lang.Runtime.RuntimeServices.UnboxSingle(val);
-		Vector3 vector = eulerAngles;
-		rotation.eulerAngles = vector;
-		Quaternion quaternion = rotation;
-		transform.rotation = quaternion;
+		eulerAngles.z = angles[UnityEngine.Random.Range(0, angles.Length)];
+		rotation.eulerAngles = eulerAngles;
+		transform.rotation = rotation;
 	}
 	
 	public virtual IEnumerator ChangeColor()
 	{
-		bool flag = true;
 		while (true)
 		{
-			// flag is never changed, so this stops the animation on every tick while the renderer
-			// is disabled.
-			if (flag != renderer.enabled)
+			// Stops the animation on every tick while the renderer is disabled.
+			if (!renderer.enabled)
 			{
 				spriteAnim.Stop();
 			}

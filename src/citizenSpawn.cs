@@ -1,4 +1,3 @@
-using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityScript.Lang;
 
@@ -15,7 +14,7 @@ public class citizenSpawn : MonoBehaviour
 
 	public virtual System.Collections.IEnumerator CreateCitizen(Transform bubble, tk2dSprite bgSprite, tk2dTextMesh textMesh, Transform player)
 	{
-		gameObject.name = RuntimeServices.op_Addition("citizen-", citizenType.ToString());
+		gameObject.name = "citizen-" + citizenType.ToString();
 		gameObject.layer = LayerMask.NameToLayer("Detectors");
 		// The trigger reaches past the 1 unit that citizenMonologue fades the bubble in at.
 		SphereCollider aCollider = (SphereCollider)gameObject.AddComponent(typeof(SphereCollider));

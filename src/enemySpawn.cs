@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 /// <summary>
@@ -48,7 +47,7 @@ public class enemySpawn : MonoBehaviour
 		// the kind is switched again.
 		if (enemyType != oldType)
 		{
-			gameObject.name = RuntimeServices.op_Addition("Enemy ", enemyType);
+			gameObject.name = "Enemy " + enemyType;
 			oldType = enemyType;
 		}
 	}
@@ -67,7 +66,7 @@ public class enemySpawn : MonoBehaviour
 
 	public virtual System.Collections.IEnumerator CreateModel5()
 	{
-		gameObject.name = RuntimeServices.op_Addition("enemy-", enemyType.ToString());
+		gameObject.name = "enemy-" + enemyType.ToString();
 		// Keeps the enemy under a parent only when that parent is tagged "room"; any other parent
 		// is dropped so the enemy is not moved by it.
 		if (transform.parent && transform.parent.tag != "room")
@@ -88,7 +87,7 @@ public class enemySpawn : MonoBehaviour
 		gameObject.AddComponent(typeof(AudioSource));
 		// Uses the AudioSource added just above; this line needs that component to exist first.
 		audio.minDistance = 1f;
-		GameObject aHitBox = new GameObject(RuntimeServices.op_Addition(gameObject.name, "-hitBox"));
+		GameObject aHitBox = new GameObject(gameObject.name + "-hitBox");
 		aHitBox.transform.parent = gameObject.transform;
 		aHitBox.transform.localPosition = new Vector3(0.03f, -0.15f, 0);
 		// Hits are taken by this child on its own layer, kept apart from the detection sphere on
@@ -100,7 +99,7 @@ public class enemySpawn : MonoBehaviour
 		aHitBoxRigidbody.isKinematic = true;
 		aHitBoxRigidbody.useGravity = false;
 		aHitBoxRigidbody.constraints = RigidbodyConstraints.FreezeAll;
-		GameObject aSpriteObj = new GameObject(RuntimeServices.op_Addition(gameObject.name, "-sprite"));
+		GameObject aSpriteObj = new GameObject(gameObject.name + "-sprite");
 		aSpriteObj.transform.parent = gameObject.transform;
 		aSpriteObj.transform.localPosition = Vector3.zero;
 		tk2dSprite aSprite = (tk2dSprite)aSpriteObj.AddComponent(typeof(tk2dSprite));
@@ -109,7 +108,7 @@ public class enemySpawn : MonoBehaviour
 		tk2dSpriteCollectionData aSpriteCollection = Resources.Load("Sprites/Model5-Sprites Data/Model5-Sprites", typeof(tk2dSpriteCollectionData)) as tk2dSpriteCollectionData;
 		aSprite.SetSprite(aSpriteCollection, aSpriteCollection.GetSpriteIdByName("model5-turn05"));
 		aAnimator.Library = aAnimCollection;
-		GameObject aShootP = new GameObject(RuntimeServices.op_Addition(gameObject.name, "shootParticle"));
+		GameObject aShootP = new GameObject(gameObject.name + "shootParticle");
 		aShootP.transform.parent = gameObject.transform;
 		aShootP.transform.localPosition = Vector3.zero;
 		tk2dSprite aShootSp = (tk2dSprite)aShootP.AddComponent(typeof(tk2dSprite));
@@ -118,7 +117,7 @@ public class enemySpawn : MonoBehaviour
 		aShootAnMtr.Library = aAnimCollection;
 		// Effect sprites start hidden; the behaviour added later shows them when needed.
 		aShootP.renderer.enabled = false;
-		GameObject aShootImp = new GameObject(RuntimeServices.op_Addition(gameObject.name, "shootImpact"));
+		GameObject aShootImp = new GameObject(gameObject.name + "shootImpact");
 		aShootImp.transform.parent = gameObject.transform;
 		aShootImp.transform.localPosition = Vector3.zero;
 		tk2dSprite aShootImpSp = (tk2dSprite)aShootImp.AddComponent(typeof(tk2dSprite));
@@ -126,7 +125,7 @@ public class enemySpawn : MonoBehaviour
 		aShootImpSp.SetSprite(aSpriteCollection, aSpriteCollection.GetSpriteIdByName("bullet-impact01"));
 		aShootImpAnimator.Library = aAnimCollection;
 		aShootImp.renderer.enabled = false;
-		GameObject aShootLaser = new GameObject(RuntimeServices.op_Addition(gameObject.name, "shootLaser"));
+		GameObject aShootLaser = new GameObject(gameObject.name + "shootLaser");
 		aShootLaser.transform.parent = gameObject.transform;
 		aShootLaser.transform.localPosition = Vector3.zero;
 		tk2dSprite aShootLaserSp = (tk2dSprite)aShootLaser.AddComponent(typeof(tk2dSprite));
@@ -178,7 +177,7 @@ public class enemySpawn : MonoBehaviour
 		aRigidbody.constraints = RigidbodyConstraints.FreezeAll;
 		gameObject.AddComponent(typeof(AudioSource));
 		audio.minDistance = 1f;
-		GameObject aLaserBlk = new GameObject(RuntimeServices.op_Addition(gameObject.name, "-laserBlock"));
+		GameObject aLaserBlk = new GameObject(gameObject.name + "-laserBlock");
 		aLaserBlk.transform.parent = gameObject.transform;
 		aLaserBlk.transform.localPosition = new Vector3(0.03f, -0.15f, 0);
 		// This child sits on the layer that stops lasers, so the enemy body blocks beams.
@@ -189,7 +188,7 @@ public class enemySpawn : MonoBehaviour
 		laserBlockrigidbody.isKinematic = true;
 		laserBlockrigidbody.useGravity = false;
 		laserBlockrigidbody.constraints = RigidbodyConstraints.FreezeAll;
-		GameObject aSpriteObj = new GameObject(RuntimeServices.op_Addition(gameObject.name, "-sprite"));
+		GameObject aSpriteObj = new GameObject(gameObject.name + "-sprite");
 		aSpriteObj.transform.parent = gameObject.transform;
 		aSpriteObj.transform.localPosition = new Vector3(0, -1f, 0);
 		tk2dAnimatedSprite aSprite = (tk2dAnimatedSprite)aSpriteObj.AddComponent(typeof(tk2dAnimatedSprite));
@@ -198,23 +197,23 @@ public class enemySpawn : MonoBehaviour
 		aSprite.SetSprite(aSpriteCollection, aSpriteCollection.GetSpriteIdByName("copIdle01"));
 		aSprite.Library = aAnimCollection;
 		gameObject.tag = "Untagged";
-		GameObject aIcon = new GameObject(RuntimeServices.op_Addition(gameObject.name, "-icon"));
+		GameObject aIcon = new GameObject(gameObject.name + "-icon");
 		aIcon.transform.parent = gameObject.transform;
 		aIcon.transform.localPosition = new Vector3(0, 1f, 0);
 		tk2dSprite iIconSprite = (tk2dSprite)aIcon.AddComponent(typeof(tk2dSprite));
 		iIconSprite.SetSprite(aSpriteCollection, aSpriteCollection.GetSpriteIdByName("actionIcon-taz"));
 		// Empty child transforms marking where shots leave for each aim: forward, down, up and
 		// straight up.
-		GameObject aBulletSlot = new GameObject(RuntimeServices.op_Addition(gameObject.name, "-bulletSlot"));
+		GameObject aBulletSlot = new GameObject(gameObject.name + "-bulletSlot");
 		aBulletSlot.transform.parent = gameObject.transform;
 		aBulletSlot.transform.localPosition = new Vector3(0.6f, 0.12f, 0);
-		GameObject aBulletSlotDown = new GameObject(RuntimeServices.op_Addition(gameObject.name, "-bulletSlotDown"));
+		GameObject aBulletSlotDown = new GameObject(gameObject.name + "-bulletSlotDown");
 		aBulletSlotDown.transform.parent = gameObject.transform;
 		aBulletSlotDown.transform.localPosition = new Vector3(0.5f, -0.5f, 0);
-		GameObject aBulletSlotUp = new GameObject(RuntimeServices.op_Addition(gameObject.name, "-bulletSlotUp"));
+		GameObject aBulletSlotUp = new GameObject(gameObject.name + "-bulletSlotUp");
 		aBulletSlotUp.transform.parent = gameObject.transform;
 		aBulletSlotUp.transform.localPosition = new Vector3(0.5f, 0.6f, 0);
-		GameObject aBulletSlotVert = new GameObject(RuntimeServices.op_Addition(gameObject.name, "-bulletSlotVert"));
+		GameObject aBulletSlotVert = new GameObject(gameObject.name + "-bulletSlotVert");
 		aBulletSlotVert.transform.parent = gameObject.transform;
 		aBulletSlotVert.transform.localPosition = new Vector3(0, 0.85f, 0);
 		// Same two frame delay as the other builder before the behaviour is activated.

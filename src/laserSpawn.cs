@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 [System.Serializable]
@@ -27,18 +26,18 @@ public class laserSpawn : MonoBehaviour
 	/// </summary>
 	public virtual IEnumerator CreateLaser()
 	{
-		gameObject.name = RuntimeServices.op_Addition("laser", type.ToString());
+		gameObject.name = "laser" + type.ToString();
 		MeshFilter meshFilter = (MeshFilter)gameObject.AddComponent(typeof(MeshFilter));
 		meshFilter.mesh = Resources.Load("Meshes/laser-mesh", typeof(Mesh)) as Mesh;
 		gameObject.AddComponent(typeof(MeshRenderer));
 		renderer.material = Resources.Load("Materials/laser-material", typeof(Material)) as Material;
-		GameObject aStart = new GameObject(RuntimeServices.op_Addition(gameObject.name, "-start"));
+		GameObject aStart = new GameObject(gameObject.name + "-start");
 		aStart.transform.parent = gameObject.transform;
 		aStart.transform.localPosition = new Vector3(0, 0, -0.5f);
 		tk2dSprite aStartSP = (tk2dSprite)aStart.AddComponent(typeof(tk2dSprite));
 		tk2dSpriteCollectionData spriteCollection = Resources.Load("Sprites/FX-Sprites Data/FX-Sprites", typeof(tk2dSpriteCollectionData)) as tk2dSpriteCollectionData;
 		aStartSP.SetSprite(spriteCollection, spriteCollection.GetSpriteIdByName("laser-start01"));
-		GameObject aEnd = new GameObject(RuntimeServices.op_Addition(gameObject.name, "-end"));
+		GameObject aEnd = new GameObject(gameObject.name + "-end");
 		aEnd.transform.parent = gameObject.transform;
 		// Both end sprites sit 0.5 toward the camera so they draw over the beam mesh.
 		aEnd.transform.localPosition = new Vector3(0, 0, -0.5f);

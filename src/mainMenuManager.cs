@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 using System.Collections;
 using System.IO;
@@ -35,9 +34,9 @@ public class mainMenuManager : MonoBehaviour
         PlayerPrefs.DeleteKey("TaserAmmo");
         // The Exists check avoids DirectoryNotFoundException; true deletes the folder with
         // everything in it.
-        if (Directory.Exists(RuntimeServices.op_Addition(Application.dataPath, "/Matrices")))
+        if (Directory.Exists(Application.dataPath + "/Matrices"))
         {
-            Directory.Delete(RuntimeServices.op_Addition(Application.dataPath, "/Matrices"), true);
+            Directory.Delete(Application.dataPath + "/Matrices", true);
         }
     }
 

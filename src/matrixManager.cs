@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Boo.Lang.Runtime;
 using System.Collections;
 using System.IO;
 using UnityScript.Lang;
@@ -114,7 +113,7 @@ public class matrixManager : MonoBehaviour
 		renderer.sharedMaterial.SetColor("_Color", clearColor);
 		staticsGlitchMat = Resources.Load("Materials/BoxSoftClip-Statics") as Material;
 		dynamicsGlitchMat = Resources.Load("Materials/BoxSoftClip-Dynamics") as Material;
-		GameObject gameObject = new GameObject(RuntimeServices.op_Addition(base.gameObject.name, "-matrixGarbage"));
+		GameObject gameObject = new GameObject(base.gameObject.name + "-matrixGarbage");
 		matrixGarbage = gameObject.transform;
 		matrixGarbage.position = new Vector3(-100f, -100f, 0f);
 		Array array = new Array();
@@ -709,7 +708,7 @@ public class matrixManager : MonoBehaviour
 				Vector3 centerPos = base.transform.position + new Vector3(roomsSize * (float)c, roomsSize * (float)r, 0f);
 				// Names take the form room-c<col>r<row>. The save order comes from sorting these
 				// as strings, so "room-c10r0" comes before "room-c2r0".
-				GameObject newRoom = new GameObject(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("room-c", c), "r"), r));
+				GameObject newRoom = new GameObject("room-c" + c + "r" + r);
 				newRoom.transform.position = centerPos;
 				tempArray.Add(newRoom);
 				FillRoom(newRoom);
@@ -763,9 +762,9 @@ public class matrixManager : MonoBehaviour
 
 	public virtual void CreateDirectory()
 	{
-		if (!Directory.Exists(RuntimeServices.op_Addition(Application.dataPath, "/Matrices")))
+		if (!Directory.Exists(Application.dataPath + "/Matrices"))
 		{
-			Directory.CreateDirectory(RuntimeServices.op_Addition(Application.dataPath, "/Matrices"));
+			Directory.CreateDirectory(Application.dataPath + "/Matrices");
 		}
 	}
 
@@ -784,7 +783,7 @@ public class matrixManager : MonoBehaviour
 	{
 		CreateDirectory();
 		// The file is named after the object, so renaming the matrix loses its saved layout.
-		StreamWriter streamWriter = new StreamWriter(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(Application.dataPath, "/Matrices/"), base.gameObject.name), ".txt"));
+		StreamWriter streamWriter = new StreamWriter(Application.dataPath + "/Matrices/" + base.gameObject.name + ".txt");
 		Array array = new Array();
 		UnityEngine.Object[] componentsInChildren = base.transform.GetComponentsInChildren(typeof(Transform));
 		int i = 0;
@@ -803,11 +802,11 @@ public class matrixManager : MonoBehaviour
 		{
 			if (j == roomsArray.Length - 1)
 			{
-				streamWriter.Write(RuntimeServices.op_Addition(RuntimeServices.op_Addition(roomsArray[j].transform.localPosition.x, "/"), roomsArray[j].transform.localPosition.y));
+				streamWriter.Write(roomsArray[j].transform.localPosition.x + "/" + roomsArray[j].transform.localPosition.y);
 			}
 			else
 			{
-				streamWriter.WriteLine(RuntimeServices.op_Addition(RuntimeServices.op_Addition(roomsArray[j].transform.localPosition.x, "/"), roomsArray[j].transform.localPosition.y));
+				streamWriter.WriteLine(roomsArray[j].transform.localPosition.x + "/" + roomsArray[j].transform.localPosition.y);
 			}
 		}
 		streamWriter.Close();
@@ -815,21 +814,21 @@ public class matrixManager : MonoBehaviour
 
 	public virtual void Delete()
 	{
-		File.Delete(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(Application.dataPath, "/Matrices/"), base.gameObject.name), ".txt"));
+		File.Delete(Application.dataPath + "/Matrices/" + base.gameObject.name + ".txt");
 	}
 
 	public virtual void LoadMatrixChanges()
 	{
 		if (roomsArray.Length == 0)
 		{
-			Debug.LogWarning(RuntimeServices.op_Addition("no room array on ", base.gameObject.name));
+			Debug.LogWarning("no room array on " + base.gameObject.name);
 			return;
 		}
-		if (!File.Exists(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(Application.dataPath, "/Matrices/"), base.gameObject.name), ".txt")))
+		if (!File.Exists(Application.dataPath + "/Matrices/" + base.gameObject.name + ".txt"))
 		{
 			return;
 		}
-		StreamReader streamReader = new StreamReader(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(Application.dataPath, "/Matrices/"), base.gameObject.name), ".txt"));
+		StreamReader streamReader = new StreamReader(Application.dataPath + "/Matrices/" + base.gameObject.name + ".txt");
 		// A file is only applied when its line count equals the number of rooms. Line i sets
 		// roomsArray[i].
 		string[] array = streamReader.ReadToEnd().Split("\n"[0]);
@@ -844,7 +843,7 @@ public class matrixManager : MonoBehaviour
 		}
 		else
 		{
-			Debug.LogWarning(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Error, there is ", roomsArray.Length), " rooms for "), array.Length), " lines"));
+			Debug.LogWarning("Error, there is " + roomsArray.Length + " rooms for " + array.Length + " lines");
 		}
 	}
 
@@ -858,7 +857,7 @@ public class matrixManager : MonoBehaviour
 		{
 			int index = UnityEngine.Random.Range(0, text.Length);
 			char c = text[index];
-			text2 = RuntimeServices.op_Addition(text2, c);
+			text2 = text2 + c;
 		}
 		GameObject gameObject = GameObject.FindGameObjectWithTag("Level");
 		if (!gameObject)
@@ -867,7 +866,7 @@ public class matrixManager : MonoBehaviour
 		}
 		else
 		{
-			base.gameObject.name = RuntimeServices.op_Addition(RuntimeServices.op_Addition(((levelManager)gameObject.GetComponent(typeof(levelManager))).levelId, "-"), text2);
+			base.gameObject.name = ((levelManager)gameObject.GetComponent(typeof(levelManager))).levelId + "-" + text2;
 		}
 	}
 

@@ -1,18 +1,7 @@
-// Stand-in for the UnityScript/Boo runtime (Boo.Lang.Runtime, UnityScript.Lang), written from the calls in src/.
+// Stand-in for the UnityScript runtime (UnityScript.Lang), written from the calls in src/.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-
-namespace Boo.Lang.Runtime
-{
-    public static class RuntimeServices
-    {
-        public static string op_Addition(string a, string b) => a + b;
-        public static string op_Addition(string a, object b) => a + b;
-        public static string op_Addition(object a, string b) => a + b;
-        public static float UnboxSingle(object o) => Convert.ToSingle(o);
-    }
-}
 
 namespace UnityScript.Lang
 {
