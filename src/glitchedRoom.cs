@@ -33,10 +33,9 @@ public class glitchedRoom : MonoBehaviour
 
 	public virtual void OnDrawGizmos()
 	{
-		float roomsSize;
 		// Requires the parent to carry a matrixManager; a room placed elsewhere throws while
 		// drawing gizmos.
-		roomsSize = ((matrixManager)(object)transform.parent.GetComponent(typeof(matrixManager))).roomsSize;
+		float roomsSize = ((matrixManager)transform.parent.GetComponent(typeof(matrixManager))).roomsSize;
 		Gizmos.color = new Color(1f, 0f, 1f, 0.2f);
 		Gizmos.DrawWireCube(transform.position + Vector3.forward, new Vector3(roomsSize, roomsSize, 1f));
 		Gizmos.DrawCube(transform.position + Vector3.forward, new Vector3(roomsSize, roomsSize, 1f));
@@ -53,9 +52,7 @@ public class glitchedRoom : MonoBehaviour
 				staticsOriginalMat = renderer.sharedMaterial;
 				// Each room takes its own copy of the loaded material, so each keeps its own texture.
 				staticsGlitchMat = new Material(Resources.Load("Materials/BoxSoftClip-Statics") as Material);
-				Texture texture;
-				texture = staticsOriginalMat.GetTexture("_MainTex");
-				staticsGlitchMat.SetTexture("_MainTex", texture);
+				staticsGlitchMat.SetTexture("_MainTex", staticsOriginalMat.GetTexture("_MainTex"));
 			}
 		}
 		else if (renderer)
@@ -63,15 +60,11 @@ public class glitchedRoom : MonoBehaviour
 			// oMat is applied here, not gMat, so dynamics start in their normal look even while
 			// statics are glitched.
 			renderer.sharedMaterial = staticsGlitchMat;
-			roomDynamic[] array;
-			int num;
-			int num2 = 0;
-			array = roomDynamics;
-			for (num = ((Array)array).Length; num2 < num; num2++)
+			foreach (roomDynamic dynamic in roomDynamics)
 			{
-				if (array[num2].go.renderer)
+				if (dynamic.go.renderer)
 				{
-					array[num2].go.renderer.material = array[num2].oMat;
+					dynamic.go.renderer.material = dynamic.oMat;
 				}
 			}
 		}
@@ -79,24 +72,19 @@ public class glitchedRoom : MonoBehaviour
 	
 	public virtual IEnumerator Start()
 	{
-		Transform[] array;
-		int num;
-		int num2;
 		if (levelManager.glitchMode)
 		{
-			num2 = 0;
-			array = roomAssets;
-			for (num = ((Array)array).Length; num2 < num; num2++)
+			foreach (Transform asset in roomAssets)
 			{
-				if (array[num2].name.Contains("laser"))
+				if (asset.name.Contains("laser"))
 				{
-					array[num2].SendMessage("Activate");
-					array[num2].SendMessage("Run");
+					asset.SendMessage("Activate");
+					asset.SendMessage("Run");
 				}
 			}
 		}
 		// Read before the wait so CatchDynamics builds its clip box from the parent's matrixBox.
-		matrixClipBox = ((matrixManager)(object)transform.parent.GetComponent(typeof(matrixManager))).matrixBox;
+		matrixClipBox = ((matrixManager)transform.parent.GetComponent(typeof(matrixManager))).matrixBox;
 		// The copy misses the clip box that matrixManager sets on the loaded material.
 		if (staticsGlitchMat) staticsGlitchMat.SetVector("_ClipBox", new Vector4(matrixClipBox.x, matrixClipBox.y, matrixClipBox.z - 1, matrixClipBox.w - 1));
 		// CatchDynamics waits three seconds after Start before gathering children.
@@ -106,62 +94,54 @@ public class glitchedRoom : MonoBehaviour
 
 	public virtual void CatchDynamics()
 	{
-		Component[] array;
-		int num;
 		if (!levelManager.glitchMode)
 		{
-			UnityScript.Lang.Array list;
-			list = new UnityScript.Lang.Array();
-			UnityScript.Lang.Array list2;
-			list2 = new UnityScript.Lang.Array();
-			UnityScript.Lang.Array list3;
-			list3 = new UnityScript.Lang.Array();
-			int num3;
-			int num5 = 0;
-			array = gameObject.GetComponentsInChildren(typeof(Transform));
-			for (num = ((Array)array).Length; num5 < num; num5++)
+			UnityScript.Lang.Array assets = new UnityScript.Lang.Array();
+			UnityScript.Lang.Array dynamicObjects = new UnityScript.Lang.Array();
+			UnityScript.Lang.Array dynamicMaterials = new UnityScript.Lang.Array();
+			foreach (Component child in gameObject.GetComponentsInChildren(typeof(Transform)))
 			{
 				// The && binds tighter than ||, so any child named laser, mine or Ladder is taken
 				// even if it is null-checked out or its name contains room.
-				if (array[num5] && !array[num5].name.Contains("room") && array[num5].name.Contains("enemy") || (array[num5].name.Contains("laser") || array[num5].name.Contains("mine") || array[num5].name.Contains("Ladder")))
+				if (child && !child.name.Contains("room") && child.name.Contains("enemy") || (child.name.Contains("laser") || child.name.Contains("mine") || child.name.Contains("Ladder")))
 				{
 					// Only direct children become roomAssets, but any matching descendant with a
 					// renderer becomes a dynamic.
-					if (array[num5].transform.parent == transform)
+					if (child.transform.parent == transform)
 					{
-						list.Add(array[num5]);
+						assets.Add(child);
 					}
-					if (array[num5].gameObject.renderer)
+					if (child.gameObject.renderer)
 					{
-						list2.Add(array[num5].gameObject);
-						list3.Add(array[num5].renderer.sharedMaterial);
+						dynamicObjects.Add(child.gameObject);
+						dynamicMaterials.Add(child.renderer.sharedMaterial);
 					}
 				}
 			}
-			roomAssets = (Transform[])list.ToBuiltin(typeof(Transform));
-			roomDynamics = new roomDynamic[list2.Count];
-			for (num3 = 0; num3 < list2.Count; num3++)
+			roomAssets = (Transform[])assets.ToBuiltin(typeof(Transform));
+			roomDynamics = new roomDynamic[dynamicObjects.Count];
+			for (int i = 0; i < dynamicObjects.Count; i++)
 			{
-				roomDynamics[num3] = new roomDynamic();
-				roomDynamics[num3].go = list2[num3] as GameObject;
-				roomDynamics[num3].oMat = list3[num3] as Material;
-				if (roomDynamics[num3].oMat)
+				roomDynamics[i] = new roomDynamic();
+				roomDynamics[i].go = dynamicObjects[i] as GameObject;
+				roomDynamics[i].oMat = dynamicMaterials[i] as Material;
+				if (roomDynamics[i].oMat)
 				{
 					// Each dynamic gets its own material copy, so clip box and shader changes
 					// leave oMat untouched.
-					roomDynamics[num3].gMat = new Material(roomDynamics[num3].oMat);
-					roomDynamics[num3].gMat.name = roomDynamics[num3].oMat.name + "glitch";
-					if (roomDynamics[num3].go.name == "laserStatic" || roomDynamics[num3].go.name == "laserMoving" || roomDynamics[num3].go.name == "laserRotating")
+					roomDynamics[i].gMat = new Material(roomDynamics[i].oMat);
+					roomDynamics[i].gMat.name = roomDynamics[i].oMat.name + "glitch";
+					if (roomDynamics[i].go.name == "laserStatic" || roomDynamics[i].go.name == "laserMoving" || roomDynamics[i].go.name == "laserRotating")
 					{
-						roomDynamics[num3].gMat.shader = Shader.Find("Interference/laserDistortSoftClipBox");
+						roomDynamics[i].gMat.shader = Shader.Find("Interference/laserDistortSoftClipBox");
 					}
 					else
 					{
-						roomDynamics[num3].gMat.shader = Shader.Find("tk2d/BlendVertexColorSoftClipBox");
+						roomDynamics[i].gMat.shader = Shader.Find("tk2d/BlendVertexColorSoftClipBox");
 					}
 					// Shrinks the clip box's z and w by one unit; for example a matrixBox of (0,
 					// 0, 10, 10) gives (0, 0, 9, 9).
-					roomDynamics[num3].gMat.SetVector("_ClipBox", new Vector4(matrixClipBox.x, matrixClipBox.y, matrixClipBox.z - 1, matrixClipBox.w - 1));
+					roomDynamics[i].gMat.SetVector("_ClipBox", new Vector4(matrixClipBox.x, matrixClipBox.y, matrixClipBox.z - 1, matrixClipBox.w - 1));
 				}
 			}
 		}
@@ -186,30 +166,22 @@ public class glitchedRoom : MonoBehaviour
 			if (levelManager.glitchMode && virtualCursorManager.currentMatrix == transform.parent.gameObject)
 			{
 				renderer.sharedMaterial = staticsGlitchMat;
-				roomDynamic[] array;
-				int num;
-				int num2 = 0;
-				array = roomDynamics;
-				for (num = ((Array)array).Length; num2 < num; num2++)
+				foreach (roomDynamic dynamic in roomDynamics)
 				{
-					if (array[num2].go.renderer)
+					if (dynamic.go.renderer)
 					{
-						array[num2].go.renderer.material = array[num2].gMat;
+						dynamic.go.renderer.material = dynamic.gMat;
 					}
 				}
 			}
 			else
 			{
 				renderer.sharedMaterial = staticsOriginalMat;
-				roomDynamic[] array2;
-				int num3;
-				int num4 = 0;
-				array2 = roomDynamics;
-				for (num3 = ((Array)array2).Length; num4 < num3; num4++)
+				foreach (roomDynamic dynamic in roomDynamics)
 				{
-					if (array2[num4].go.renderer)
+					if (dynamic.go.renderer)
 					{
-						array2[num4].go.renderer.material = array2[num4].oMat;
+						dynamic.go.renderer.material = dynamic.oMat;
 					}
 				}
 			}
@@ -219,20 +191,13 @@ public class glitchedRoom : MonoBehaviour
 	
 	public virtual void CheckBatching()
 	{
-		tk2dStaticSpriteBatcher batcher;
-		batcher = gameObject.GetComponent(typeof(tk2dStaticSpriteBatcher)) as tk2dStaticSpriteBatcher;
-		int childCount;
-		childCount = 0;
-		int num;
-		int num2 = 0;
-		Component[] array;
+		tk2dStaticSpriteBatcher batcher = gameObject.GetComponent(typeof(tk2dStaticSpriteBatcher)) as tk2dStaticSpriteBatcher;
+		int childCount = 0;
 		// Includes nested descendants, and each counted child must hold a tk2dSprite or the second
 		// pass throws.
-		array = transform.GetComponentsInChildren(typeof(Transform));
-		num = ((Array)array).Length;
-		for (; num2 < num; num2++)
+		foreach (Component child in transform.GetComponentsInChildren(typeof(Transform)))
 		{
-			if (array[num2].gameObject != gameObject)
+			if (child.gameObject != gameObject)
 			{
 				childCount++;
 			}
@@ -243,32 +208,24 @@ public class glitchedRoom : MonoBehaviour
 			return;
 		}
 		batcher.batchedSprites = new tk2dBatchedSprite[childCount];
-		int index;
-		index = 0;
-		int num3;
-		int num4 = 0;
-		Component[] array2;
-		array2 = transform.GetComponentsInChildren(typeof(Transform));
-		num3 = ((Array)array2).Length;
-		for (; num4 < num3; num4++)
+		int index = 0;
+		foreach (Component child in transform.GetComponentsInChildren(typeof(Transform)))
 		{
-			if (array2[num4].gameObject != gameObject)
+			if (child.gameObject != gameObject)
 			{
-				tk2dSprite sprite;
-				sprite = array2[num4].gameObject.GetComponent(typeof(tk2dSprite)) as tk2dSprite;
-				tk2dBatchedSprite batchedSprite;
-				batchedSprite = new tk2dBatchedSprite();
+				tk2dSprite sprite = child.gameObject.GetComponent(typeof(tk2dSprite)) as tk2dSprite;
+				tk2dBatchedSprite batchedSprite = new tk2dBatchedSprite();
 				batchedSprite.spriteCollection = sprite.Collection;
 				batchedSprite.spriteId = sprite.spriteId;
 				batchedSprite.color = sprite.color;
 				batchedSprite.name = sprite.name;
-				batchedSprite.position = array2[num4].transform.localPosition;
-				batchedSprite.rotation = array2[num4].transform.localRotation;
+				batchedSprite.position = child.transform.localPosition;
+				batchedSprite.rotation = child.transform.localRotation;
 				batchedSprite.baseScale = sprite.scale;
 				batcher.batchedSprites[index] = batchedSprite;
 				// Source objects are destroyed as they are copied, so this runs only once per
 				// room's children.
-				Destroy(array2[num4].gameObject);
+				Destroy(child.gameObject);
 				index++;
 			}
 		}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using System.Collections;
 using System.IO;
 using UnityScript.Lang;
 using Array = UnityScript.Lang.Array;
@@ -89,51 +88,48 @@ public class matrixManager : MonoBehaviour
 	{
 		// Rooms are centred on grid points, so the bottom-left corner of the grid sits half a room
 		// below and left of the transform.
-		Vector3 vector = base.transform.position - new Vector3(roomsSize / 2f, roomsSize / 2f, 0f);
-		float num = (float)numberOfCols * roomsSize;
-		float num2 = (float)numberOfRows * roomsSize;
-		Vector3 center = vector + new Vector3(num / 2f, num2 / 2f, 0f);
+		Vector3 corner = transform.position - new Vector3(roomsSize / 2f, roomsSize / 2f, 0f);
+		float width = numberOfCols * roomsSize;
+		float height = numberOfRows * roomsSize;
+		Vector3 center = corner + new Vector3(width / 2f, height / 2f, 0f);
 		Gizmos.color = Color.magenta;
-		Gizmos.DrawWireCube(center, new Vector3(num, num2, 4f));
-		Gizmos.DrawSphere(vector, 0.25f);
+		Gizmos.DrawWireCube(center, new Vector3(width, height, 4f));
+		Gizmos.DrawSphere(corner, 0.25f);
 		Gizmos.color = new Color(1f, 0f, 1f, 0.1f);
 		for (int i = 0; i < numberOfCols; i++)
 		{
 			for (int j = 0; j < numberOfRows; j++)
 			{
-				Vector3 center2 = base.transform.position + new Vector3(roomsSize * (float)i, roomsSize * (float)j, 0f);
-				Gizmos.DrawWireCube(center2, new Vector3(roomsSize, roomsSize, 1f));
+				Vector3 cellCenter = transform.position + new Vector3(roomsSize * i, roomsSize * j, 0f);
+				Gizmos.DrawWireCube(cellCenter, new Vector3(roomsSize, roomsSize, 1f));
 			}
 		}
 	}
 
 	public virtual void Awake()
 	{
-		thisTransform = base.transform;
+		thisTransform = transform;
 		renderer.sharedMaterial.SetColor("_Color", clearColor);
 		staticsGlitchMat = Resources.Load("Materials/BoxSoftClip-Statics") as Material;
 		dynamicsGlitchMat = Resources.Load("Materials/BoxSoftClip-Dynamics") as Material;
-		GameObject gameObject = new GameObject(base.gameObject.name + "-matrixGarbage");
-		matrixGarbage = gameObject.transform;
+		matrixGarbage = new GameObject(gameObject.name + "-matrixGarbage").transform;
 		matrixGarbage.position = new Vector3(-100f, -100f, 0f);
-		Array array = new Array();
-		UnityEngine.Object[] componentsInChildren = thisTransform.GetComponentsInChildren(typeof(Transform));
-		int i = 0;
-		for (int length = componentsInChildren.Length; i < length; i++)
+		Array rooms = new Array();
+		foreach (Transform child in thisTransform.GetComponentsInChildren(typeof(Transform)))
 		{
-			if (((Transform)componentsInChildren[i]).tag == "room")
+			if (child.tag == "room")
 			{
-				array.Add(componentsInChildren[i]);
+				rooms.Add(child);
 			}
 		}
-		allRooms = array.ToBuiltin(typeof(Transform)) as Transform[];
+		allRooms = rooms.ToBuiltin(typeof(Transform)) as Transform[];
 		// matrixBox holds centre x, y, then half width and half height plus a 2-unit margin.
 		// Example: 4 columns of size 10 give a half width of 20, stored as 22.
-		Vector3 vector = thisTransform.position - new Vector3(roomsSize / 2f, roomsSize / 2f, 0f);
-		float num = (float)numberOfCols * roomsSize * 0.5f;
-		float num2 = (float)numberOfRows * roomsSize * 0.5f;
-		Vector3 vector2 = vector + new Vector3(num, num2, 0f);
-		matrixBox = new Vector4(vector2.x, vector2.y, num + 2f, num2 + 2f);
+		Vector3 corner = thisTransform.position - new Vector3(roomsSize / 2f, roomsSize / 2f, 0f);
+		float halfWidth = numberOfCols * roomsSize * 0.5f;
+		float halfHeight = numberOfRows * roomsSize * 0.5f;
+		Vector3 center = corner + new Vector3(halfWidth, halfHeight, 0f);
+		matrixBox = new Vector4(center.x, center.y, halfWidth + 2f, halfHeight + 2f);
 		meshFilter = GetComponent(typeof(MeshFilter)) as MeshFilter;
 		// This must run after allRooms is built and before any swipe, so the saved layout is in
 		// place first.
@@ -146,7 +142,7 @@ public class matrixManager : MonoBehaviour
 	{
 		// The player stays null for the first half second, and TouchStart reads it.
 		yield return new WaitForSeconds(0.5f);
-		player = ((Component)playerscript.hitBox).transform;
+		player = playerscript.hitBox.transform;
 		yield return new WaitForSeconds(1f);
 		mainCamera = Camera.main;
 	}
@@ -158,17 +154,16 @@ public class matrixManager : MonoBehaviour
 		// The mesh is a square frame: an outer square (0-3) and an inner square (4-7) inset by
 		// 0.05, joined by 8 triangles.
 		Vector3[] vertices = new Vector3[8];
-		int[] triangles = new int[24];
-		float num = 0.05f;
+		float inset = 0.05f;
 		vertices[0] = new Vector3((0f - roomsSize) / 2f, (0f - roomsSize) / 2f, 0f);
 		vertices[1] = new Vector3((0f - roomsSize) / 2f, roomsSize / 2f, 0f);
 		vertices[2] = new Vector3(roomsSize / 2f, roomsSize / 2f, 0f);
 		vertices[3] = new Vector3(roomsSize / 2f, (0f - roomsSize) / 2f, 0f);
-		vertices[4] = new Vector3((0f - roomsSize) / 2f + num, (0f - roomsSize) / 2f + num, 0f);
-		vertices[5] = new Vector3((0f - roomsSize) / 2f + num, roomsSize / 2f - num, 0f);
-		vertices[6] = new Vector3(roomsSize / 2f - num, roomsSize / 2f - num, 0f);
-		vertices[7] = new Vector3(roomsSize / 2f - num, (0f - roomsSize) / 2f + num, 0f);
-		triangles = new int[24]
+		vertices[4] = new Vector3((0f - roomsSize) / 2f + inset, (0f - roomsSize) / 2f + inset, 0f);
+		vertices[5] = new Vector3((0f - roomsSize) / 2f + inset, roomsSize / 2f - inset, 0f);
+		vertices[6] = new Vector3(roomsSize / 2f - inset, roomsSize / 2f - inset, 0f);
+		vertices[7] = new Vector3(roomsSize / 2f - inset, (0f - roomsSize) / 2f + inset, 0f);
+		int[] triangles = new int[24]
 		{
 			0, 4, 5, 5, 0, 1, 1, 5, 6, 6,
 			1, 2, 6, 2, 3, 3, 6, 7, 7, 3,
@@ -183,49 +178,43 @@ public class matrixManager : MonoBehaviour
 		// A random delay spreads the mesh building of several grids across different frames.
 		yield return new WaitForSeconds(UnityEngine.Random.Range(0.1f, 0.6f));
 		// The offset has no transform position because mesh vertices are local to this object.
-		Vector3 vector = -new Vector3(roomsSize / 2f, roomsSize / 2f, 0f);
-		float num = (float)numberOfCols * roomsSize;
-		float num2 = (float)numberOfRows * roomsSize;
+		Vector3 corner = -new Vector3(roomsSize / 2f, roomsSize / 2f, 0f);
+		float width = numberOfCols * roomsSize;
+		float height = numberOfRows * roomsSize;
+		float z = 1.5f;
 		Mesh mesh = new Mesh();
 		mesh.Clear();
-		float z = 1.5f;
-		Mesh mesh2 = new Mesh();
-		mesh2.Clear();
 		// Vertices 0-3 lie 2 units outside the grid edge and 4-7 on the edge. The first two
 		// triangles also fill the grid itself.
-		Vector3 vector2 = vector + new Vector3(-2f, -2f, z);
-		Vector3 vector3 = vector + new Vector3(-2f, num2 + 2f, z);
-		Vector3 vector4 = vector + new Vector3(num + 2f, num2 + 2f, z);
-		Vector3 vector5 = vector + new Vector3(num + 2f, -2f, z);
-		Vector3 vector6 = vector + new Vector3(0f, 0f, z);
-		Vector3 vector7 = vector + new Vector3(0f, num2, z);
-		Vector3 vector8 = vector + new Vector3(num, num2, z);
-		Vector3 vector9 = vector + new Vector3(num, 0f, z);
-		mesh2.vertices = new Vector3[8] { vector2, vector3, vector4, vector5, vector6, vector7, vector8, vector9 };
-		mesh2.triangles = new int[30]
+		Vector3 outerBottomLeft = corner + new Vector3(-2f, -2f, z);
+		Vector3 outerTopLeft = corner + new Vector3(-2f, height + 2f, z);
+		Vector3 outerTopRight = corner + new Vector3(width + 2f, height + 2f, z);
+		Vector3 outerBottomRight = corner + new Vector3(width + 2f, -2f, z);
+		Vector3 innerBottomLeft = corner + new Vector3(0f, 0f, z);
+		Vector3 innerTopLeft = corner + new Vector3(0f, height, z);
+		Vector3 innerTopRight = corner + new Vector3(width, height, z);
+		Vector3 innerBottomRight = corner + new Vector3(width, 0f, z);
+		mesh.vertices = new Vector3[8] { outerBottomLeft, outerTopLeft, outerTopRight, outerBottomRight, innerBottomLeft, innerTopLeft, innerTopRight, innerBottomRight };
+		mesh.triangles = new int[30]
 		{
 			4, 5, 6, 6, 7, 4, 0, 1, 4, 4,
 			1, 5, 5, 1, 2, 5, 2, 6, 6, 2,
 			3, 6, 3, 7, 7, 3, 0, 7, 0, 4
 		};
-		Color32[] array = new Color32[mesh2.vertices.Length];
-		int j = 0;
-		while (j < array.Length)
+		Color32[] colors = new Color32[mesh.vertices.Length];
+		for (int j = 0; j < colors.Length; j++)
 		{
-			array[j] = (Color32)new Color(1f, 1f, 1f, 0f);
-			j++;
+			colors[j] = new Color(1f, 1f, 1f, 0f);
 		}
 		// Inner vertices get alpha 0.5 and outer ones 0, so the border fades out beyond the grid.
-		int k = 4;
-		while (k < 8)
+		for (int k = 4; k < 8; k++)
 		{
-			array[k] = (Color32)new Color(1f, 1f, 1f, 0.5f);
-			k++;
+			colors[k] = new Color(1f, 1f, 1f, 0.5f);
 		}
-		mesh2.colors32 = array;
+		mesh.colors32 = colors;
 		yield return null;
 		// The mesh is only stored here and is shown when ShowMatrixZone assigns it.
-		bgMesh = mesh2;
+		bgMesh = mesh;
 		meshFilter.mesh = null;
 		renderer.sharedMaterial.SetColor("_Color", clearColor);
 	}
@@ -233,7 +222,7 @@ public class matrixManager : MonoBehaviour
 	public virtual void Update()
 	{
 		// Only the matrix that the cursor manager marks as current draws frames or takes swipes.
-		if (virtualCursorManager.currentMatrix == base.gameObject)
+		if (virtualCursorManager.currentMatrix == gameObject)
 		{
 			if (levelManager.glitchMode != oldGlitchMode)
 			{
@@ -246,23 +235,21 @@ public class matrixManager : MonoBehaviour
 					StartCoroutine_Auto(ExitGlitchMode());
 				}
 			}
-			int i = 0;
-			Transform[] array = allRooms;
-			for (int length = array.Length; i < length; i++)
+			foreach (Transform room in allRooms)
 			{
-				Graphics.DrawMesh(rMesh, new Vector3(array[i].position.x, array[i].position.y, -2f), Quaternion.identity, rMat, 0);
+				Graphics.DrawMesh(rMesh, new Vector3(room.position.x, room.position.y, -2f), Quaternion.identity, rMat, 0);
 			}
 			// startMovePos is in grid units, so cell centres are integers and the -0.5 to n-0.5
 			// bounds cover the cell edges. Vector2.zero also means no touch has started, which is
 			// the value TouchUp resets it to.
-			if (virtualCursorManager.touchDown && !finishing && startMovePos != Vector2.zero && !(startMovePos.y <= -0.5f) && !(startMovePos.y >= (float)numberOfRows - 0.5f) && !(startMovePos.x <= -0.5f) && !(startMovePos.x >= (float)numberOfCols - 0.5f))
+			if (virtualCursorManager.touchDown && !finishing && startMovePos != Vector2.zero && !(startMovePos.y <= -0.5f) && !(startMovePos.y >= numberOfRows - 0.5f) && !(startMovePos.x <= -0.5f) && !(startMovePos.x >= numberOfCols - 0.5f))
 			{
 				interaction = true;
-				Vector3 vector = virtualCursorManager.touchPos - thisTransform.position;
-				currentMovePos = new Vector2(vector.x / roomsSize, vector.y / roomsSize);
+				Vector3 touchOffset = virtualCursorManager.touchPos - thisTransform.position;
+				currentMovePos = new Vector2(touchOffset.x / roomsSize, touchOffset.y / roomsSize);
 				// This is the world-space delta since the last frame, because startMovePos is
 				// advanced to currentMovePos after each move.
-				Vector2 vector2 = (currentMovePos - startMovePos) * roomsSize;
+				Vector2 moveDelta = (currentMovePos - startMovePos) * roomsSize;
 				Vector2 normSwipeVector = virtualCursorManager.normSwipeVector;
 				if (!inMovement)
 				{
@@ -310,11 +297,11 @@ public class matrixManager : MonoBehaviour
 				{
 					if (hMove)
 					{
-						MoveHorizontal(vector2);
+						MoveHorizontal(moveDelta);
 					}
 					if (vMove)
 					{
-						MoveVertical(vector2);
+						MoveVertical(moveDelta);
 					}
 					startMovePos = currentMovePos;
 				}
@@ -328,36 +315,29 @@ public class matrixManager : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 vector = virtualCursorManager.touchPos - thisTransform.position;
-		startMovePos = new Vector2(vector.x / roomsSize, vector.y / roomsSize);
-		Array array = new Array();
-		UnityEngine.Object[] componentsInChildren = thisTransform.GetComponentsInChildren(typeof(Transform));
-		int i = 0;
-		for (int length = componentsInChildren.Length; i < length; i++)
+		Vector3 touchOffset = virtualCursorManager.touchPos - thisTransform.position;
+		startMovePos = new Vector2(touchOffset.x / roomsSize, touchOffset.y / roomsSize);
+		Array rooms = new Array();
+		foreach (Transform child in thisTransform.GetComponentsInChildren(typeof(Transform)))
 		{
-			if (((Transform)componentsInChildren[i]).tag == "room")
+			if (child.tag == "room")
 			{
-				array.Add(componentsInChildren[i]);
+				rooms.Add(child);
 			}
 		}
-		allRooms = array.ToBuiltin(typeof(Transform)) as Transform[];
-		Vector3 vector2 = player.position - thisTransform.position;
+		allRooms = rooms.ToBuiltin(typeof(Transform)) as Transform[];
+		Vector3 playerOffset = player.position - thisTransform.position;
 		// The player's offset is snapped to the nearest grid point. The room found there is the
 		// line that may not move; with no room there, no line is blocked.
 		blockerRoomName = null;
-		Vector2 vector3 = new Vector2(Mathf.Round(vector2.x / roomsSize) * roomsSize, Mathf.Round(vector2.y / roomsSize) * roomsSize);
-		int j = 0;
-		Transform[] array2 = allRooms;
-		for (int length2 = array2.Length; j < length2; j++)
+		Vector2 playerCell = new Vector2(Mathf.Round(playerOffset.x / roomsSize) * roomsSize, Mathf.Round(playerOffset.y / roomsSize) * roomsSize);
+		foreach (Transform room in allRooms)
 		{
-			Vector3 localPosition = array2[j].localPosition;
-			float x = localPosition.x;
-			Vector3 localPosition2 = array2[j].localPosition;
-			Vector2 vector4 = new Vector2(x, localPosition2.y);
+			Vector2 roomPos = new Vector2(room.localPosition.x, room.localPosition.y);
 			// Exact equality only holds because rooms are snapped to whole multiples of roomsSize.
-			if (vector4 == vector3)
+			if (roomPos == playerCell)
 			{
-				blockerRoomName = array2[j].name;
+				blockerRoomName = room.name;
 			}
 		}
 	}
@@ -382,41 +362,33 @@ public class matrixManager : MonoBehaviour
 	/// </summary>
 	public virtual void FindLine(string axe)
 	{
-		Array array = new Array();
-		Transform[] array2 = allRooms;
-		int i = 0;
-		for (int length = array2.Length; i < length; i++)
+		Array line = new Array();
+		foreach (Transform room in allRooms)
 		{
 			if (axe == "vertical")
 			{
-				Vector3 localPosition = array2[i].localPosition;
 				// This uses exact float equality and so relies on the snapped positions.
-				if (Mathf.Round(startMovePos.x) == localPosition.x / roomsSize)
+				if (Mathf.Round(startMovePos.x) == room.localPosition.x / roomsSize)
 				{
-					array.Add(array2[i]);
+					line.Add(room);
 				}
 			}
 			if (axe == "horizontal")
 			{
-				Vector3 localPosition2 = array2[i].localPosition;
-				if (Mathf.Round(startMovePos.y) == localPosition2.y / roomsSize)
+				if (Mathf.Round(startMovePos.y) == room.localPosition.y / roomsSize)
 				{
-					array.Add(array2[i]);
+					line.Add(room);
 				}
 			}
 		}
-		alignedRooms = array.ToBuiltin(typeof(Transform)) as Transform[];
-		ArrayList arrayList = new ArrayList();
-		int j = 0;
-		Transform[] array3 = alignedRooms;
-		int num = array3.Length;
-		while (j < num)
+		alignedRooms = line.ToBuiltin(typeof(Transform)) as Transform[];
+		ArrayList lineNames = new ArrayList();
+		foreach (Transform room in alignedRooms)
 		{
-			arrayList.Add(array3[j].name);
-			j++;
+			lineNames.Add(room.name);
 		}
 		// Clones share the original's name, so the name check also matches a copy of the blocker.
-		if (arrayList.Contains(blockerRoomName) && axe == "vertical")
+		if (lineNames.Contains(blockerRoomName) && axe == "vertical")
 		{
 			vMove = false;
 			if (alignedRooms.Length > 0)
@@ -424,7 +396,7 @@ public class matrixManager : MonoBehaviour
 				return;
 			}
 		}
-		if (arrayList.Contains(blockerRoomName) && axe == "horizontal")
+		if (lineNames.Contains(blockerRoomName) && axe == "horizontal")
 		{
 			hMove = false;
 			if (alignedRooms.Length > 0)
@@ -432,76 +404,65 @@ public class matrixManager : MonoBehaviour
 				return;
 			}
 		}
-		int m = 0;
-		Transform[] array6 = alignedRooms;
-		int num4 = array6.Length;
-		for (; m < num4; m++)
+		foreach (Transform room in alignedRooms)
 		{
 			if (axe == "horizontal")
 			{
-				Transform transform = UnityEngine.Object.Instantiate(array6[m], array6[m].position + new Vector3((float)numberOfCols * roomsSize, 0f, 0f), array6[m].rotation) as Transform;
-				transform.parent = thisTransform;
+				Transform cloneAfter = UnityEngine.Object.Instantiate(room, room.position + new Vector3(numberOfCols * roomsSize, 0f, 0f), room.rotation) as Transform;
+				cloneAfter.parent = thisTransform;
 				// Clones keep the original name, so whichever copy ends up inside the grid saves
 				// and sorts exactly like the room it replaced.
-				transform.name = array6[m].name;
+				cloneAfter.name = room.name;
 				// The clones are added to the same list as the originals, so alignedRooms below
 				// holds the line and both copies.
-				array.Add(transform);
-				Transform transform2 = UnityEngine.Object.Instantiate(array6[m], array6[m].position + new Vector3((float)(-numberOfCols) * roomsSize, 0f, 0f), array6[m].rotation) as Transform;
-				transform2.parent = thisTransform;
-				transform2.name = array6[m].name;
-				array.Add(transform2);
+				line.Add(cloneAfter);
+				Transform cloneBefore = UnityEngine.Object.Instantiate(room, room.position + new Vector3(-numberOfCols * roomsSize, 0f, 0f), room.rotation) as Transform;
+				cloneBefore.parent = thisTransform;
+				cloneBefore.name = room.name;
+				line.Add(cloneBefore);
 			}
 			if (axe == "vertical")
 			{
-				Transform transform3 = UnityEngine.Object.Instantiate(array6[m], array6[m].position + new Vector3(0f, (float)numberOfRows * roomsSize, 0f), array6[m].rotation) as Transform;
-				transform3.parent = thisTransform;
-				transform3.name = array6[m].name;
-				array.Add(transform3);
-				Transform transform4 = UnityEngine.Object.Instantiate(array6[m], array6[m].position + new Vector3(0f, (float)(-numberOfRows) * roomsSize, 0f), array6[m].rotation) as Transform;
-				transform4.parent = thisTransform;
-				transform4.name = array6[m].name;
-				array.Add(transform4);
+				Transform cloneAfter = UnityEngine.Object.Instantiate(room, room.position + new Vector3(0f, numberOfRows * roomsSize, 0f), room.rotation) as Transform;
+				cloneAfter.parent = thisTransform;
+				cloneAfter.name = room.name;
+				line.Add(cloneAfter);
+				Transform cloneBefore = UnityEngine.Object.Instantiate(room, room.position + new Vector3(0f, -numberOfRows * roomsSize, 0f), room.rotation) as Transform;
+				cloneBefore.parent = thisTransform;
+				cloneBefore.name = room.name;
+				line.Add(cloneBefore);
 			}
 		}
-		alignedRooms = array.ToBuiltin(typeof(Transform)) as Transform[];
-		Array array7 = new Array();
+		alignedRooms = line.ToBuiltin(typeof(Transform)) as Transform[];
+		Array rooms = new Array();
 		// Rescanning the children adds the clones to allRooms, so they are drawn and found on
 		// later touches.
-		UnityEngine.Object[] componentsInChildren = thisTransform.GetComponentsInChildren(typeof(Transform));
-		int n = 0;
-		for (int length2 = componentsInChildren.Length; n < length2; n++)
+		foreach (Transform child in thisTransform.GetComponentsInChildren(typeof(Transform)))
 		{
-			if (((Transform)componentsInChildren[n]).tag == "room")
+			if (child.tag == "room")
 			{
-				array7.Add(componentsInChildren[n]);
+				rooms.Add(child);
 			}
 		}
-		allRooms = array7.ToBuiltin(typeof(Transform)) as Transform[];
+		allRooms = rooms.ToBuiltin(typeof(Transform)) as Transform[];
 	}
 
 	public virtual void MoveHorizontal(Vector2 direction)
 	{
 		levelManager.isGlitching = true;
 		virtualCursorManager.horizontalMove = true;
-		Transform[] array = alignedRooms;
-		int i = 0;
-		for (int length = array.Length; i < length; i++)
+		foreach (Transform room in alignedRooms)
 		{
-			array[i].localPosition += new Vector3(direction.x, 0f, 0f);
+			room.localPosition += new Vector3(direction.x, 0f, 0f);
 			// Rooms from one cell before the grid up to numberOfCols cells sit at z -2 and the
 			// rest at z 0. Example: with 4 columns, x/roomsSize of -1.5 gives z 0.
-			if (array[i].localPosition.x / roomsSize < -1f || !(array[i].localPosition.x / roomsSize <= (float)numberOfCols))
+			if (room.localPosition.x / roomsSize < -1f || !(room.localPosition.x / roomsSize <= numberOfCols))
 			{
-				float num = 0f;
-				Vector3 localPosition = array[i].localPosition;
-				array[i].localPosition = new Vector3(localPosition.x, localPosition.y, num);
+				room.localPosition = new Vector3(room.localPosition.x, room.localPosition.y, 0f);
 			}
 			else
 			{
-				float num2 = -2f;
-				Vector3 localPosition2 = array[i].localPosition;
-				array[i].localPosition = new Vector3(localPosition2.x, localPosition2.y, num2);
+				room.localPosition = new Vector3(room.localPosition.x, room.localPosition.y, -2f);
 			}
 		}
 	}
@@ -510,22 +471,16 @@ public class matrixManager : MonoBehaviour
 	{
 		levelManager.isGlitching = true;
 		virtualCursorManager.horizontalMove = false;
-		Transform[] array = alignedRooms;
-		int i = 0;
-		for (int length = array.Length; i < length; i++)
+		foreach (Transform room in alignedRooms)
 		{
-			array[i].localPosition += new Vector3(0f, direction.y, 0f);
-			if (array[i].localPosition.y / roomsSize < -1f || !(array[i].localPosition.y / roomsSize <= (float)numberOfRows))
+			room.localPosition += new Vector3(0f, direction.y, 0f);
+			if (room.localPosition.y / roomsSize < -1f || !(room.localPosition.y / roomsSize <= numberOfRows))
 			{
-				float num = 0f;
-				Vector3 localPosition = array[i].localPosition;
-				array[i].localPosition = new Vector3(localPosition.x, localPosition.y, num);
+				room.localPosition = new Vector3(room.localPosition.x, room.localPosition.y, 0f);
 			}
 			else
 			{
-				float num2 = -2f;
-				Vector3 localPosition2 = array[i].localPosition;
-				array[i].localPosition = new Vector3(localPosition2.x, localPosition2.y, num2);
+				room.localPosition = new Vector3(room.localPosition.x, room.localPosition.y, -2f);
 			}
 		}
 	}
@@ -544,11 +499,10 @@ public class matrixManager : MonoBehaviour
 				continue;
 			}
 			room.localPosition = targetRoomPos;
-			Vector3 localPosition = room.localPosition;
-			room.localPosition = new Vector3(localPosition.x, localPosition.y, 0f);
+			room.localPosition = new Vector3(room.localPosition.x, room.localPosition.y, 0f);
 			// After snapping, a room outside columns 0..numberOfCols-1 or rows 0..numberOfRows-1
 			// is a surplus copy and is removed.
-			if (room.localPosition.x / roomsSize < 0f || room.localPosition.x / roomsSize > (float)(numberOfCols - 1) || room.localPosition.y / roomsSize < 0f || !(room.localPosition.y / roomsSize <= (float)(numberOfRows - 1)))
+			if (room.localPosition.x / roomsSize < 0f || room.localPosition.x / roomsSize > numberOfCols - 1 || room.localPosition.y / roomsSize < 0f || !(room.localPosition.y / roomsSize <= numberOfRows - 1))
 			{
 				// Destroy only takes effect at the end of the frame, so the room is reparented and
 				// deactivated first to keep it out of the rescan below.
@@ -558,13 +512,11 @@ public class matrixManager : MonoBehaviour
 				UnityEngine.Object.Destroy(room.gameObject);
 			}
 			Array children = new Array();
-			UnityEngine.Object[] componentsInChildren = thisTransform.GetComponentsInChildren(typeof(Transform));
-			int i = 0;
-			for (int length = componentsInChildren.Length; i < length; i++)
+			foreach (Transform child in thisTransform.GetComponentsInChildren(typeof(Transform)))
 			{
-				if (((Transform)componentsInChildren[i]).tag == "room")
+				if (child.tag == "room")
 				{
-					children.Add(componentsInChildren[i]);
+					children.Add(child);
 				}
 			}
 			allRooms = children.ToBuiltin(typeof(Transform)) as Transform[];
@@ -577,11 +529,9 @@ public class matrixManager : MonoBehaviour
 		finishing = true;
 		if (alignedRooms != null)
 		{
-			Transform[] array = alignedRooms;
-			int i = 0;
-			for (int length = array.Length; i < length; i++)
+			foreach (Transform room in alignedRooms)
 			{
-				StartCoroutine_Auto(RepoRoom(array[i]));
+				StartCoroutine_Auto(RepoRoom(room));
 			}
 		}
 		while (true)
@@ -595,15 +545,13 @@ public class matrixManager : MonoBehaviour
 				continue;
 			}
 			repoTimer = 0f;
-			alignedRooms = new Array().ToBuiltin(typeof(Transform)) as Transform[];
+			alignedRooms = new Transform[0];
 			Array children = new Array();
-			UnityEngine.Object[] componentsInChildren = thisTransform.GetComponentsInChildren(typeof(Transform));
-			int j = 0;
-			for (int length2 = componentsInChildren.Length; j < length2; j++)
+			foreach (Transform child in thisTransform.GetComponentsInChildren(typeof(Transform)))
 			{
-				if (((Transform)componentsInChildren[j]).tag == "room")
+				if (child.tag == "room")
 				{
-					children.Add(componentsInChildren[j]);
+					children.Add(child);
 				}
 			}
 			allRooms = children.ToBuiltin(typeof(Transform)) as Transform[];
@@ -616,7 +564,7 @@ public class matrixManager : MonoBehaviour
 
 	public virtual IEnumerator ShowMatrixZone()
 	{
-		float timer = default(float);
+		float timer = 0f;
 		renderer.sharedMaterial.SetColor("_Color", clearColor);
 		meshFilter.mesh = bgMesh;
 		rMat.SetVector("_ClipBox", new Vector4(matrixBox.x, matrixBox.y, matrixBox.z - 1f, matrixBox.w - 1f));
@@ -637,7 +585,7 @@ public class matrixManager : MonoBehaviour
 
 	public virtual IEnumerator HideMatrixZone()
 	{
-		float timer = default(float);
+		float timer = 0f;
 		while (true)
 		{
 			if (!(timer <= 1f))
@@ -656,7 +604,7 @@ public class matrixManager : MonoBehaviour
 
 	public virtual IEnumerator EnterGlitchMode()
 	{
-		float timer = default(float);
+		float timer = 0f;
 		// Setting oldGlitchMode at the start stops Update from launching this again on every
 		// frame.
 		oldGlitchMode = levelManager.glitchMode;
@@ -681,7 +629,7 @@ public class matrixManager : MonoBehaviour
 
 	public virtual IEnumerator ExitGlitchMode()
 	{
-		float timer = default(float);
+		float timer = 0f;
 		oldGlitchMode = levelManager.glitchMode;
 		renderer.sharedMaterial.SetColor("_Color", Color.cyan);
 		while (true)
@@ -705,7 +653,7 @@ public class matrixManager : MonoBehaviour
 		{
 			for (int r = 0; r < numberOfRows; r++)
 			{
-				Vector3 centerPos = base.transform.position + new Vector3(roomsSize * (float)c, roomsSize * (float)r, 0f);
+				Vector3 centerPos = transform.position + new Vector3(roomsSize * c, roomsSize * r, 0f);
 				// Names take the form room-c<col>r<row>. The save order comes from sorting these
 				// as strings, so "room-c10r0" comes before "room-c2r0".
 				GameObject newRoom = new GameObject("room-c" + c + "r" + r);
@@ -723,7 +671,7 @@ public class matrixManager : MonoBehaviour
 
 	public virtual void FillRoom(GameObject room)
 	{
-		room.transform.parent = base.transform;
+		room.transform.parent = transform;
 		room.tag = "room";
 		room.layer = LayerMask.NameToLayer("SolidStaticEnv");
 		room.AddComponent(typeof(glitchedRoom));
@@ -744,19 +692,17 @@ public class matrixManager : MonoBehaviour
 
 	public virtual void DestroyRooms()
 	{
-		Component[] componentsInChildren = base.transform.GetComponentsInChildren(typeof(Transform));
-		int i = 0;
-		for (int length = componentsInChildren.Length; i < length; i++)
+		foreach (Component child in transform.GetComponentsInChildren(typeof(Transform)))
 		{
 			// The check skips children that were already destroyed along with a parent earlier in
 			// the list.
-			if ((bool)componentsInChildren[i] && componentsInChildren[i].gameObject != base.gameObject)
+			if (child && child.gameObject != gameObject)
 			{
-				UnityEngine.Object.DestroyImmediate(componentsInChildren[i].gameObject);
+				UnityEngine.Object.DestroyImmediate(child.gameObject);
 			}
 		}
 		roomsArray = null;
-		base.gameObject.name = "Matrix";
+		gameObject.name = "Matrix";
 		hasRooms = false;
 	}
 
@@ -783,21 +729,19 @@ public class matrixManager : MonoBehaviour
 	{
 		CreateDirectory();
 		// The file is named after the object, so renaming the matrix loses its saved layout.
-		StreamWriter streamWriter = new StreamWriter(Application.dataPath + "/Matrices/" + base.gameObject.name + ".txt");
-		Array array = new Array();
-		UnityEngine.Object[] componentsInChildren = base.transform.GetComponentsInChildren(typeof(Transform));
-		int i = 0;
-		for (int length = componentsInChildren.Length; i < length; i++)
+		StreamWriter streamWriter = new StreamWriter(Application.dataPath + "/Matrices/" + gameObject.name + ".txt");
+		Array rooms = new Array();
+		foreach (Transform child in transform.GetComponentsInChildren(typeof(Transform)))
 		{
-			if (((Transform)componentsInChildren[i]).tag == "room")
+			if (child.tag == "room")
 			{
-				array.Add(((Component)componentsInChildren[i]).gameObject);
+				rooms.Add(child.gameObject);
 			}
 		}
 		// Rooms are written in name order, one "x/y" line each, with no newline after the last
 		// line. LoadMatrixChanges maps lines to roomsArray by index, so roomsArray must be in the
 		// same order.
-		roomsArray = (GameObject[])SortToBuiltinGO(array);
+		roomsArray = (GameObject[])SortToBuiltinGO(rooms);
 		for (int j = 0; j < roomsArray.Length; j++)
 		{
 			if (j == roomsArray.Length - 1)
@@ -814,36 +758,36 @@ public class matrixManager : MonoBehaviour
 
 	public virtual void Delete()
 	{
-		File.Delete(Application.dataPath + "/Matrices/" + base.gameObject.name + ".txt");
+		File.Delete(Application.dataPath + "/Matrices/" + gameObject.name + ".txt");
 	}
 
 	public virtual void LoadMatrixChanges()
 	{
 		if (roomsArray.Length == 0)
 		{
-			Debug.LogWarning("no room array on " + base.gameObject.name);
+			Debug.LogWarning("no room array on " + gameObject.name);
 			return;
 		}
-		if (!File.Exists(Application.dataPath + "/Matrices/" + base.gameObject.name + ".txt"))
+		if (!File.Exists(Application.dataPath + "/Matrices/" + gameObject.name + ".txt"))
 		{
 			return;
 		}
-		StreamReader streamReader = new StreamReader(Application.dataPath + "/Matrices/" + base.gameObject.name + ".txt");
+		StreamReader streamReader = new StreamReader(Application.dataPath + "/Matrices/" + gameObject.name + ".txt");
 		// A file is only applied when its line count equals the number of rooms. Line i sets
 		// roomsArray[i].
-		string[] array = streamReader.ReadToEnd().Split("\n"[0]);
+		string[] lines = streamReader.ReadToEnd().Split('\n');
 		streamReader.Close();
-		if (array.Length == roomsArray.Length)
+		if (lines.Length == roomsArray.Length)
 		{
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < lines.Length; i++)
 			{
-				string[] array2 = array[i].Split("/"[0]);
-				roomsArray[i].transform.localPosition = new Vector3(float.Parse(array2[0]), float.Parse(array2[1]), 0f);
+				string[] coordinates = lines[i].Split('/');
+				roomsArray[i].transform.localPosition = new Vector3(float.Parse(coordinates[0]), float.Parse(coordinates[1]), 0f);
 			}
 		}
 		else
 		{
-			Debug.LogWarning("Error, there is " + roomsArray.Length + " rooms for " + array.Length + " lines");
+			Debug.LogWarning("Error, there is " + roomsArray.Length + " rooms for " + lines.Length + " lines");
 		}
 	}
 
@@ -851,39 +795,35 @@ public class matrixManager : MonoBehaviour
 	public virtual void GenerateRandomMatrixName()
 	{
 		// The name is levelId, a dash, then 6 characters drawn from 36 symbols.
-		string text = "0123456789abcdefghijklmnopqrstuvwxyz";
-		string text2 = string.Empty;
+		string symbols = "0123456789abcdefghijklmnopqrstuvwxyz";
+		string matrixId = string.Empty;
 		for (int i = 0; i < 6; i++)
 		{
-			int index = UnityEngine.Random.Range(0, text.Length);
-			char c = text[index];
-			text2 = text2 + c;
+			matrixId += symbols[UnityEngine.Random.Range(0, symbols.Length)];
 		}
-		GameObject gameObject = GameObject.FindGameObjectWithTag("Level");
-		if (!gameObject)
+		GameObject level = GameObject.FindGameObjectWithTag("Level");
+		if (!level)
 		{
 			Debug.LogWarning("Error, insert a levelManager in the scene first!");
 		}
 		else
 		{
-			base.gameObject.name = ((levelManager)gameObject.GetComponent(typeof(levelManager))).levelId + "-" + text2;
+			gameObject.name = ((levelManager)level.GetComponent(typeof(levelManager))).levelId + "-" + matrixId;
 		}
 	}
 
 	[ContextMenu("Rebuild roomArray")]
 	public virtual void RebuildRoomArray()
 	{
-		Array array = new Array();
-		UnityEngine.Object[] componentsInChildren = base.transform.GetComponentsInChildren(typeof(Transform));
-		int i = 0;
-		for (int length = componentsInChildren.Length; i < length; i++)
+		Array rooms = new Array();
+		foreach (Transform child in transform.GetComponentsInChildren(typeof(Transform)))
 		{
-			if (((Transform)componentsInChildren[i]).tag == "room")
+			if (child.tag == "room")
 			{
-				array.Add(((Component)componentsInChildren[i]).gameObject);
+				rooms.Add(child.gameObject);
 			}
 		}
-		roomsArray = (GameObject[])SortToBuiltinGO(array);
+		roomsArray = (GameObject[])SortToBuiltinGO(rooms);
 	}
 
 	/// <summary>
@@ -892,27 +832,24 @@ public class matrixManager : MonoBehaviour
 	/// </summary>
 	public virtual System.Array SortToBuiltinGO(Array tempArray)
 	{
-		Array array = new Array();
-		Array array2 = new Array();
+		Array names = new Array();
+		Array sorted = new Array();
 		Array rooms = new Array(tempArray);
-		foreach (object current in rooms)
+		foreach (GameObject room in rooms)
 		{
-			GameObject gameObject = (GameObject)current;
-			array.Push(gameObject.name);
+			names.Push(room.name);
 		}
-		array.Sort();
-		foreach (object current2 in array)
+		names.Sort();
+		foreach (string roomName in names)
 		{
-			string text = (string)current2;
-			foreach (object current3 in rooms)
+			foreach (GameObject room in rooms)
 			{
-				GameObject gameObject2 = (GameObject)current3;
-				if (gameObject2.name == text)
+				if (room.name == roomName)
 				{
-					array2.Push(gameObject2);
+					sorted.Push(room);
 				}
 			}
 		}
-		return array2.ToBuiltin(typeof(GameObject));
+		return sorted.ToBuiltin(typeof(GameObject));
 	}
 }
