@@ -18,7 +18,7 @@ public class CinematicPlayer : MonoBehaviour
 	private PanelContainer panelsCollection;
 	private int pixelOffset = 300;
 	private cinePanel[] cinePanels;
-	private int num;
+	private int panelIndex;
 	private bool canSkip;
 
 	void Start ()
@@ -76,7 +76,7 @@ public class CinematicPlayer : MonoBehaviour
 
 	public void ComputeNewPanel ()
 	{
-		if (num == cinePanels.Length)
+		if (panelIndex == cinePanels.Length)
 		{
 			canSkip = false;
 			anyKey.SetActive(false);
@@ -86,33 +86,33 @@ public class CinematicPlayer : MonoBehaviour
 		{
 			GameObject anchor = anchorSide ? anchorRight : anchorLeft;
 
-			StartCoroutine(ShowNewPanel(num, anchor));
-			StartCoroutine(MoveOldPanels(num));
+			StartCoroutine(ShowNewPanel(panelIndex, anchor));
+			StartCoroutine(MoveOldPanels(panelIndex));
 
 			canSkip = false;
 			anyKey.SetActive(false);
 			anchorSide = !anchorSide;
-			num++;
+			panelIndex++;
 		}
 	}
 
-	public IEnumerator ShowNewPanel (int num, GameObject anchor)
+	public IEnumerator ShowNewPanel (int index, GameObject anchor)
 	{
 		yield return new WaitForSeconds(0.25f);
 
-		if (!cinePanels[num].panel)
+		if (!cinePanels[index].panel)
 		{
 			StartCoroutine(HidePanels());
 			Debug.Log("Attention, Un panel de la playlist n'a pu être trouvé, Fermeture Cinematic!");
 			yield break;
 		}
 
-		cinePanels[num].newPanel = (GameObject)Instantiate(cinePanels[num].panel, transform.position, Quaternion.identity);
-		cinePanels[num].newPanel.transform.parent = anchor.transform;
-		cinePanels[num].newPanel.transform.localPosition = new Vector3(0f, 0f, -cinePanels[num].zOffset);
-		cinePanels[num].newPanel.transform.localScale = new Vector3(1f, 1f, 1f);
+		cinePanels[index].newPanel = (GameObject)Instantiate(cinePanels[index].panel, transform.position, Quaternion.identity);
+		cinePanels[index].newPanel.transform.parent = anchor.transform;
+		cinePanels[index].newPanel.transform.localPosition = new Vector3(0f, 0f, -cinePanels[index].zOffset);
+		cinePanels[index].newPanel.transform.localScale = new Vector3(1f, 1f, 1f);
 
-		yield return new WaitForSeconds(cinePanels[num].time);
+		yield return new WaitForSeconds(cinePanels[index].time);
 
 		canSkip = true;
 		anyKey.SetActive(true);
@@ -122,13 +122,13 @@ public class CinematicPlayer : MonoBehaviour
 	/// Slides the panels already on screen up by the pixel offset.
 	/// </summary>
 
-	public IEnumerator MoveOldPanels (int num)
+	public IEnumerator MoveOldPanels (int count)
 	{
-		if (num > 0)
+		if (count > 0)
 		{
 			float timer = 0f;
 
-			for (int n = 0; n < num; n++)
+			for (int n = 0; n < count; n++)
 			{
 				cinePanels[n].lastPos = cinePanels[n].newPanel.transform.localPosition.y;
 				cinePanels[n].nextPos = cinePanels[n].lastPos + pixelOffset;
@@ -138,7 +138,7 @@ public class CinematicPlayer : MonoBehaviour
 			{
 				timer += Time.deltaTime * 4;
 
-				for (int n = 0; n < num; n++)
+				for (int n = 0; n < count; n++)
 				{
 					Vector3 pos = cinePanels[n].newPanel.transform.localPosition;
 					pos.y = Mathf.SmoothStep(cinePanels[n].lastPos, cinePanels[n].nextPos, timer);

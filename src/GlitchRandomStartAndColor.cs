@@ -8,10 +8,6 @@ public class GlitchRandomStartAndColor : MonoBehaviour
 	private tk2dAnimatedSprite spriteAnim;
 	private int clipId;
 
-	public GlitchRandomStartAndColor()
-	{
-	}
-
 	public virtual void Awake()
 	{
 		// Assumes a tk2dAnimatedSprite on the same object; without one the cast gives null and the

@@ -12,18 +12,14 @@ public class citizenBubble : MonoBehaviour
 
     private tk2dTextMesh textMesh;
 
-    public citizenBubble()
-    {
-    }
-
     public virtual void Awake()
     {
         mainCam = Camera.main;
-        GameObject gameObject = new GameObject("BgSprite");
-        gameObject.transform.parent = base.transform;
+        GameObject bgGameObject = new GameObject("BgSprite");
+        bgGameObject.transform.parent = transform;
         // Background sits 0.25 behind the text on z so the text draws in front of it.
-        gameObject.transform.localPosition = new Vector3(0f, 0f, 0.25f);
-        bgSprite = (tk2dSprite)gameObject.AddComponent(typeof(tk2dSprite));
+        bgGameObject.transform.localPosition = new Vector3(0f, 0f, 0.25f);
+        bgSprite = (tk2dSprite)bgGameObject.AddComponent(typeof(tk2dSprite));
         tk2dSpriteCollectionData spriteCollection = Resources.Load("Sprites/Env00-Basics Data/Env00-Basics", typeof(tk2dSpriteCollectionData)) as tk2dSpriteCollectionData;
         bgSprite.SetSprite(spriteCollection, spriteCollection.GetSpriteIdByName("UI-dial-bubbleExtended"));
         Color color = bgSprite.color;
@@ -31,11 +27,10 @@ public class citizenBubble : MonoBehaviour
         color.a = 0f;
         bgSprite.color = color;
         GameObject textGameObject = new GameObject("TextMesh");
-        textGameObject.transform.parent = base.transform;
+        textGameObject.transform.parent = transform;
         textGameObject.transform.localPosition = new Vector3(0f, 0.85f, 0f);
         textMesh = (tk2dTextMesh)textGameObject.AddComponent(typeof(tk2dTextMesh));
-        tk2dFontData fontData = null;
-        fontData = (tk2dFontData)Resources.Load("Fonts/dinBold12px data", typeof(tk2dFontData));
+        tk2dFontData fontData = (tk2dFontData)Resources.Load("Fonts/dinBold12px data", typeof(tk2dFontData));
         textMesh.font = fontData;
         textMesh.text = "...";
         textMesh.anchor = TextAnchor.MiddleCenter;
@@ -55,10 +50,10 @@ public class citizenBubble : MonoBehaviour
         {
             // Maps camera size to 0..1, with 1 reached at 1.25 times the maximum size, so the full
             // zoom range never quite hits it.
-            float num = Mathf.InverseLerp(cameraSystem.minCamSize, cameraSystem.maxCamSize * 1.25f, mainCam.orthographicSize);
+            float zoom = Mathf.InverseLerp(cameraSystem.minCamSize, cameraSystem.maxCamSize * 1.25f, mainCam.orthographicSize);
             // Scale runs from 1 at the smallest camera up to 2; e.g. halfway gives 1.5.
-            float num2 = 1f + (float)num;
-            base.transform.localScale = new Vector3(num2, num2, 1f);
+            float scale = 1f + zoom;
+            transform.localScale = new Vector3(scale, scale, 1f);
         }
     }
 

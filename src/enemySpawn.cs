@@ -12,17 +12,13 @@ public class enemySpawn : MonoBehaviour
 	public enemyTypes enemyType;
 	private enemyTypes oldType;
 
-	public enemySpawn()
-	{
-	}
-
 	/// <summary>
 	/// Draws a translucent red box roughly the size of the enemy that will be built, so placement
 	/// can be judged before play; kinds other than these two draw nothing.
 	/// </summary>
 	public virtual void OnDrawGizmos()
 	{
-		Vector3 aGizmoCenter = default(Vector3);
+		Vector3 aGizmoCenter = Vector3.zero;
 		if (enemyType.ToString() == "simple")
 		{
 			aGizmoCenter = transform.position + new Vector3(0, -0.15f, 0);

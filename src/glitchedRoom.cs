@@ -11,10 +11,6 @@ public class roomDynamic
 	public GameObject go;
 	public Material oMat;
 	public Material gMat;
-
-	public roomDynamic()
-	{
-	}
 }
 
 [Serializable]
@@ -27,10 +23,6 @@ public class glitchedRoom : MonoBehaviour
 	public Transform[] roomAssets;
 	public roomDynamic[] roomDynamics;
 	
-	public glitchedRoom()
-	{
-	}
-
 	public virtual void OnDrawGizmos()
 	{
 		// Requires the parent to carry a matrixManager; a room placed elsewhere throws while

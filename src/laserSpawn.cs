@@ -16,10 +16,6 @@ public class laserSpawn : MonoBehaviour
 	public float blinkRate;
 	public float blinkOffset;
 
-	public laserSpawn()
-	{
-	}
-
 	/// <summary>
 	/// Builds the beam mesh, end sprites and looping sound, then passes every inspector setting to
 	/// laserScript and removes this placeholder.

@@ -57,12 +57,12 @@ public class levelManager : MonoBehaviour
 	public virtual void OnDrawGizmos()
 	{
 		// Turns the min/max limits into a center and size to draw the level bounds in the editor.
-		float num = (levelXLimits.x + levelXLimits.y) / 2f;
-		float num2 = levelXLimits.y - levelXLimits.x;
-		float num3 = (levelYLimits.x + levelYLimits.y) / 2f;
-		float num4 = levelYLimits.y - levelYLimits.x;
-		Vector3 center = new Vector3(num, num3, 0f);
-		Vector2 sizeXY = new Vector2(num2, num4);
+		float centerX = (levelXLimits.x + levelXLimits.y) / 2f;
+		float sizeX = levelXLimits.y - levelXLimits.x;
+		float centerY = (levelYLimits.x + levelYLimits.y) / 2f;
+		float sizeY = levelYLimits.y - levelYLimits.x;
+		Vector3 center = new Vector3(centerX, centerY, 0f);
+		Vector2 sizeXY = new Vector2(sizeX, sizeY);
 		Gizmos.color = Color.white;
 		Gizmos.DrawWireCube(center, new Vector3(sizeXY.x, sizeXY.y, 1f));
 		// Second, slightly larger box makes the outline read thicker.
@@ -189,8 +189,8 @@ public class levelManager : MonoBehaviour
 
 	public virtual IEnumerator SpawnPlayer(int portalID)
 	{
-		Vector3 spawnPoint = default(Vector3);
-		float spawnDirection = default(float);
+		Vector3 spawnPoint = Vector3.zero;
+		float spawnDirection = 0f;
 		GameObject[] portals = GameObject.FindGameObjectsWithTag("Portal");
 		// Spawns at the portal matching the last used ID; with no match, the last portal found is
 		// used.
@@ -357,14 +357,13 @@ public class levelManager : MonoBehaviour
 	{
 		// Editor-only helper: six random characters from 0-9 and a-z, 36^6 possible IDs with no
 		// uniqueness check.
-		string any = "0123456789abcdefghijklmnopqrstuvwxyz";
-		string text = string.Empty;
+		string symbols = "0123456789abcdefghijklmnopqrstuvwxyz";
+		string id = string.Empty;
 		for (int i = 0; i < 6; i++)
 		{
-			int index = UnityEngine.Random.Range(0, any.Length);
-			text += any[index];
+			id += symbols[UnityEngine.Random.Range(0, symbols.Length)];
 		}
-		levelId = text;
+		levelId = id;
 	}
 
 	public virtual void Main()

@@ -24,10 +24,6 @@ public class musicManager : MonoBehaviour
     [HideInInspector]
     public AudioSource musicAmbient;
 
-    public musicManager()
-    {
-    }
-
     public virtual void Start()
     {
         // Expects at least three AudioSources on this object, in the order they were added: index
