@@ -14,7 +14,7 @@ public class PhysicsJobTests
 
     static float Yaw(Transform t) { return (t.eulerAngles.y + 540f) % 360f - 180f; }
 
-    // Job 36: a camera placed at yaw 0 starts its sweep at +45, where a box stands 4.2 units away.
+    // A camera placed at yaw 0 starts its sweep at +45, where a box stands 4.2 units away.
     static GameObject SecurityCamera<T>() where T : Component
     {
         Play.Reset();
@@ -55,7 +55,7 @@ public class PhysicsJobTests
         Assert.All(mesh.vertices.Skip(2), v => Assert.Equal(8f, v.magnitude, 3));
     }
 
-    // Job 36: a walker on a platform, a wall across its way at z = 3.3.
+    // A walker on a platform, a wall across its way at z = 3.3.
     static GameObject Walker<T>(out Transform platform) where T : Component
     {
         Play.Reset();
@@ -130,7 +130,7 @@ public class PhysicsJobTests
         Assert.Equal(0f, Yaw(w.transform), 0);
     }
 
-    // Job 40: a tile holder with an anchor trigger on each side; prefabs kept in an inactive folder.
+    // A tile holder with an anchor trigger on each side; prefabs kept in an inactive folder.
     [Fact]
     public void LevelBuilderLaysTilesWallsAndMissionPoints()
     {
@@ -177,7 +177,7 @@ public class PhysicsJobTests
         Assert.Equal(lb.entryPoint.transform.position, lb.camBlock.transform.position);
     }
 
-    // Job 35: camFollowAndClamp, camControls, camAccelerometer, bord.
+    // camFollowAndClamp, camControls, camAccelerometer, bord.
     [Fact]
     public void CamFollowClampsXLocksYAndAddsTilt()
     {
