@@ -17,9 +17,9 @@ public class CitizenContainer
         // throws instead of returning null.
         XmlSerializer serializer = new XmlSerializer(typeof(CitizenContainer));
 		var stream = new MemoryStream(_file.bytes);
-		CitizenContainer tgen = serializer.Deserialize(stream) as CitizenContainer;
+		CitizenContainer container = serializer.Deserialize(stream) as CitizenContainer;
         stream.Close();
-        return tgen;
+        return container;
     }
 }
 

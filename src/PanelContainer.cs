@@ -33,8 +33,8 @@ public class PanelContainer
         XmlSerializer serializer = new XmlSerializer(typeof(PanelContainer));
         // Parses the TextAsset's bytes in memory, so nothing is read from disk.
         var stream = new MemoryStream(_file.bytes);
-		PanelContainer tgen = serializer.Deserialize(stream) as PanelContainer;
+		PanelContainer container = serializer.Deserialize(stream) as PanelContainer;
         stream.Close();
-        return tgen;
+        return container;
     }
 }

@@ -19,9 +19,9 @@ public class PortalContainer
     {
         XmlSerializer serializer = new XmlSerializer(typeof(PortalContainer));
 		var stream = new MemoryStream(_file.bytes);
-		PortalContainer tgen = serializer.Deserialize(stream) as PortalContainer;
+		PortalContainer container = serializer.Deserialize(stream) as PortalContainer;
         stream.Close();
-        return tgen;
+        return container;
     }
 }
 

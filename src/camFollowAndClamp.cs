@@ -42,11 +42,11 @@ public class camFollowAndClamp : MonoBehaviour {
 		{
 			Vector3 point = target.position * parallaxBoost;
 
-			Vector3 w = camera.WorldToViewportPoint(target.position);
+			Vector3 targetViewportPos = camera.WorldToViewportPoint(target.position);
 
 			// This is the offset from the viewport centre, at the target's depth, to the scaled
 			// target. With parallaxBoost 1, the camera centres the player.
-			Vector3 delta = point - camera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, w.z)); 
+			Vector3 delta = point - camera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, targetViewportPos.z)); 
 
 			Vector3 destination = transform.position + delta;
 

@@ -38,9 +38,9 @@ public class citizenBubble : MonoBehaviour
         textMesh.wordWrapWidth = 172;
         textMesh.LineSpacing = -0.05f;
         textMesh.maxChars = 150;
-        Color color4 = textMesh.color;
-        color4.a = 0f;
-        textMesh.color = color4;
+        Color textColor = textMesh.color;
+        textColor.a = 0f;
+        textMesh.color = textColor;
         textMesh.Commit();
     }
 

@@ -31,7 +31,7 @@ public class citizenMonologue : MonoBehaviour {
         if (text.Length > 1) {
             // The int overload of Random.Range excludes the upper bound, so any index up to
             // Length-1 can be picked.
-            textMesh.text = text[(int) Random.Range(0, (text.Length))];
+            textMesh.text = text[Random.Range(0, text.Length)];
         } else {
             // Throws if text is empty; at least one line is required.
             textMesh.text = text[0];
@@ -66,9 +66,8 @@ public class citizenMonologue : MonoBehaviour {
         textMesh.Commit();
         // The bubble rises from 0.7 to 0.8 above the citizen as it fades in, e.g. lerpFactor 0.5
         // gives 0.75.
-        float Dadpos = Mathf.Lerp(transform.position.y + 0.7f, transform.position.y + 0.8f, lerpFactor);
         Vector3 bubblePos = bubble.position;
-        bubblePos.y = Dadpos;
+        bubblePos.y = Mathf.Lerp(transform.position.y + 0.7f, transform.position.y + 0.8f, lerpFactor);
         bubble.position = bubblePos;
     }
 

@@ -13,10 +13,9 @@ public class cloudBehavior : MonoBehaviour {
 		if (!UserInterfaceManager.isFrozen && !levelManager.glitchMode) {
 			// Clouds drift left and are removed once past x = -16.
 			if (transform.position.x >= -16) {
-				float Dadpos = transform.position.x - Time.deltaTime * randomSpeed;
-				Vector3 _temp133 = transform.position;
-				_temp133.x = Dadpos;
-				transform.position = _temp133;
+				Vector3 pos = transform.position;
+				pos.x = transform.position.x - Time.deltaTime * randomSpeed;
+				transform.position = pos;
 			}
 			else {
 			Destroy(gameObject);

@@ -21,14 +21,14 @@ public class dynamicsSpritesBG : MonoBehaviour
 			Object tmpPrefab3 = Resources.Load ("Prefabs/BG-Dynamics/Env00-cloud02");
 			UnityScript.Lang.Array tmpListC = new UnityScript.Lang.Array (new object[]{tmpPrefab1, tmpPrefab2, tmpPrefab3});
 			// Replaces any clouds set in the inspector with the three loaded prefabs.
-			this.clouds = (GameObject[]) (tmpListC.ToBuiltin (typeof(GameObject)) as GameObject[]);
+			this.clouds = tmpListC.ToBuiltin (typeof(GameObject)) as GameObject[];
 		}
 		
 		
 		if (spawnShips) {
 			Object tmpPrefab1 = Resources.Load ("Prefabs/BG-Dynamics/Env00-ship00");
 			UnityScript.Lang.Array tmpListS = new UnityScript.Lang.Array (new object[]{tmpPrefab1});
-			this.ships = (GameObject[]) (tmpListS.ToBuiltin (typeof(GameObject)) as GameObject[]);		
+			this.ships = tmpListS.ToBuiltin (typeof(GameObject)) as GameObject[];		
 		}
 	}
 	
@@ -40,7 +40,7 @@ public class dynamicsSpritesBG : MonoBehaviour
 				Vector3 randomNewPos = this.transform.position + new Vector3(0, Random.Range(0f,10f), Random.Range(-0.5f, -1.5f));
 				// The integer Random.Range excludes the upper bound, so any index up to
 				// clouds.Length - 1 can be chosen; an empty array throws.
-				GameObject newCloud = (GameObject) GameObject.Instantiate ((Object) this.clouds[Random.Range(0, this.clouds.Length)], randomNewPos, Quaternion.identity);
+				GameObject newCloud = (GameObject) GameObject.Instantiate (this.clouds[Random.Range(0, this.clouds.Length)], randomNewPos, Quaternion.identity);
 				newCloud.transform.parent = this.transform;
 			}
 			
@@ -57,7 +57,7 @@ public class dynamicsSpritesBG : MonoBehaviour
 			
 			if (!UserInterfaceManager.isFrozen && !levelManager.glitchMode) {
 				Vector3 randomNewPos = this.transform.position + new Vector3(0, Random.Range(0f,10f), Random.Range(-0.5f, .5f));
-				GameObject newShip = (GameObject) GameObject.Instantiate ((Object) this.ships[Random.Range(0, this.ships.Length)], randomNewPos, Quaternion.identity);
+				GameObject newShip = (GameObject) GameObject.Instantiate (this.ships[Random.Range(0, this.ships.Length)], randomNewPos, Quaternion.identity);
 				newShip.transform.parent = this.transform;
 			}
 

@@ -28,16 +28,16 @@ public class fanRotate : MonoBehaviour
 
 		// Resets each ray's world Z angle every frame so the rays keep a fixed slant while the
 		// parent fan spins.
-		foreach(GameObject rayT in fanRays) {
+		foreach(GameObject ray in fanRays) {
 		
-			Quaternion temprot = rayT.transform.rotation;
+			Quaternion temprot = ray.transform.rotation;
 			Vector3 temprotE = temprot.eulerAngles;
 			
 			temprotE.z = raysAngle;
 			
 			temprot.eulerAngles = temprotE;
 			
-			rayT.transform.rotation = temprot;
+			ray.transform.rotation = temprot;
 		
 		}
    }

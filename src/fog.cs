@@ -21,13 +21,12 @@ public class fog : MonoBehaviour {
 	/// </summary>
 	public void  Show (){
 		print("Show");
-		foreach(tk2dSprite t in fogSubObjs)
+		foreach(tk2dSprite sprite in fogSubObjs)
 		{
-			float fa = 0;
-			Color col = t.color;
-			col.a = fa;
+			Color col = sprite.color;
+			col.a = 0;
 			
-			t.color = col;
+			sprite.color = col;
 		}
 	}
 	
@@ -36,13 +35,12 @@ public class fog : MonoBehaviour {
 	/// </summary>
 	public void  Hide (){
 		print("Hide");
-		foreach(tk2dSprite t in fogSubObjs)
+		foreach(tk2dSprite sprite in fogSubObjs)
 		{
-			float fa = 1;
-			Color col = t.color;
-			col.a = fa;
+			Color col = sprite.color;
+			col.a = 1;
 			
-			t.color = col;
+			sprite.color = col;
 		}
 	}
 	

@@ -35,8 +35,7 @@ public class glitchController : MonoBehaviour
 		if(Time.time > nextFire)
 		{
 			nextFire = Time.time + fireRate;
-			Vector2 tempVect = new Vector2(Random.Range(0, 1f), Random.Range(0, 1f));
-			glitch.myOffset = tempVect;
+			glitch.myOffset = new Vector2(Random.Range(0, 1f), Random.Range(0, 1f));
 		}
 	}
 	

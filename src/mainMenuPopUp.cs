@@ -14,8 +14,7 @@ public class mainMenuPopUp : MonoBehaviour {
 	
 	public virtual void ShowPopUp (string functionName)
 	{
-		UIPanel panel;
-			panel = (UIPanel) gameObject.GetComponent(typeof(UIPanel));
+		UIPanel panel = (UIPanel) gameObject.GetComponent(typeof(UIPanel));
 		panel.alpha = 1;
 		// Name of the manager method that Confirm and the Select buttons call on the Level object.
 		confirmFunction = functionName;
@@ -30,8 +29,7 @@ public class mainMenuPopUp : MonoBehaviour {
 
 	public virtual void Close ()
 	{
-		UIPanel panel;
-			panel = (UIPanel) gameObject.GetComponent(typeof(UIPanel));
+		UIPanel panel = (UIPanel) gameObject.GetComponent(typeof(UIPanel));
 		panel.alpha = 0;
 		return;
 	}

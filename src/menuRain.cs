@@ -12,9 +12,8 @@ public class menuRain : MonoBehaviour {
 	
 	public virtual void Start () {
 		// Only z changes; x and y are kept.
-		float z = 0.75f;
 		Vector3 pos = transform.position;
-		pos.z = z;
+		pos.z = 0.75f;
 		transform.position = pos;
 		StartCoroutine_Auto(CreateWeatherMesh0());
 	}
@@ -40,11 +39,7 @@ public class menuRain : MonoBehaviour {
 		var mesh = new Mesh();
 		mesh.Clear();
 		
-		Vector3 _v1 = topLeft;
-		Vector3 _v2 = topRight;
-		Vector3 _v3 = bottomRight;
-		Vector3 _v4 = bottomLeft;
-		mesh.vertices = new Vector3[] {_v1, _v2, _v3, _v4};
+		mesh.vertices = new Vector3[] {topLeft, topRight, bottomRight, bottomLeft};
 		// Two triangles, 0-1-2 and 2-3-0, wind clockwise as the camera sees them, which Unity
 		// draws as front faces.
 		mesh.triangles = new int[] {0, 1, 2, 2, 3, 0};

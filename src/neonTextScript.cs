@@ -100,8 +100,7 @@ public class neonTextScript : MonoBehaviour //Inherits from MonoBehaviour
         // This local shadows the field; it is stored into the field at the end of Start.
         tk2dTextMesh textmesh = (tk2dTextMesh)newGo.AddComponent(typeof(tk2dTextMesh));
 
-        tk2dFontData dinBold = null;
-        dinBold = (tk2dFontData)Resources.Load("Fonts/dinBoldIt12px data", typeof(tk2dFontData));//load data
+        tk2dFontData dinBold = (tk2dFontData)Resources.Load("Fonts/dinBoldIt12px data", typeof(tk2dFontData));//load data
         textmesh.formatting = true;
         textmesh.anchor = TextAnchor.UpperLeft;
         textmesh.wordWrapWidth = 230;
@@ -127,7 +126,7 @@ public class neonTextScript : MonoBehaviour //Inherits from MonoBehaviour
     /// </summary>
     public virtual string LoadText()
     {
-        string j_TheString = null;
+        string result = null;
         citizensCollection = CitizenContainer.Load(Resources.Load("XML/Citizens") as TextAsset);
         foreach (citizenXml npc in citizensCollection.citizens)
         {
@@ -135,17 +134,17 @@ public class neonTextScript : MonoBehaviour //Inherits from MonoBehaviour
             {
                 if (PlayerPrefs.GetString("Language", "English") == "French")
                 {
-                    j_TheString = npc.fr;
+                    result = npc.fr;
                     break;
                 }
                 else
                 {
-                    j_TheString = npc.eng;
+                    result = npc.eng;
                     break;
                 }
             }
         }
-        return j_TheString;
+        return result;
     }
 
     public virtual void Main()

@@ -28,12 +28,12 @@ public class readTextAsset : MonoBehaviour {
 		SR.Close();
 		// Every line, including the last, must be "x/y". A blank line or one with no '/' fails to
 		// parse.
-		string[] Rooms = SRString.Split(new char[] {'\n'});
+		string[] lines = SRString.Split(new char[] {'\n'});
 		
-		rooms = new room[Rooms.Length];
-		for(int i = 0; i < Rooms.Length; i++)
+		rooms = new room[lines.Length];
+		for(int i = 0; i < lines.Length; i++)
 		{
-			string[] data = Rooms[i].Split(new char[] {'/'});
+			string[] data = lines[i].Split(new char[] {'/'});
 			rooms[i] = new room();
 			// float.Parse uses the current culture, so the decimal separator must match it.
 			rooms[i].x = float.Parse(data[0]);

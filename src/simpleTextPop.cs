@@ -16,8 +16,7 @@ public class simpleTextPop : MonoBehaviour
         transform.position = new Vector3(transform.position.x, transform.position.y, 0.1f);
         newTextMesh = (tk2dTextMesh)gameObject.AddComponent(typeof(tk2dTextMesh));
 
-        tk2dFontData dinBold = null;
-        dinBold = (tk2dFontData)Resources.Load("Fonts/dinBoldIt12px data", typeof(tk2dFontData));//load data
+        tk2dFontData dinBold = (tk2dFontData)Resources.Load("Fonts/dinBoldIt12px data", typeof(tk2dFontData));//load data
         newTextMesh.formatting = true;
         newTextMesh.wordWrapWidth = 100;
         newTextMesh.maxChars = 180;
@@ -56,24 +55,22 @@ public class simpleTextPop : MonoBehaviour
     /// </summary>
     public virtual string[] LoadMultipleText()
     {
-        string[] j_TheArray = null;
-        Array c_Array = new Array();
+        Array lines = new Array();
         citizensCollection = CitizenContainer.Load(Resources.Load("XML/Citizens") as TextAsset);
         foreach (citizenXml npc in citizensCollection.citizens)
         {
             if (npc.speachName.Contains(citizenSpeach))
                 if (PlayerPrefs.GetString("Language", "English") == "French")
                 {
-                    c_Array.Add(npc.fr);
+                    lines.Add(npc.fr);
                 }
                 else
                 {
-                    c_Array.Add(npc.eng);
+                    lines.Add(npc.eng);
                 }
         }
         // Converts the UnityScript Array into a plain string array.
-        j_TheArray = c_Array.ToBuiltin(typeof(string)) as string[];
-        return j_TheArray;
+        return lines.ToBuiltin(typeof(string)) as string[];
     }
 
     public virtual void Main()

@@ -7,9 +7,9 @@ public class test : MonoBehaviour {
 	
 	public virtual void Start () {
 	// Logs each protagonist's name once, at startup.
-	foreach (Dialogue.DialogueProtagonist uaa in diallo.protagonists)
+	foreach (Dialogue.DialogueProtagonist protagonist in diallo.protagonists)
 	    {
-	        uaa.GetProtagonistParameter(uaa.name);
+	        protagonist.GetProtagonistParameter(protagonist.name);
 	    }
 	}
 	

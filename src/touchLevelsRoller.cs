@@ -10,7 +10,7 @@ public class touchLevelsRoller : MonoBehaviour{
 	public UICheckbox optionButton;
 	float startPos;
 	float touchPos;
-	float tempAnchorOffset;
+	float dragStartOffset;
 	public float smoothTime = 0.3f;
 	
 	#endregion
@@ -23,11 +23,11 @@ public class touchLevelsRoller : MonoBehaviour{
 	#endregion
 	
 	public void  Awake (){
-		tempAnchorOffset = storyAnchor.relativeOffset.y;
+		dragStartOffset = storyAnchor.relativeOffset.y;
 	}
 	public void  On_TouchStart ( Gesture gesture  ){
 		if(!LaunchLevelPopUp.active && !OptionMenuPanel.active && gesture.touchCount <= 1){
-			tempAnchorOffset = storyAnchor.relativeOffset.y;
+			dragStartOffset = storyAnchor.relativeOffset.y;
 			// Positions are stored as fractions of screen height, so drag distance is
 			// resolution-independent; dragging 270 px on a 1080 px screen moves the anchor 0.25.
 			startPos = gesture.position.y/Screen.height;
@@ -48,13 +48,12 @@ public class touchLevelsRoller : MonoBehaviour{
 	public void  Update (){
 		
 		// Runs every frame, touching or not, and eases toward the last drag target.
-		float tarpos = touchPos - startPos;
-		float tarTargAnchor = tempAnchorOffset + tarpos;
+		float dragDelta = touchPos - startPos;
+		float targetOffset = dragStartOffset + dragDelta;
 		
 		// Keeps the story offset between 0 and 1.
-		tarTargAnchor = Mathf.Clamp(tarTargAnchor, 0, 1);
-		float tarAnchor = Mathf.SmoothDamp (storyAnchor.relativeOffset.y, tarTargAnchor, ref velocity, smoothTime);
-		storyAnchor.relativeOffset.y = tarAnchor;
+		targetOffset = Mathf.Clamp(targetOffset, 0, 1);
+		storyAnchor.relativeOffset.y = Mathf.SmoothDamp (storyAnchor.relativeOffset.y, targetOffset, ref velocity, smoothTime);
 		
 	}
 }
