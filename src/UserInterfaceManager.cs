@@ -81,21 +81,21 @@ public class UserInterfaceManager : MonoBehaviour
 		panelOutro.alpha = 0;
 		
 		// STORE HUD LOADING SPRITE
-		hudLoadingSprite = (panelHud.transform.Find("Bottom/Loading") as Transform).GetComponent(typeof(UISprite)) as UISprite;
+		hudLoadingSprite = panelHud.transform.Find("Bottom/Loading").GetComponent(typeof(UISprite)) as UISprite;
 		
 		// STORE HUD SAVING SPRITE
-		hudSavingSprite = (panelHud.transform.Find("Bottom/Saving") as Transform).gameObject;
+		hudSavingSprite = panelHud.transform.Find("Bottom/Saving").gameObject;
 		
 		// STORE HUD ITEM SPRITES
-		hudTaserSprite = (panelHud.transform.Find("TopLeft/Taser") as Transform).GetComponent(typeof(UISprite)) as UISprite;
-		hudTaserAmmoSprite = (panelHud.transform.Find("TopLeft/TaserAmmo") as Transform).GetComponent(typeof(UIFilledSprite)) as UIFilledSprite;
-		hudGlitcherSprite = (panelHud.transform.Find("TopRight/Glitcher") as Transform).GetComponent(typeof(UISprite)) as UISprite;
+		hudTaserSprite = panelHud.transform.Find("TopLeft/Taser").GetComponent(typeof(UISprite)) as UISprite;
+		hudTaserAmmoSprite = panelHud.transform.Find("TopLeft/TaserAmmo").GetComponent(typeof(UIFilledSprite)) as UIFilledSprite;
+		hudGlitcherSprite = panelHud.transform.Find("TopRight/Glitcher").GetComponent(typeof(UISprite)) as UISprite;
 		
 		// STORE HUD CONTROL SPRITES
-		hudGamepadX = (panelHud.transform.Find("TopLeft/gamepadX") as Transform).GetComponent(typeof(UISprite)) as UISprite;
-		hudGamepadB = (panelHud.transform.Find("TopRight/gamepadB") as Transform).GetComponent(typeof(UISprite)) as UISprite;
-		hudLeftclick = (panelHud.transform.Find("TopLeft/leftClick") as Transform).GetComponent(typeof(UISprite)) as UISprite;
-		hudRightclick = (panelHud.transform.Find("TopRight/rightClick") as Transform).GetComponent(typeof(UISprite)) as UISprite;
+		hudGamepadX = panelHud.transform.Find("TopLeft/gamepadX").GetComponent(typeof(UISprite)) as UISprite;
+		hudGamepadB = panelHud.transform.Find("TopRight/gamepadB").GetComponent(typeof(UISprite)) as UISprite;
+		hudLeftclick = panelHud.transform.Find("TopLeft/leftClick").GetComponent(typeof(UISprite)) as UISprite;
+		hudRightclick = panelHud.transform.Find("TopRight/rightClick").GetComponent(typeof(UISprite)) as UISprite;
 		
 		// INIT HUD CONTROL SPRITES
 		Color tempGamepadXAlpha = hudGamepadX.color;
@@ -127,8 +127,8 @@ public class UserInterfaceManager : MonoBehaviour
 		hudGlitcherSprite.color = tempGlitcherAlpha;
 		
 		// STORE HUD TEXT
-		hudAreaLabel = (panelHud.transform.Find("Center/AreaLabel") as Transform).GetComponent(typeof(UILabel)) as UILabel;
-		hudDistrictLabel =(panelHud.transform.Find("Center/DistrictLabel") as Transform).GetComponent(typeof(UILabel)) as UILabel;
+		hudAreaLabel = panelHud.transform.Find("Center/AreaLabel").GetComponent(typeof(UILabel)) as UILabel;
+		hudDistrictLabel =panelHud.transform.Find("Center/DistrictLabel").GetComponent(typeof(UILabel)) as UILabel;
 		
 		// INIT HUD TEXT ALPHAS
 		Color tempHudAreaLabel = hudAreaLabel.color;
@@ -140,7 +140,7 @@ public class UserInterfaceManager : MonoBehaviour
 		hudDistrictLabel.color = tempHudDistrictLabel;
 		
 		// INIT SAVE HUD SPRITE
-		hudSavingSprite.gameObject.active = false;
+		hudSavingSprite.active = false;
 		
 		// LOCK CURSOR
 		Screen.showCursor = false;
@@ -358,8 +358,6 @@ public class UserInterfaceManager : MonoBehaviour
 		
 		player = GameObject.FindGameObjectWithTag("Player");
 		
-		float pixelPerfectCamSize = Screen.height/2/64.0f;
-		
 		while(true)
 		{
 			if(timer <= 1){
@@ -448,12 +446,12 @@ public class UserInterfaceManager : MonoBehaviour
 			// This exact comparison works because ShowDeadMenu ends with SmoothStep clamped at
 			// exactly 1. The death menu gets the Restart button and any other case gets Resume.
 			if(panelDead.alpha == 1f){
-				UICamera.selectedObject = (transform.Find("Panel-Dead/Anchor-Center/01-Restart") as Transform).gameObject;
+				UICamera.selectedObject = transform.Find("Panel-Dead/Anchor-Center/01-Restart").gameObject;
 				}
 				
 			else
 			{
-				UICamera.selectedObject = (transform.Find("Panel-Pause/Anchor-Bottom/01-Resume") as Transform).gameObject;;
+				UICamera.selectedObject = transform.Find("Panel-Pause/Anchor-Bottom/01-Resume").gameObject;
 				}
 		}	
 			
@@ -706,7 +704,7 @@ public class UserInterfaceManager : MonoBehaviour
 		yield return StartCoroutine(UnlockUI());
 		lockMenuButtons = true;
 		if(PlayerPrefs.GetInt("Controls", 0) != 0)
-			UICamera.selectedObject = (transform.Find("Panel-Outro/Anchor-Center/03-NextLevel") as Transform).gameObject;
+			UICamera.selectedObject = transform.Find("Panel-Outro/Anchor-Center/03-NextLevel").gameObject;
 	}
 	
 	//-------------------------------------------------
@@ -921,8 +919,7 @@ public class UserInterfaceManager : MonoBehaviour
 		yield return StartCoroutine(FadeEventCinematic(1f, 0.25f));
 		
 		// LOAD CINEMATIC
-		GameObject cinematicManager = null;
-		cinematicManager = Instantiate(Resources.Load("Prefabs/Utilities/CinematicManager"), Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject cinematicManager = Instantiate(Resources.Load("Prefabs/Utilities/CinematicManager"), Vector3.zero, Quaternion.identity) as GameObject;
 		
 		cinematicManager.SendMessage("LoadCinematic", cinematicName);
 	}
@@ -1149,9 +1146,9 @@ public class UserInterfaceManager : MonoBehaviour
 				// CONTROLS FADE AND COUNT
 				float controlLerp = Mathf.Lerp(0,1, timer);
 		
-				Color tempColor2 = control.color;
-				tempColor2.a = controlLerp;
-				control.color = tempColor2;
+				Color controlColor = control.color;
+				controlColor.a = controlLerp;
+				control.color = controlColor;
 		
 				yield return null;
 				}

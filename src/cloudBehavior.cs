@@ -14,7 +14,7 @@ public class cloudBehavior : MonoBehaviour {
 			// Clouds drift left and are removed once past x = -16.
 			if (transform.position.x >= -16) {
 				Vector3 pos = transform.position;
-				pos.x = transform.position.x - Time.deltaTime * randomSpeed;
+				pos.x -= Time.deltaTime * randomSpeed;
 				transform.position = pos;
 			}
 			else {

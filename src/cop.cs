@@ -87,16 +87,14 @@ public class cop : MonoBehaviour {
 			}
 			
 			if (!alert && go && goDir && !levelManager.glitchMode) {
-	            float Dadpos = transform.position.x + speed * Time.deltaTime;
-	            Vector3 _temp134 = transform.position;
-	            _temp134.x = Dadpos;
-	            transform.position = _temp134;
+	            Vector3 pos = transform.position;
+	            pos.x += speed * Time.deltaTime;
+	            transform.position = pos;
 	        }
 	        if (!alert && go && !goDir  && !levelManager.glitchMode) {
-	            float Dadpos134 = transform.position.x - speed * Time.deltaTime;
-	            Vector3 _temp135 = transform.position;
-	            _temp135.x = Dadpos134;
-	            transform.position = _temp135;
+	            Vector3 pos = transform.position;
+	            pos.x -= speed * Time.deltaTime;
+	            transform.position = pos;
 	        }
 			
 			if (playerNear && !levelManager.glitchMode) {
@@ -168,18 +166,13 @@ public class cop : MonoBehaviour {
 			if (idleTimer >= 1.1f) {
 				goDir = !goDir;
 		    	transform.Rotate(new Vector3(0,180,0));
-				float _temp136;
 				// Rounds the y angle after the 180° turn so repeated turns do not drift.
-				float _temp137 = _temp136 = Mathf.Round(transform.rotation.eulerAngles.y);
-				Quaternion _temp138 = transform.rotation;
-				Vector3 _temp139;
-				Vector3 _temp140 = _temp139 = _temp138.eulerAngles;
-				float _temp141;
-				_temp140.y = _temp141 = _temp137;
-				Vector3 _temp142;
-				_temp138.eulerAngles = _temp142 = _temp140;
-				Quaternion _temp143;
-				transform.rotation = _temp143 = _temp138;
+				float roundedY = Mathf.Round(transform.rotation.eulerAngles.y);
+				Quaternion rot = transform.rotation;
+				Vector3 eulerRot = rot.eulerAngles;
+				eulerRot.y = roundedY;
+				rot.eulerAngles = eulerRot;
+				transform.rotation = rot;
 		    	go = true;
 		    	spriteAnim.Play("copWalk");
 		    	idleTimer = 0;

@@ -294,10 +294,10 @@ public void Awake (){
 				thisTransform.Rotate(new Vector3(0,180,0));
 				// Rounds yaw after the 180-degree flip so it stays exactly 0 or 180. Relax
 				// compares the rounded yaw to 180 to pick the left-facing animation.
-				float y = Mathf.Round(thisTransform.rotation.eulerAngles.y);
+				float snappedY = Mathf.Round(thisTransform.rotation.eulerAngles.y);
 				Quaternion rot = thisTransform.rotation;
 				Vector3 eulerRot = rot.eulerAngles;
-				eulerRot.y = y;
+				eulerRot.y = snappedY;
 				rot.eulerAngles = eulerRot;
 				thisTransform.rotation = rot;
 				state = AIState.Idle;
@@ -306,9 +306,8 @@ public void Awake (){
 			break;
 			
 			case AIState.Walk:
-				float z = 0.025f;
 				Vector3 posWalk = thisTransform.position;
-				posWalk.z  = z;
+				posWalk.z  = 0.025f;
 				thisTransform.position = posWalk;
 				// The ground and wall rays run once every 7 frames. The counter starts at 15 so
 				// the first Walk frame probes at once; the frames in between reuse the last
@@ -458,9 +457,9 @@ public void Awake (){
 				// drops tracking.
 				if (searchTimer < searchTime){
 					searchTimer = searchTimer + Time.deltaTime;
-					float timer = searchTimer/searchTime;
-					visionSetup.minColor.a = Mathf.Lerp(0.3f,0.1f,timer);
-					visionSetup.maxColor.a = Mathf.Lerp(0.5f,0.3f,timer);
+					float searchProgress = searchTimer/searchTime;
+					visionSetup.minColor.a = Mathf.Lerp(0.3f,0.1f,searchProgress);
+					visionSetup.maxColor.a = Mathf.Lerp(0.5f,0.3f,searchProgress);
 					
 					if (!searching){
 						visionSetup.minColor.a = 0.3f;
@@ -616,10 +615,10 @@ public void Awake (){
 			Physics.Raycast(thisTransform.position + new Vector3 (0,0.2f,0),thisTransform.right,0.8f,staticEnvMask.value) ||
 			!Physics.Raycast(thisTransform.position,thisTransform.right/2 - thisTransform.up*1.5f,1.7f,staticEnvMask.value)){
 			thisTransform.Rotate(new Vector3(0,180,0));
-			float y = Mathf.Round(thisTransform.rotation.eulerAngles.y);
+			float roundedY = Mathf.Round(thisTransform.rotation.eulerAngles.y);
 			Quaternion rot = thisTransform.rotation;
 			Vector3 eulerRot = rot.eulerAngles;
-			eulerRot.y = y;
+			eulerRot.y = roundedY;
 			rot.eulerAngles = eulerRot;
 			thisTransform.rotation = rot;
 		}

@@ -11,12 +11,11 @@ public class copDetector : MonoBehaviour
 	}
 	
 	public virtual void Awake () {
-		GameObject parent = null;
 		// Assumes this detector is a child object; on a root object transform.parent is null and
 		// this throws.
-		parent = (GameObject) this.gameObject.transform.parent.gameObject;		
+		GameObject parent = this.transform.parent.gameObject;
 		// Finds the cop2 on the parent, or null if the parent has none.
-		this.copScript = (cop2) parent.GetComponent (typeof(cop2)) as cop2; 
+		this.copScript = parent.GetComponent (typeof(cop2)) as cop2;
 	}	
 	
 	public virtual void OnTriggerEnter (Collider other) {

@@ -125,9 +125,8 @@ public class droneLaser : MonoBehaviour
 		speed = Mathf.Clamp(speed, -maxSpeed, maxSpeed);
 		
 		// xPosMin and xPosMax are only drawn as gizmos and never clamp this movement.
-		float deltaPos = thisTransform.position.x + (speed * Time.deltaTime);
     	Vector3 p = thisTransform.position;
-	   	p.x = deltaPos;
+	   	p.x += speed * Time.deltaTime;
 	   	thisTransform.position = p;
 		
 
@@ -190,15 +189,12 @@ public class droneLaser : MonoBehaviour
 				} 	
 			
 			
-					Vector3 tempSc = laserSprite.scale;
 					// Stretches the sprite's Y scale to the hit distance, assuming one unit of
 					// scale equals one world unit.
-					Vector3 scale = new Vector3(tempSc.x, hit.distance,1);
-					laserSprite.scale = scale;
+					laserSprite.scale = new Vector3(laserSprite.scale.x, hit.distance, 1);
 					
-					float tmpY = hit.distance;
 					Vector3 localBlPos = laserBlast.localPosition;
-					localBlPos.y = tmpY;
+					localBlPos.y = hit.distance;
 					laserBlast.localPosition = localBlPos;
 					
 					// Kills the player only once over this laser's lifetime, because stopTesting
@@ -210,14 +206,11 @@ public class droneLaser : MonoBehaviour
 					}
 
 		} else {
-			Vector3 tmpScale = laserSprite.scale;
-			Vector3 scale = new Vector3(tmpScale.x,rayLength,1);
-			laserSprite.scale = scale;
+			laserSprite.scale = new Vector3(laserSprite.scale.x, rayLength, 1);
 			
 			
-			float tmpY = 0;
 			Vector3 localBlPos = laserBlast.localPosition;
-			localBlPos.y = tmpY;
+			localBlPos.y = 0;
 			laserBlast.localPosition = localBlPos;
 			
 		}

@@ -42,10 +42,9 @@ public class laser : MonoBehaviour
 		
 		// While glitching, the beam is pushed to z = 0.25.
 		if (levelManager.isGlitching) {
-			float tempP = 0.25f;
-			Vector3 tempV = this.transform.position;
-			tempV.z = tempP;
-			this.transform.position = tempV;
+			Vector3 pos = this.transform.position;
+			pos.z = 0.25f;
+			this.transform.position = pos;
 		}
 		
 		if (!UserInterfaceManager.isFrozen && !levelManager.glitchMode) {
@@ -67,14 +66,11 @@ public class laser : MonoBehaviour
 		
 		if (Physics.Raycast(thisTransform.position, thisTransform.up, out hit, rayLength, viewMasks.value)) {
 			
-			Vector3 tempSc = this.laserSprite.scale;
 			// The extra 0.2 makes the beam slightly overlap the surface it hits.
-			Vector3 scale = new Vector3(tempSc.x, hit.distance+0.2f,1);
-			this.laserSprite.scale = scale;
+			this.laserSprite.scale = new Vector3(this.laserSprite.scale.x, hit.distance+0.2f, 1);
 			
-			float tmpY = hit.distance;
 			Vector3 localBlPos = laserBlast.localPosition;
-			localBlPos.y = tmpY;
+			localBlPos.y = hit.distance;
 			laserBlast.localPosition = localBlPos;
 			
 			// Only the first player hit sends FireDie; after that, hits stop being tested.
@@ -84,10 +80,8 @@ public class laser : MonoBehaviour
 				stopTesting = true; // NOT NICE
 			}
 		} else {
-			Vector3 tmpScale = laserSprite.scale;
 			// On a miss the beam is drawn at full length and the blast is left where it was.
-			Vector3 scale = new Vector3(tmpScale.x,rayLength,1);
-			this.laserSprite.scale = scale;
+			this.laserSprite.scale = new Vector3(this.laserSprite.scale.x, rayLength, 1);
 		}		
 	
 	}

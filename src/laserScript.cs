@@ -33,14 +33,14 @@ public class laserScript : MonoBehaviour {
 	bool oldFrozen;
 	
 	public virtual void Activate () {	
-		int solidEnvMask = LayerMask.NameToLayer("SolidStaticEnv");
-		int playerTargetMask = LayerMask.NameToLayer("lasersBlockers");
-		int enemiesMask = LayerMask.NameToLayer("EnemyHitBox");
-		int playerMask = LayerMask.NameToLayer("playerHitBox");
+		int solidEnvLayer = LayerMask.NameToLayer("SolidStaticEnv");
+		int laserBlockersLayer = LayerMask.NameToLayer("lasersBlockers");
+		int enemiesLayer = LayerMask.NameToLayer("EnemyHitBox");
+		int playerLayer = LayerMask.NameToLayer("playerHitBox");
 		
 		// Bit mask of the four layers the beam stops at. Any other layer lets the beam pass
 		// through.
-		viewMasks = (1 << solidEnvMask) | (1 << playerTargetMask) | (1 << enemiesMask) | (1 << playerMask);
+		viewMasks = (1 << solidEnvLayer) | (1 << laserBlockersLayer) | (1 << enemiesLayer) | (1 << playerLayer);
 		
 		Quaternion dirLook ;
 		if(type == laserType.Static){
@@ -128,11 +128,11 @@ public class laserScript : MonoBehaviour {
 				timer += Time.deltaTime;			
 				// PingPong sweeps 0..1..0 and SmoothStep eases the ends. With speed 0.5, each leg
 				// takes 2s.
-				var fval = Mathf.SmoothStep(0.0f,1.0f,Mathf.PingPong(timer*speed,1));
+				var sweep = Mathf.SmoothStep(0.0f,1.0f,Mathf.PingPong(timer*speed,1));
 
 				if(type == laserType.Rotating && constantRotation){ transform.Rotate((Vector3.forward * Time.deltaTime) * speed); }
-				if(type == laserType.Rotating && !constantRotation){ transform.rotation = Quaternion.Lerp(fromQuat,toQuat,fval); }
-				if(type == laserType.Moving){transform.position = Vector3.Lerp(fromPos,toPos,fval);}
+				if(type == laserType.Rotating && !constantRotation){ transform.rotation = Quaternion.Lerp(fromQuat,toQuat,sweep); }
+				if(type == laserType.Moving){transform.position = Vector3.Lerp(fromPos,toPos,sweep);}
 
 				if(blinkTimer < 0){
 					audio.enabled = false;
@@ -191,9 +191,8 @@ public class laserScript : MonoBehaviour {
 			rayMesh.uv = uvs;
 			
 			
-			var sprPos = hit.distance-0.1f;
 			var lPos = endSprite.localPosition;
-			lPos.x = sprPos;
+			lPos.x = hit.distance-0.1f;
 			endSprite.localPosition = lPos;
 			
 			
@@ -221,9 +220,8 @@ public class laserScript : MonoBehaviour {
 			rayMesh.vertices = vertices;
 			rayMesh.uv = uvs;
 				
-			var sprPos = length;
 			var lPos = endSprite.localPosition;
-			lPos.x = sprPos;
+			lPos.x = length;
 			endSprite.localPosition = lPos;
 				
 		}

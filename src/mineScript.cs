@@ -88,17 +88,15 @@ public class mineScript : MonoBehaviour {
 		animSprite.PlayFromFrame(UnityEngine.Random.Range(0,3));
 		
 		renderer.enabled = true;
-		var alfa = 0;
 		var clr = animSprite.Sprite.color;
-		clr.a = alfa;
+		clr.a = 0;
 		animSprite.Sprite.color = clr;
 		float timer= 0;
 		while (true){
 		if(timer >1)yield break;
 		timer+=Time.deltaTime*8;
-		var sfval = Mathf.Lerp(0,1,timer);
 		var clrd = animSprite.Sprite.color;
-		clrd.a = sfval;
+		clrd.a = Mathf.Lerp(0,1,timer);
 		animSprite.Sprite.color = clrd;		
 		yield return null;
 		}

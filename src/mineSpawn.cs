@@ -43,7 +43,7 @@ public class mineSpawn : MonoBehaviour
         explosionSound.clip = Resources.Load("Sounds/FX/Enemies/80401__soundauthor__explosion2", typeof(AudioClip)) as AudioClip;
         explosionSound.volume = 0.4f;
 
-        mineScript mineBH = (mineScript)gameObject.AddComponent(typeof(mineScript));
+        gameObject.AddComponent(typeof(mineScript));
         // Only this component is destroyed, not the GameObject, so the added mine components stay
         // and CreateMine cannot run on it again.
         Destroy(this);

@@ -524,29 +524,29 @@ public class playerscript : MonoBehaviour {
         if (canClimb) {
             return;
         }
-        RaycastHit hit2 = new RaycastHit();
+        RaycastHit ledgeHit = new RaycastHit();
         Vector3 rayPoint = transform.position + new Vector3(0, 0.7f, 0) + transform.right * spriteAnim.Sprite.scale.x * 0.4f;
-        if (!Physics.Raycast(rayPoint, -transform.up, out hit2, 0.5f, staticEnvMask.value)) {
+        if (!Physics.Raycast(rayPoint, -transform.up, out ledgeHit, 0.5f, staticEnvMask.value)) {
             return;
         }
-        RaycastHit hit3 = new RaycastHit();
-        Vector3 rayPoint2 = hit2.point - new Vector3(0, 0.2f, 0);
+        RaycastHit aboveLedgeHit = new RaycastHit();
+        Vector3 upRayStart = ledgeHit.point - new Vector3(0, 0.2f, 0);
         // limit climb offset at > 0.2
         Vector3 offset = transform.right * spriteAnim.Sprite.scale.x * 0.40f + Vector3.up * 0.5f;
-        if (Physics.Raycast(rayPoint2, transform.up, out hit3, 3.0f, staticEnvMask.value)) {
-            float ledgeTypeTest = Vector3.Distance(hit3.point, hit2.point);
+        if (Physics.Raycast(upRayStart, transform.up, out aboveLedgeHit, 3.0f, staticEnvMask.value)) {
+            float ledgeTypeTest = Vector3.Distance(aboveLedgeHit.point, ledgeHit.point);
             // floor not to high, next ledge to high (ignore top surface)
             if (ledgeTypeTest < 0.4f) {
                 return;
             }
             // if the next ledge is 1 unit or less then the player can still climb
             if (ledgeTypeTest < 0.9f) {
-                LedgeGrab(hit2, offset, false);
+                LedgeGrab(ledgeHit, offset, false);
                 canGrab = false;
                 return;
             }
         }
-        LedgeGrab(hit2, offset, true);
+        LedgeGrab(ledgeHit, offset, true);
         canGrab = false;
     }
     
@@ -578,46 +578,46 @@ public class playerscript : MonoBehaviour {
             canLadder = true;
             return;
         } else {
-            RaycastHit hit2 = new RaycastHit();
+            RaycastHit ledgeHit = new RaycastHit();
             // The down ray spans 0.7 to 0.2 above the centre, 0.4 ahead, so only ledge tops in
             // that band are grabbed.
             Vector3 rayPoint = transform.position + new Vector3(0, 0.7f, 0) + transform.right * Mathf.Sign(spriteAnim.Sprite.scale.x) * 0.4f;
             // must hit floos to not hit walls
-            if (!Physics.Raycast(rayPoint, -transform.up, out hit2, 0.5f, staticEnvMask.value)) {
+            if (!Physics.Raycast(rayPoint, -transform.up, out ledgeHit, 0.5f, staticEnvMask.value)) {
                 return;
             }
-            RaycastHit hit3 = new RaycastHit();
+            RaycastHit aboveLedgeHit = new RaycastHit();
             // up a bit from ground to prevent never ending hits when climbing multiple surfaces
-            Vector3 rayPoint2 = hit2.point - new Vector3(0, 0.2f, 0);
+            Vector3 upRayStart = ledgeHit.point - new Vector3(0, 0.2f, 0);
             // limit climb offset at > 0.2
             Vector3 offset = transform.right * Mathf.Sign(spriteAnim.Sprite.scale.x) * 0.45f + Vector3.up * 0.5f;
             // the ledgestop that works. The logic goes as follow: create offset based on the direction (distance should be based on size) and points up for distance - standing on real ledge seems to be 0.7 else on steeper ledge 1.0 falling to deep
-            if (Physics.Raycast(rayPoint2, transform.up, out hit3, 3.0f, staticEnvMask.value)) {
+            if (Physics.Raycast(upRayStart, transform.up, out aboveLedgeHit, 3.0f, staticEnvMask.value)) {
                 // Distance from the ledge top to the next surface above. Under 0.4 there is no
                 // grab. From 0.4 to under 0.9 the player hangs but cannot climb. From 0.9, or with
                 // nothing within 3 units, the ledge is climbable.
-                float ledgeTypeTest = Vector3.Distance(hit3.point, hit2.point);
+                float ledgeTypeTest = Vector3.Distance(aboveLedgeHit.point, ledgeHit.point);
                 // floor not to high, next ledge to high (ignore top surface)
                 if (ledgeTypeTest < 0.4f) {
                     return;
                 }
                 // if the next ledge is 1 unit or less then the player can still climb
                 if (ledgeTypeTest < 0.9f) {
-                    LedgeGrab(hit2, offset, false);
+                    LedgeGrab(ledgeHit, offset, false);
                     canGrab = false;
                     return;
                 }
             }
-            LedgeGrab(hit2, offset, true);
+            LedgeGrab(ledgeHit, offset, true);
             canGrab = false;
             // After a ledge grab, a ladder 0.3 below the centre lets the player move down it from
             // the ledge.
             Vector3 hangPos = transform.position - new Vector3(0, 0.3f, 0);
-            RaycastHit ladderTest = new RaycastHit();
-            if (!Physics.Raycast(hangPos, transform.right * Mathf.Sign(spriteAnim.Sprite.scale.x), out ladderTest, Mathf.Abs(Mathf.Sign(spriteAnim.Sprite.scale.x) * 0.5f), staticEnvMask.value)) {
+            RaycastHit ladderHit = new RaycastHit();
+            if (!Physics.Raycast(hangPos, transform.right * Mathf.Sign(spriteAnim.Sprite.scale.x), out ladderHit, Mathf.Abs(Mathf.Sign(spriteAnim.Sprite.scale.x) * 0.5f), staticEnvMask.value)) {
                 return;
             }
-            if (ladderTest.collider.CompareTag("Ladder")) {
+            if (ladderHit.collider.CompareTag("Ladder")) {
                 canLadder = true;
             }
         }
@@ -731,7 +731,7 @@ public class playerscript : MonoBehaviour {
                 }
                 if (reallyGrounded && !jumping) {
                     // Pushing into a wall shows idle, not running.
-                    if ((moveDirection.x == 0) || (((int)controller.collisionFlags & (int)CollisionFlags.Sides) != 0)) {
+                    if ((moveDirection.x == 0) || ((controller.collisionFlags & CollisionFlags.Sides) != 0)) {
                         if (landing) {
                             spriteAnim.Play("PlayerLand");
                         } else {
@@ -782,8 +782,7 @@ public class playerscript : MonoBehaviour {
         particle.transform.parent = null;
         particle.transform.position = transform.position + offset;
         tk2dSpriteAnimator particleAnim = particle.GetComponent(typeof(tk2dSpriteAnimator)) as tk2dSpriteAnimator;
-        float localX;
-        particleAnim.Sprite.scale = new Vector3(localX = spriteAnim.Sprite.scale.x, particleAnim.Sprite.scale.y, particleAnim.Sprite.scale.z);
+        particleAnim.Sprite.scale = new Vector3(spriteAnim.Sprite.scale.x, particleAnim.Sprite.scale.y, particleAnim.Sprite.scale.z);
         particleAnim.Play();
         while (true) {
             if (!particleAnim.IsPlaying(particleAnim.CurrentClip.name)) {
@@ -1030,10 +1029,9 @@ public class playerscript : MonoBehaviour {
             timer = timer + Time.deltaTime * (1 / time);
             spriteAnim.Sprite.color = new Color(spriteAnim.Sprite.color.r, spriteAnim.Sprite.color.g, spriteAnim.Sprite.color.b, Mathf.Lerp(currentAlpha, newAlpha, timer));
             // emerge scale
-            float x;
             // The width grows from the start alpha, 0 after a respawn, to the facing scale, so the
             // sprite emerges from a sliver.
-            spriteAnim.Sprite.scale = new Vector3(x = Mathf.Lerp(currentAlpha, lastScale, timer), spriteAnim.Sprite.scale.y, spriteAnim.Sprite.scale.z);
+            spriteAnim.Sprite.scale = new Vector3(Mathf.Lerp(currentAlpha, lastScale, timer), spriteAnim.Sprite.scale.y, spriteAnim.Sprite.scale.z);
             yield return null;
         }
     }

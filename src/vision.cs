@@ -51,13 +51,12 @@ public class vision : MonoBehaviour
 		mesh.Clear();
 		float cAngle = -visionAngle / 2;
 		// Angle step between rays. Defaults: 60 / (16 - 1) = 4 degrees.
-		float a = visionAngle / (visionDensity - 1);
+		float angleStep = visionAngle / (visionDensity - 1);
 		// Two vertices per slot: 16 slots give 32 vertices and 48 triangle indices.
 		visionVertices = new Vector3[(int)(visionDensity * 2)];
 		storedVisionVertices = new Vector3[(int)(visionDensity * 2)];
 		int[] triangles = new int[(int)(visionDensity * 3)];
-		int i;
-		for (i = 0; i < visionDensity; i += 1) {
+		for (int i = 0; i < visionDensity; i++) {
 			// Slot 0 holds only the apex. Vertex 1 stays at zero, and triangle 0 stays all zeros,
 			// so it draws nothing.
 			if (i == 0) {
@@ -65,13 +64,13 @@ public class vision : MonoBehaviour
 			} else {
 				// Rotating about the local right axis fans the cone in the local Y-Z plane.
 				visionVertices[i * 2 + 0] = Quaternion.AngleAxis(cAngle,Vector3.right) * (Vector3.forward * visionDist);
-				visionVertices[i * 2 + 1] = Quaternion.AngleAxis(cAngle + a,Vector3.right) * (Vector3.forward * visionDist);
+				visionVertices[i * 2 + 1] = Quaternion.AngleAxis(cAngle + angleStep,Vector3.right) * (Vector3.forward * visionDist);
 				storedVisionVertices[i * 2 + 0] = visionVertices[i * 2 + 0];
 				storedVisionVertices[i * 2 + 1] = visionVertices[i * 2 + 1];
 				triangles[i * 3 + 0] = 0;
 				triangles[i * 3 + 1] = i * 2 + 0;
 				triangles[i * 3 + 2] = i * 2 + 1;
-				cAngle += a;
+				cAngle += angleStep;
 			}
 		}
 		mesh.vertices = visionVertices;
@@ -97,9 +96,8 @@ public class vision : MonoBehaviour
 	public virtual void ComputeVision ()
 	{
 		Color[] vColor = new Color[mesh.vertices.Length];
-		int i;
 		RaycastHit hit = new RaycastHit();
-		for (i = 0; i < visionDensity * 2; i += 1) {
+		for (int i = 0; i < visionDensity * 2; i++) {
 			if (i > 0) {
 				hit = new RaycastHit();
 				// Rays follow the stored full-length directions, so a vertex shortened by a hit
