@@ -86,9 +86,8 @@ public class SimpleCamera1 : MonoBehaviour
         // Slot 0 is never filled, so its triangle stays (0,0,0). Vertex 1 also stays at the
         // origin.
         int[] triangles = new int[(int)(visionDensity * 3)];
-        int i = 0;
         // same index used for vertices and triangles array
-        for (i = 0; i < visionDensity; i ++)
+        for (int i = 0; i < visionDensity; i ++)
         {
             // disabled on the first triangl
             if (i == 0)
@@ -120,12 +119,12 @@ public class SimpleCamera1 : MonoBehaviour
         // You have to create UVS for every mesh, otherwise when you use unity texture shader, it won't work
         // you may also try this tip to debug your UV mapping : 
         // http://answers.unity3d.com/questions/187850/how-can-i-determine-where-my-uvs-protrude-beyond.html
-        Vector2[] uvs = new Vector2[((System.Array)mesh.vertices).Length];
-        for (int i1 = 0; i1 < ((System.Array)uvs).Length; i1 ++)
+        Vector2[] uvs = new Vector2[mesh.vertices.Length];
+        for (int i = 0; i < uvs.Length; i ++)
         {
             // Planar UVs taken straight from local X and Z. With visionDist 8, they span about -8
             // to 8 rather than 0 to 1.
-            uvs[i1] = new Vector2(mesh.vertices[i1].x, mesh.vertices[i1].z);
+            uvs[i] = new Vector2(mesh.vertices[i].x, mesh.vertices[i].z);
         }
         mesh.uv = uvs;
     }

@@ -248,7 +248,7 @@ public class levelManager : MonoBehaviour
 		foreach (GameObject go in electrics)
 		{
 			// The parent's x scale sets the tile length at 32 per unit; height stays 64.
-			float scale = ((tk2dBaseSprite)((tk2dSprite)go.GetComponent(typeof(tk2dSprite)))).scale.x;
+			float scale = ((tk2dSprite)go.GetComponent(typeof(tk2dSprite))).scale.x;
 			GameObject elecSprite = new GameObject("elecSprite");
 			elecSprite.transform.parent = go.transform;
 			elecSprite.transform.localPosition = new Vector3(0f, 0f, -1f);
@@ -257,7 +257,7 @@ public class levelManager : MonoBehaviour
 			tk2dSpriteCollectionData spriteCollection = Resources.Load(
 				"Sprites/FX-Sprites Data/FX-Sprites", typeof(tk2dSpriteCollectionData)
 			) as tk2dSpriteCollectionData;
-			((tk2dBaseSprite)tile).SetSprite(spriteCollection, spriteCollection.GetSpriteIdByName("electricGround01"));
+			tile.SetSprite(spriteCollection, spriteCollection.GetSpriteIdByName("electricGround01"));
 			tile.dimensions = new Vector2(scale * 32f, 64f);
 			tk2dSpriteAnimator animator = elecSprite.AddComponent(typeof(tk2dSpriteAnimator)) as tk2dSpriteAnimator;
 			tk2dSpriteAnimation animCollection = Resources.Load("Sprites/Anims/FX-Animations", typeof(tk2dSpriteAnimation)) as tk2dSpriteAnimation;
@@ -285,10 +285,9 @@ public class levelManager : MonoBehaviour
 	{
 		GameObject[] lasers = GameObject.FindGameObjectsWithTag("LaserSpawn");
 		if (lasers.Length == 0) return;
-		laserScript script;
 		foreach (GameObject go in lasers)
 		{
-			script = (laserScript)go.GetComponent(typeof(laserScript));
+			laserScript script = (laserScript)go.GetComponent(typeof(laserScript));
 			script.Run();
 		}
 	}
@@ -343,8 +342,7 @@ public class levelManager : MonoBehaviour
 
 	public virtual void Cinematic()
 	{
-		GameObject cinematicManager = null;
-		cinematicManager = Instantiate(
+		GameObject cinematicManager = Instantiate(
 			Resources.Load("Prefabs/Utilities/CinematicManager"),
 			Vector3.zero,
 			Quaternion.identity

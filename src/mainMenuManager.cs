@@ -112,13 +112,13 @@ public class mainMenuManager : MonoBehaviour
         {
             return;
         }
-        AudioSource _audio = (AudioSource) gameObject.AddComponent(typeof(AudioSource));
-        _audio.playOnAwake = true;
-        _audio.loop = true;
-        _audio.clip = Resources.Load("Sounds/Musics/Interference Main Theme") as AudioClip;
+        AudioSource musicSource = (AudioSource) gameObject.AddComponent(typeof(AudioSource));
+        musicSource.playOnAwake = true;
+        musicSource.loop = true;
+        musicSource.clip = Resources.Load("Sounds/Musics/Interference Main Theme") as AudioClip;
         // Mutes all audio, not just this source, until MusicFade ramps it up.
         AudioListener.volume = 0f;
-        _audio.Play();
+        musicSource.Play();
     }
 
     public virtual System.Collections.IEnumerator MusicFade(float toVolume, float time)

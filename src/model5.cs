@@ -65,7 +65,7 @@ public class model5 : MonoBehaviour
 		idleTimer = Random.Range(-2.1f, 0);
 		// A fixed z keeps the guard on the same depth plane as the level. Walk sets it again every
 		// frame.
-		var tmp = gameObject.transform.position; tmp.z = 0.025f; transform.position = tmp;
+		var pos = gameObject.transform.position; pos.z = 0.025f; transform.position = pos;
 		// The random speed spread keeps guards out of step, and the clamp keeps it within 1.1 to
 		// 1.6.
 		speed += Random.Range(-0.2f, 0.2f);
@@ -134,7 +134,7 @@ public class model5 : MonoBehaviour
 	public virtual void AnalyseRays()
 	{
 		//set to front side
-		var tmp = this.transform.position.z + 0.1f; var pos = visionTr.position; pos.z = tmp; visionTr.position = pos;
+		var pos = visionTr.position; pos.z = this.transform.position.z + 0.1f; visionTr.position = pos;
 		visionTr.renderer.enabled = true;
 		if (playerNear && !playerscript.isDead)
 		{
@@ -241,7 +241,7 @@ public class model5 : MonoBehaviour
 				animator.AnimationCompleted = AnimCompleted;
 				break;
 			case model5State.Walk:
-				var tmp = 0.025f; var pos = transform.position; pos.z = tmp; transform.position = pos;
+				var pos = transform.position; pos.z = 0.025f; transform.position = pos;
 				// The ledge and wall probes run only every 6th frame to limit raycasts. Movement
 				// still happens on every frame in between.
 				if (rayTimer >= 6)
@@ -294,8 +294,8 @@ public class model5 : MonoBehaviour
 
 						animator.Play("walk");
 						float newVertical = Mathf.SmoothDamp(transform.position.y, yTarget, ref yVelocity, 0.05f);
-						tmp = newVertical; pos = transform.position; pos.y = tmp; transform.position = pos;
-						tmp = transform.position.x + (transform.right.x * (speed * Time.deltaTime)); pos = transform.position; pos.x = tmp; transform.position = pos;
+						pos = transform.position; pos.y = newVertical; transform.position = pos;
+						pos = transform.position; pos.x = transform.position.x + (transform.right.x * (speed * Time.deltaTime)); transform.position = pos;
 					}
 					rayTimer = 0;
 				}
@@ -303,8 +303,8 @@ public class model5 : MonoBehaviour
 				{
 					animator.Play("walk");
 					float newVertical = Mathf.SmoothDamp(transform.position.y, yTarget, ref yVelocity, 0.05f);
-					tmp = newVertical; pos = transform.position; pos.y = tmp; transform.position = pos;
-					tmp = transform.position.x + (transform.right.x * (speed * Time.deltaTime)); pos = transform.position; pos.x = tmp; transform.position = pos;
+					pos = transform.position; pos.y = newVertical; transform.position = pos;
+					pos = transform.position; pos.x = transform.position.x + (transform.right.x * (speed * Time.deltaTime)); transform.position = pos;
 					rayTimer++;
 				}
 				break;
@@ -358,27 +358,23 @@ public class model5 : MonoBehaviour
 								// Rounds the yaw after each 180° flip so repeated turns don't
 								// build up float drift. Without it, transform.right comparisons
 								// and sprite orientation slowly go off.
-								var tmp0 = Mathf.Round(transform.rotation.eulerAngles.y);
-								Quaternion tmp1 = transform.rotation;
-								var tmp2 = tmp1.eulerAngles;
-								tmp2.y = tmp0;
-								var tmp3 = tmp2;
-								tmp1.eulerAngles = tmp3;
-								var tmp4 = tmp1;
-								transform.rotation = tmp4;
+								float roundedY = Mathf.Round(transform.rotation.eulerAngles.y);
+								Quaternion rot = transform.rotation;
+								Vector3 eulerRot = rot.eulerAngles;
+								eulerRot.y = roundedY;
+								rot.eulerAngles = eulerRot;
+								transform.rotation = rot;
 								transform.right = oldDir;
 							}
 							if (relativePoint.z < 0 && transform.right != newDir)
 							{
 								transform.Rotate(new Vector3(0, 180, 0));
-								var tmp5 = Mathf.Round(transform.rotation.eulerAngles.y);
-								Quaternion tmp6 = transform.rotation;
-								var tmp7 = tmp6.eulerAngles;
-								tmp7.y = tmp5;
-								var tmp8 = tmp7;
-								tmp6.eulerAngles = tmp8;
-								var tmp9 = tmp6;
-								transform.rotation = tmp9;
+								float roundedY = Mathf.Round(transform.rotation.eulerAngles.y);
+								Quaternion rot = transform.rotation;
+								Vector3 eulerRot = rot.eulerAngles;
+								eulerRot.y = roundedY;
+								rot.eulerAngles = eulerRot;
+								transform.rotation = rot;
 								transform.right = newDir;
 							}
 
@@ -516,8 +512,7 @@ public class model5 : MonoBehaviour
 	{
 		gotGrenade = false;
 		grenade.gameObject.SetActive(true);
-		Vector3 savedLastPos = new Vector3();
-		savedLastPos = savedDirectionPoint + new Vector3(0, 0.5f, 0);
+		Vector3 savedLastPos = savedDirectionPoint + new Vector3(0, 0.5f, 0);
 		grenade.Throw(savedLastPos);
 	}
 
@@ -555,7 +550,7 @@ public class model5 : MonoBehaviour
 			// full-length cast.
 			dist += Time.deltaTime * 50;
 			float covered = Mathf.Max(1, Time.deltaTime * 50);
-			var tmp = dist * 2; var scala = shootLaser.scale; scala.x = tmp; shootLaser.scale = scala;
+			var laserScale = shootLaser.scale; laserScale.x = dist * 2; shootLaser.scale = laserScale;
 			Debug.DrawRay(startRay + dir * (dist - 1), dir, Color.red);
 			// Fully opaque up to 2×viewLength, it then fades to 0 at 3×viewLength, where the shot
 			// ends without a hit. For example, with viewLength 5 the fade runs from 10 to 15
@@ -563,7 +558,7 @@ public class model5 : MonoBehaviour
 			if (dist < viewLength * 3)
 			{
 				float t = Mathf.InverseLerp(viewLength * 2, viewLength * 3, dist);
-				var tmp2 = Mathf.Lerp(1, 0, t); Color tmp3 = shootLaser.color; tmp3.a = tmp2; shootLaser.color = tmp3;
+				Color laserColor = shootLaser.color; laserColor.a = Mathf.Lerp(1, 0, t); shootLaser.color = laserColor;
 			}
 			else if (dist > viewLength * 3)
 			{
@@ -597,14 +592,12 @@ public class model5 : MonoBehaviour
 			|| !Physics.Raycast(transform.position, (transform.right / 2 - transform.up * 1.5f), 1.7f, staticEnvMask.value))
 		{
 			transform.Rotate(new Vector3(0, 180, 0));
-			var tmp0 = Mathf.Round(transform.rotation.eulerAngles.y);
-			Quaternion tmp1 = transform.rotation;
-			var tmp2 = tmp1.eulerAngles;
-			tmp2.y = tmp0;
-			var tmp3 = tmp2;
-			tmp1.eulerAngles = tmp3;
-			var tmp4 = tmp1;
-			transform.rotation = tmp4;
+			float roundedY = Mathf.Round(transform.rotation.eulerAngles.y);
+			Quaternion rot = transform.rotation;
+			Vector3 eulerRot = rot.eulerAngles;
+			eulerRot.y = roundedY;
+			rot.eulerAngles = eulerRot;
+			transform.rotation = rot;
 		}
 		else
 		{
@@ -644,8 +637,8 @@ public class model5 : MonoBehaviour
 
 			animator.Play("walk");
 			float newVertical = Mathf.SmoothDamp(transform.position.y, yTarget, ref yVelocity, 0.05f);
-			var tmp5 = newVertical; var pos = transform.position; pos.y = tmp5; transform.position = pos;
-			tmp5 = transform.position.x + (transform.right.x * (speed * Time.deltaTime)); pos = transform.position; pos.x = tmp5; transform.position = pos;
+			var pos = transform.position; pos.y = newVertical; transform.position = pos;
+			pos = transform.position; pos.x = transform.position.x + (transform.right.x * (speed * Time.deltaTime)); transform.position = pos;
 		}
 	}
 
@@ -671,14 +664,12 @@ public class model5 : MonoBehaviour
 		if (clip.name == "turn-sidefront")
 		{
 			transform.Rotate(new Vector3(0, 180, 0));
-			var tmp0 = Mathf.Round(transform.rotation.eulerAngles.y);
-			Quaternion tmp1 = transform.rotation;
-			var tmp2 = tmp1.eulerAngles;
-			tmp2.y = tmp0;
-			var tmp3 = tmp2;
-			tmp1.eulerAngles = tmp3;
-			var tmp4 = tmp1;
-			transform.rotation = tmp4;
+			float roundedY = Mathf.Round(transform.rotation.eulerAngles.y);
+			Quaternion rot = transform.rotation;
+			Vector3 eulerRot = rot.eulerAngles;
+			eulerRot.y = roundedY;
+			rot.eulerAngles = eulerRot;
+			transform.rotation = rot;
 			ChangeVision(360, 128, 2, 0.1f, 0);
 			halfturn = true;
 		}

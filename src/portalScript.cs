@@ -17,14 +17,13 @@ public class portalScript : MonoBehaviour
     {
         // Needs a Collider on this object; the box uses its world-space bounds, the second box
         // marks the spawn offset.
-        var inHouseID = GetComponent<Transform>().collider.bounds.center.x;
-        Vector2 dirCut1 = new Vector2(inHouseID, GetComponent<Transform>().collider.bounds.center.y);
+        Vector2 boundsCenter = new Vector2(transform.collider.bounds.center.x, transform.collider.bounds.center.y);
         Gizmos.color = Color.cyan;
-        Gizmos.DrawWireCube((Vector3)dirCut1, new Vector3(GetComponent<Transform>().collider.bounds.size.x, GetComponent<Transform>().collider.bounds.size.y, 1));
-        Gizmos.DrawWireCube(GetComponent<Transform>().position + new Vector3(spawn.x, spawn.y, 0.05f), new Vector3(0.5f, 1.4f, 1));
+        Gizmos.DrawWireCube(boundsCenter, new Vector3(transform.collider.bounds.size.x, transform.collider.bounds.size.y, 1));
+        Gizmos.DrawWireCube(transform.position + new Vector3(spawn.x, spawn.y, 0.05f), new Vector3(0.5f, 1.4f, 1));
         Gizmos.color = new Color(0.0f, 1, 1, 0.2f);
-        Gizmos.DrawCube((Vector3)dirCut1, new Vector3(GetComponent<Transform>().collider.bounds.size.x, GetComponent<Transform>().collider.bounds.size.y, 1));
-        Gizmos.DrawCube(GetComponent<Transform>().position + new Vector3(spawn.x, spawn.y, 0.05f), new Vector3(0.5f, 1.4f, 1));
+        Gizmos.DrawCube(boundsCenter, new Vector3(transform.collider.bounds.size.x, transform.collider.bounds.size.y, 1));
+        Gizmos.DrawCube(transform.position + new Vector3(spawn.x, spawn.y, 0.05f), new Vector3(0.5f, 1.4f, 1));
     }
 
     public virtual void Update()
@@ -34,18 +33,17 @@ public class portalScript : MonoBehaviour
         {
             if (textmesh.transform.renderer.isVisible)
             {
-                Vector2 dirCut1 = new Vector2(player.position.x, player.position.y);
-                Vector2 dirCut2 = new Vector2(transform.position.x, transform.position.y);
-                float distToPlayer = Vector2.Distance(dirCut1, dirCut2);
+                Vector2 playerPos = new Vector2(player.position.x, player.position.y);
+                Vector2 portalPos = new Vector2(transform.position.x, transform.position.y);
+                float distToPlayer = Vector2.Distance(playerPos, portalPos);
 
                 // Beyond 6 units the alpha is left as it was; between 5 and 6 it is already 0, so
                 // walking away leaves the label faded out.
                 if (distToPlayer <= 6)
                 {
                     // 1 at 2 units or closer, 0 at 5 or further; e.g. 3.5 units gives 0.5.
-                    var u_FadeValue = Mathf.InverseLerp(5, 2, distToPlayer);
                     Color fadeColor = textmesh.color;
-                    fadeColor.a = u_FadeValue;
+                    fadeColor.a = Mathf.InverseLerp(5, 2, distToPlayer);
                     textmesh.color = fadeColor;
                     textmesh.Commit();
                 }
@@ -78,8 +76,7 @@ public class portalScript : MonoBehaviour
         newGo.transform.localPosition = Vector3.zero;
         tk2dTextMesh textmesh = (tk2dTextMesh)newGo.AddComponent(typeof(tk2dTextMesh));
 
-        tk2dFontData dinBold = null;
-        dinBold = (tk2dFontData)Resources.Load("Fonts/dinBoldIt12px data", typeof(tk2dFontData));//load data
+        tk2dFontData dinBold = (tk2dFontData)Resources.Load("Fonts/dinBoldIt12px data", typeof(tk2dFontData));//load data
         textmesh.formatting = true;
         textmesh.wordWrapWidth = 150;
         textmesh.maxChars = 100;
@@ -87,11 +84,10 @@ public class portalScript : MonoBehaviour
         textmesh.text = LoadText();
         textmesh.scale = new Vector3(1.5f, 1.5f, 1);
         textmesh.anchor = TextAnchor.MiddleCenter;
-        Color c_ColorIsLoad = textmesh.color;
-        var u_SetAToZero = 0.0f;
+        Color textColor = textmesh.color;
         // Label starts fully transparent and only appears as the player approaches.
-        c_ColorIsLoad.a = u_SetAToZero;
-        textmesh.color = c_ColorIsLoad;
+        textColor.a = 0.0f;
+        textmesh.color = textColor;
 
         textmesh.Commit(); // This makes the settings applicable
         this.textmesh = textmesh;
@@ -102,36 +98,36 @@ public class portalScript : MonoBehaviour
 
     public virtual string LoadText()
     {
-        string j_TheString = null;
+        string text = null;
         // Without an XML key the object's own name is shown.
         if (string.IsNullOrEmpty(textXML))
         {
-            j_TheString = gameObject.name;
+            text = gameObject.name;
         }
         else
         {
             portalsCollection = PortalContainer.Load(Resources.Load("XML/Portals") as TextAsset);
-            foreach (portalXml npc in portalsCollection.portals)
+            foreach (portalXml portal in portalsCollection.portals)
             {
-                if (npc.name == textXML)
+                if (portal.name == textXML)
                 {
                     if (PlayerPrefs.GetString("Language", "English") == "French")
                     {
-                        j_TheString = npc.fr;
+                        text = portal.fr;
                         break;
                     }
                     else
                     {
-                        j_TheString = npc.eng;
+                        text = portal.eng;
                         break;
                     }
                 }
                 // Runs after every non-matching entry, so no match gives "???"; an empty list
                 // leaves null.
-                j_TheString = "???";
+                text = "???";
             }
         }
-        return j_TheString;
+        return text;
     }
     public virtual void Main()
     {
