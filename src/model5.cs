@@ -295,7 +295,7 @@ public class model5 : MonoBehaviour
 						animator.Play("walk");
 						float newVertical = Mathf.SmoothDamp(transform.position.y, yTarget, ref yVelocity, 0.05f);
 						pos = transform.position; pos.y = newVertical; transform.position = pos;
-						pos = transform.position; pos.x = transform.position.x + (transform.right.x * (speed * Time.deltaTime)); transform.position = pos;
+						pos = transform.position; pos.x += transform.right.x * (speed * Time.deltaTime); transform.position = pos;
 					}
 					rayTimer = 0;
 				}
@@ -304,7 +304,7 @@ public class model5 : MonoBehaviour
 					animator.Play("walk");
 					float newVertical = Mathf.SmoothDamp(transform.position.y, yTarget, ref yVelocity, 0.05f);
 					pos = transform.position; pos.y = newVertical; transform.position = pos;
-					pos = transform.position; pos.x = transform.position.x + (transform.right.x * (speed * Time.deltaTime)); transform.position = pos;
+					pos = transform.position; pos.x += transform.right.x * (speed * Time.deltaTime); transform.position = pos;
 					rayTimer++;
 				}
 				break;
@@ -638,7 +638,7 @@ public class model5 : MonoBehaviour
 			animator.Play("walk");
 			float newVertical = Mathf.SmoothDamp(transform.position.y, yTarget, ref yVelocity, 0.05f);
 			var pos = transform.position; pos.y = newVertical; transform.position = pos;
-			pos = transform.position; pos.x = transform.position.x + (transform.right.x * (speed * Time.deltaTime)); transform.position = pos;
+			pos = transform.position; pos.x += transform.right.x * (speed * Time.deltaTime); transform.position = pos;
 		}
 	}
 

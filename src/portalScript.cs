@@ -17,12 +17,12 @@ public class portalScript : MonoBehaviour
     {
         // Needs a Collider on this object; the box uses its world-space bounds, the second box
         // marks the spawn offset.
-        Vector2 boundsCenter = new Vector2(transform.collider.bounds.center.x, transform.collider.bounds.center.y);
+        Vector2 boundsCenter = new Vector2(collider.bounds.center.x, collider.bounds.center.y);
         Gizmos.color = Color.cyan;
-        Gizmos.DrawWireCube(boundsCenter, new Vector3(transform.collider.bounds.size.x, transform.collider.bounds.size.y, 1));
+        Gizmos.DrawWireCube(boundsCenter, new Vector3(collider.bounds.size.x, collider.bounds.size.y, 1));
         Gizmos.DrawWireCube(transform.position + new Vector3(spawn.x, spawn.y, 0.05f), new Vector3(0.5f, 1.4f, 1));
         Gizmos.color = new Color(0.0f, 1, 1, 0.2f);
-        Gizmos.DrawCube(boundsCenter, new Vector3(transform.collider.bounds.size.x, transform.collider.bounds.size.y, 1));
+        Gizmos.DrawCube(boundsCenter, new Vector3(collider.bounds.size.x, collider.bounds.size.y, 1));
         Gizmos.DrawCube(transform.position + new Vector3(spawn.x, spawn.y, 0.05f), new Vector3(0.5f, 1.4f, 1));
     }
 
